@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PrileDor.Component.Restapi.Bitforex;
+using DraneTor.Common;
+using DraneTor.Conf;
+using DraneTor.Entity;
+using PrileDor.Component.Restapi.BasicManage;
+
+namespace DraneTor
+{
+    public class BitforexCtRestApi : IRestApi
+    {
+        private BitforexRestApi apiClient;
+        public DepthModel depth(string symbol, string site)
+        {
+            try
+            {
+                DepthModel buys = new DepthModel();
+
+                string redis_item = "";
+                
+                string keys = "Bitforex_ticker_" + symbol;
+                
+                var getDetail = RedisCommon.GetDepth(keys);
+
+                //判断redis里面是否存在
+                if (!string.IsNullOrEmpty(getDetail))
+                {
+                    redis_item = getDetail;
+                }
+                else
+                {
+                    redis_item = apiClient.getDepthInfo(symbol, Convert.ToInt32(site));
+
+                    // The cache key holds only the symbol, so a later call with a larger site gets
+                    // whatever depth was cached first.
+                    RedisCommon.SetDepth(keys, redis_item);
+                }
+
+
+                // An empty payload returns null, while a reply whose success flag is false returns
+                // a DepthModel with bids and asks left unset.
+                if (redis_item != "")
+                {
+                    dynamic root = DynamicJson.Parse(redis_item);
+                    if (root.success)
+                    {
+                        List<bidsmodel> bids = new List<bidsmodel>();
+                        // The site value is both the depth requested and the trim count; a
+                        // non-numeric site throws and ends in null.
+                        int resultsite=Convert.ToInt32(site);
+                        foreach (dynamic val in root.data.bids)
+                        {
+                            bidsmodel buy = new bidsmodel();
+                            buy.price = StrHelper.ToString(val.price).ToDecimal();
+                            buy.amount = StrHelper.ToString(val.amount).ToDecimal();
+                            bids.Add(buy);
+                        }
+                        // Highest bids come first, so with site 5 only the five best bids are
+                        // kept.
+                        buys.bids = bids.OrderByDescending(s => s.price).Take(resultsite).ToList();
+
+
+                        List<bidsmodel> asks = new List<bidsmodel>();
+
+                        foreach (dynamic val in root.data.asks)
+                        {
+                            bidsmodel buy = new bidsmodel();
+                            buy.price = StrHelper.ToString(val.price).ToDecimal();
+                            buy.amount = StrHelper.ToString(val.amount).ToDecimal();
+                            asks.Add(buy);
+                        }
+                        // Asks sort ascending, so the lowest ask comes first.
+                        buys.asks = asks.OrderBy(s => s.price).Take(resultsite).ToList();
+
+                        return buys;
+                    }
+
+                    return buys;
+                }
+                return null;
+                
+            }
+            catch(Exception)
+            {
+                
+                // Parse, conversion and request failures all return null, just as an empty payload
+                // does.
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using PrileDor.Component.Restapi.Bitforex;
+using PrileDor.Component.Restapi.BasicManage;
+using DraneTor.Entity;
+using NLog;
+using System;
+
+using System.Runtime.CompilerServices;
+
+namespace DraneTor
+{
+    public partial class BitforexCtRestApi : IRestApi
+    {
+        /// <summary>
+        /// Maps the order side onto the exchange's numeric code and returns a status of "0" with
+        /// the order id on success, or "-1" with a message otherwise. Exceptions never propagate.
+        /// </summary>
+        public TradeModel trade(string symbol, string type, string price,string amount)
+        {
+            TradeModel _model = new TradeModel();
+            try
+            {
+                // Any type containing "buy" is sent as side 1; every other value, including
+                // unknown or misspelled ones, becomes a sell (2).
+                if (type.Contains("buy"))
+                {
+                    type = "1";
+                }
+                else
+                {
+                    type = "2";
+                }
+
+                string _result = apiClient.createOrder(symbol, Convert.ToDouble(price), Convert.ToDouble(amount), Convert.ToInt32(type));
+                log.Info("BitforexApi下单:" + _result);
+                // An empty response is treated as a failed request before JSON parsing is
+                // attempted.
+                if (_result == "")
+                {
+                    _model.status = "-1";
+                    _model.data = "下单请求失败！";
+                    return _model;
+                }
+                dynamic _resultModel = DynamicJson.Parse(_result);
+                if (_resultModel.success)
+                {
+                    _model.status = "0";
+                    _model.data = _resultModel.data.orderId.ToString();
+                }
+                else
+                {
+                    _model.status = "-1";
+                    _model.data = _resultModel.message.ToString();
+                }
+                return _model;
+            }
+            catch (Exception e)
+            {
+                log.Error("BitforexApi_trade"+e.Message);
+                _model.status = "-1";
+                _model.data =  e.Message;
+                return _model;
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using PrileDor.Component.Restapi.HuoBi;
+using PrileDor.Component.Tools;
+using Newtonsoft.Json;
+using DraneTor.Entity;
+using NLog;
+
+namespace DraneTor
+{
+    public partial class HuobiRestApi : IRestApi
+    {
+        /// <summary>
+        /// Returns null if fetching or parsing throws, and an empty DepthModel when the status is
+        /// not "ok". Callers need to handle both cases.
+        /// </summary>
+        public DepthModel depth(string symbol,string site)
+        {
+            try
+            {
+
+           
+
+                // The "step1" argument is passed as a fixed value, so the site parameter is never
+                // read here.
+                var result = PrileDor.Component.Tools.DynamicJson.Parse(huobirest.depth(symbol,"step1"));
+
+
+                DepthModel de = new DepthModel();
+              
+                    if (result.status == "ok")
+                    {
+
+                        // Only the first element of bids is read. Each entry is treated as a
+                        // [price, amount] pair.
+                        foreach (var item in result.bids[0])
+                        {
+                            var dt = new bidsmodel();
+                            dt.price = item[0];
+                            dt.amount = item[1];
+                            de.bids.Add(dt);
+                        }
+                        // Asks are also stored as bidsmodel, with index 0 as the price and index 1
+                        // as the amount.
+                        foreach (var item in result.asks[0])
+                        {
+                            var dt = new bidsmodel();
+                            dt.price = item[0];
+                            dt.amount = item[1];
+                            de.asks.Add(dt);
+                        }
+
+                       
+                    }
+                    return de;
+                
+            }
+            catch (Exception ex)
+            {
+
+                return null;
+            }
+          
+        }
+
+        public string AllAccount()
+        {
+
+            try
+            {
+                var result = PrileDor.Component.Tools.DynamicJson.Parse(huobirest.GetAllAccount());
+              
+              
+                if (result.status == "ok")
+                {
+
+                    // Only the first account's id is returned. If data is empty, the indexing
+                    // throws and the catch returns "".
+                    return result.data[0].id.ToString();
+                   
+                }
+                return "";
+            }
+            catch (Exception ex)
+            {
+                log.Debug("AllAccount:" + ex.Message);
+                return "";
+            }
+           
+        }
+    }
+}

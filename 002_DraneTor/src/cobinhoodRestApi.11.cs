@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using PrileDor.Component;
+using PrileDor.Component.Restapi.Common;
+using PrileDor.Component.Restapi;
+using PrileDor.Component.Restapi.Cobinhood;
+using NLog;
+using static DraneTor.mainProc;
+namespace DraneTor
+{
+    public partial class cobinhoodRestApi : IRestApi
+    {
+        private CobinhoodRestApi Cobinhoodapi = new CobinhoodRestApi("","","");
+        //クラスが実行された時にプロジェクトのフォルダ、NLog.configを探す
+        Logger log = LogManager.GetCurrentClassLogger();
+        Dictionary<string, string> errorKey = new Dictionary<string, string>();
+        /// <summary>
+        /// Only strings containing "E" are parsed; any other input returns 0.
+        /// </summary>
+        public decimal ChangeDataToD(String strData){
+            decimal ret = 0.0M;
+            if(strData.Contains("E")){
+                ret = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
+            }
+            return ret;
+        }
+
+        private String UnixTimestampToDateTime(String timestamp){
+            var result = DateTime.MinValue;
+            DateTime OriginalTimeZone = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+            try{
+                if(timestamp.Length == 0){
+                    result = OriginalTimeZone.AddSeconds(long.Parse(timestamp));
+                }else{
+                    result = OriginalTimeZone.AddMilliseconds(long.Parse(timestamp));
+                }
+            }catch(Exception){
+                // If parsing fails, the local epoch is returned as a string instead of an
+                // exception.
+                return OriginalTimeZone.ToString();
+            }
+            return result.ToString();
+        }
+        public static DateTime GetTime(string timeStamp)
+        {
+            // The epoch is converted to local time first, so the result is a local time, not UTC.
+            DateTime dtDateTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+            //Cobinhoodの場合、1秒は10,000,000
+            long lTime = long.Parse(timeStamp.Split('.')[0] + "0000");
+            // Appending four zeros multiplies the millisecond count by 10,000 to get ticks, so
+            // "1500000000123.9" keeps only "1500000000123" and becomes 15,000,000,001,230,000
+            // ticks after the epoch.
+            DateTime result = dtDateTime.AddTicks(lTime);     
+            return result;
+        }
+
+
+    }
+}

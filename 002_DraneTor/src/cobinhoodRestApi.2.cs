@@ -1,0 +1,87 @@
+using PrileDor.Component.Restapi.BasicManage;
+using DraneTor.Common;
+using DraneTor.Entity;
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using PrileDor.Component.Restapi;
+using PrileDor.Component.Tools;
+using PrileDor.Component.Tools.Enumerate;
+using PrileDor.Component.Tools.Encypt;
+
+namespace DraneTor
+{
+      public partial class cobinhoodRestApi : IRestApi
+      {
+            /// <summary>
+            /// Returns the best bid and ask with their amounts, or null on an error reply or any
+            /// exception.
+            /// </summary>
+            public TickerModel ticker(string symbol)
+            {
+                  TickerModel tickerModel;
+                  try
+                  {
+                        TickerModel tickerModel1 = new TickerModel();
+                        string str = Cobinhoodapi.getDepth(symbol, "10");
+                        dynamic obj = DynamicJson.Parse(str);
+                        // The success flag is compared as lowercase text, so both a JSON boolean
+                        // and a "True" string pass.
+                        if (obj.success.ToString().ToLower() == "true")
+                        {
+                              List<bidsmodel> bidsmodels = new List<bidsmodel>();
+                              int num = Convert.ToInt32("10");
+                              foreach (dynamic obj1 in obj.result.orderbook.bids)
+                              {
+                                    List<bidsmodel> bidsmodels1 = bidsmodels;
+                                    bidsmodel _bidsmodel = new bidsmodel();
+                                    // Each order book entry is an array holding the price at index
+                                    // 0 and the amount at index 1.
+                                    _bidsmodel.price = Convert.ToDecimal(StrHelper.ToDecimal(obj1[0]));
+                                    _bidsmodel.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj1[1]));
+                                    bidsmodels1.Add(_bidsmodel);
+                              }
+                              // Sorting by price descending puts the highest bid first, which
+                              // becomes the buy price. Take(num) keeps at most 10 levels, though
+                              // only the first is read.
+                              bidsmodels = bidsmodels.OrderByDescending<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
+                              List<bidsmodel> bidsmodels2 = new List<bidsmodel>();
+                              // An empty bid list makes this index throw; the catch below then
+                              // logs the message and the method returns null.
+                              tickerModel1.buy = StrHelper.ToDouble(bidsmodels[0].price.ToString());
+                              tickerModel1.buy_amount = StrHelper.ToDouble(bidsmodels[0].amount.ToString());
+                              foreach (dynamic obj2 in obj.result.orderbook.asks)
+                              {
+                                    List<bidsmodel> bidsmodels3 = bidsmodels2;
+                                    bidsmodel _bidsmodel1 = new bidsmodel();
+                                    _bidsmodel1.price = Convert.ToDecimal(StrHelper.ToDecimal(obj2[0]));
+                                    _bidsmodel1.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj2[1]));
+                                    bidsmodels3.Add(_bidsmodel1);
+                              }
+                              // Sorting by price ascending puts the lowest ask first, which
+                              // becomes the sell price.
+                              bidsmodels2 = bidsmodels2.OrderBy<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
+                              // As with bids, an empty ask list throws here and the method returns
+                              // null.
+                              tickerModel1.sell = StrHelper.ToDouble(bidsmodels2[0].price.ToString());
+                              tickerModel1.sell_amount = StrHelper.ToDouble(bidsmodels2[0].amount.ToString());
+                              tickerModel = tickerModel1;
+                        }
+                        else
+                        {
+                              // Logs the raw reply so the exchange's error content can be seen.
+                              log.Error(string.Concat("Cobinhoodapi_ticker", str));
+                              tickerModel = null;
+                        }
+                  }
+                  catch (Exception exception)
+                  {
+                        log.Error(string.Concat("Cobinhoodapi_ticker", exception.Message));
+                        tickerModel = null;
+                  }
+                  return tickerModel;
+            }
+      }
+}

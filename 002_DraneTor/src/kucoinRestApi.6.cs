@@ -1,0 +1,75 @@
+using PrileDor.Component.Restapi.Bitz;
+using PrileDor.Component.Restapi.Kucoin;
+using DraneTor.Entity;
+using NLog;
+using Newtonsoft.Json;
+using System;
+using BasicManage = PrileDor.Component.Restapi.BasicManage;
+
+namespace DraneTor
+{
+   public partial class kucoinRestApi:IRestApi
+    {
+        public CancelOrderModel cancel_order(string symbol,string orderid)
+        {
+            CancelOrderModel ltm = new CancelOrderModel();
+            try
+            {
+                string s = Kucoinapi.cancel(symbol, "BUY", orderid);
+                // An empty response returns null, not a model with result "false"; callers must
+                // handle null.
+                if (s == "") {
+                    return null;
+                } log.Info("Kucoin_cancel_order:" + s);
+                dynamic jsonobj = BasicManage.DynamicJson.Parse(s);
+                log.Info("Kucoin_cancel_order:" + jsonobj.ToString());
+                // Compares case-insensitively, so "True" and "true" both count as success.
+                if (jsonobj.success.ToString().ToLower() == "true")
+                {
+                    ltm.result = "true";
+                    ltm.order_id = orderid;
+                    
+                }
+                else {
+                    ltm.result = "false";
+                    ltm.error = s.ToString();
+                }
+                // The SELL attempt overwrites the BUY outcome, so the returned result and error
+                // always reflect this second call alone.
+                s = Kucoinapi.cancel(symbol, "SELL", orderid);
+                // Returns null here even if the BUY cancel above already succeeded.
+                if (s == "")
+                {
+                    return null;
+                }
+                log.Info("Kucoin_cancel_order:" + s);
+                jsonobj = BasicManage.DynamicJson.Parse(s);
+                log.Info("Kucoin_cancel_order:" + jsonobj.ToString());
+                if (jsonobj.success.ToString().ToLower() == "true")
+                {
+                    ltm.result = "true";
+                    ltm.order_id = orderid;
+                    // Clears any error text left by a failed BUY attempt, so a success never
+                    // carries a stale message.
+                    ltm.error="";
+                }
+                else
+                {
+                    ltm.result = "false";
+                    ltm.error = s.ToString();
+                }
+                return ltm;
+            }
+            catch(Exception ex)
+            {
+                log.Debug("bitz_cancel_order" + ex.Message);
+                // A parse failure or a missing "success" field also ends here, with the exception
+                // message as the error.
+                ltm.result = "false";
+                ltm.error = ex.Message;
+                return ltm;
+            }
+        }
+
+    }
+}
