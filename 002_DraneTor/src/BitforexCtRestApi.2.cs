@@ -4,7 +4,6 @@ using System.Security.Policy;
 using DraneTor.Common;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.Logger;
 
 namespace DraneTor
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PrileDor.Component.Restapi.Bitforex;
 using DraneTor.Common;
-using DraneTor.Conf;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BasicManage;
 

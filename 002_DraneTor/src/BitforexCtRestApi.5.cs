@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.BasicManage;
 using NLog;
-using CoinRobots.Tools;
 using DraneTor.Entity;
 namespace DraneTor
 {

@@ -1,13 +1,10 @@
 using DraneTor.Common;
 using DraneTor.Entity;
-using PrileDor.Component.Restapi.Common;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using PrileDor.Component.Restapi.BasicManage;
 using System.Web;
-using PrileDor.Component.Restapi.Common.Results;
-using PrileDor.Component.Tools.HttpUtils;
 using System.Security.Cryptography;
 
 namespace DraneTor

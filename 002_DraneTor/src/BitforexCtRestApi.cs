@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi.Bitforex;
-using PrileDor.Model.Common;
 using Newtonsoft.Json;
 
 namespace DraneTor

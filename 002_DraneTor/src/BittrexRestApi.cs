@@ -35,7 +35,7 @@ namespace DraneTor
                 }
 
                 var orderBook = bittrex.getOrderBook(symbol, "both");
-                dynamic jsonordebook = PrileDor.Component.Tools.DynamicJson.Parse(orderBook);
+                dynamic jsonordebook = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(orderBook);
                 // Only the first entry on each side is read, as the best bid and ask. An empty
                 // side throws, and the catch block then returns null.
                 result.buy = Convert.ToDouble(jsonordebook.result.buy[0].Rate.ToString());
@@ -94,7 +94,7 @@ namespace DraneTor
               
                 // If type matches neither branch, reqresult stays "" and parsing it falls into the
                 // catch block, which returns status "-1".
-                dynamic json = PrileDor.Component.Tools.DynamicJson.Parse(reqresult);
+                dynamic json = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(reqresult);
 
                 if (!json.success)
                 {
@@ -139,7 +139,7 @@ namespace DraneTor
                
                 string content = this.bittrex.cancel(orderid);
 
-               dynamic reslut =  PrileDor.Component.Tools.DynamicJson.Parse(content);
+               dynamic reslut =  PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(content);
 
                 log.Info("撤销订单bittrex_order:"+reslut.ToString());
 
@@ -177,7 +177,7 @@ namespace DraneTor
                 string order_id = orderid;
 
                 string content = this.bittrex.getOrder(order_id);
-                dynamic custom = PrileDor.Component.Tools.DynamicJson.Parse(content);
+                dynamic custom = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(content);
 
                 log.Info("获取bittrex_orderinfo:" + custom.ToString());
 

@@ -31,7 +31,7 @@ namespace DraneTor
             {
                 TickerModel tickerModel = new TickerModel();
                 string str = Coinexapi.getTicker(symbol);
-                dynamic data = PrileDor.Component.Tools.DynamicJson.Parse(str);
+                dynamic data = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(str);
                 // Success is decided by the message text, compared case-insensitively with OK. Any
                 // other reply yields null.
                 if (StrHelper.ToString(data.message).ToUpper() == "OK")
@@ -170,7 +170,7 @@ namespace DraneTor
                     tradeModel.data = "下单请求失败！";
                     return tradeModel;
                 }
-                dynamic data = PrileDor.Component.Tools.DynamicJson.Parse(str);
+                dynamic data = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(str);
                 if (StrHelper.ToString(data.message).ToUpper() == "OK")
                 {
                     tradeModel.status = "0";
@@ -204,7 +204,7 @@ namespace DraneTor
             {
                 // The reply is parsed directly, so an empty or non-JSON reply throws and returns
                 // null through the catch.
-                dynamic data = PrileDor.Component.Tools.DynamicJson.Parse(Coinexapi.queryOrderId(symbol, orderid));
+                dynamic data = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(Coinexapi.queryOrderId(symbol, orderid));
                 log.Info("获取Coinexapi_orderinfo:" + data.ToString());
                 OrderInfoModel orderInfoModel = new OrderInfoModel();
                 if (StrHelper.ToString(data.message).ToUpper() == "OK")
@@ -250,7 +250,7 @@ namespace DraneTor
             {
                 // Any reply whose message is not OK is reported as result false together with the
                 // exchange's message.
-                dynamic data = PrileDor.Component.Tools.DynamicJson.Parse(Coinexapi.cancel(symbol, orderid));
+                dynamic data = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(Coinexapi.cancel(symbol, orderid));
                 log.Info("Coinexapi_cancel_order:" + data.ToString());
                 if (StrHelper.ToString(data.message).ToUpper() == "OK")
                 {

@@ -1,5 +1,4 @@
 using DraneTor.Common;
-using DraneTor.Dbcontext;
 using PrileDor.Component.Restapi;
 using Newtonsoft.Json;
 using System;

@@ -1,12 +1,7 @@
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.BasicManage.Coinw;
-using PrileDor.Component.Tools.log;
 using DraneTor.Common;
-using DraneTor.Component;
 using DraneTor.Entity;
-using DraneTor.Model;
-using DraneTor.Response;
 using System;
 using System.Collections.Generic;
 using System.Linq;

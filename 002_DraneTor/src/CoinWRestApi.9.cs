@@ -1,4 +1,3 @@
-using BinanceLocal;
 using PrileDor.Component.Restapi.Coinw;
 using Newtonsoft.Json;
 using NLog;

@@ -2,14 +2,10 @@ using DraneTor.Common;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BasicManage;
 using PrileDor.Component.Restapi.Coinw;
-using PrileDor.Component.Restapi.Huobi.RequestEntity;
-using PrileDor.Component.Restapi.Okex;
-using PrileDor.Component.Restapi.Okex.RequestEntity;
 using NLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PrileDor.Component.Restapi.Huobi;
 
 namespace DraneTor
 {

@@ -148,7 +148,7 @@ namespace DraneTor
         {
             try
             {
-                var res = PrileDor.Component.Tools.DynamicJson.Parse(coinparkapi.orderInfo(orderid));
+                var res = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(coinparkapi.orderInfo(orderid));
                 log.Info("获取coinpar_orderinfo:" +res.ToString());
                 OrderInfoModel o = new OrderInfoModel();
                 if (!res.IsDefined("error"))
@@ -239,7 +239,7 @@ namespace DraneTor
                     return t;
                 }
                 log.Info("coinpark下单参数->symbol:" + symbol + ",type:" + type + ",price:" + price + ",amount:" + amount);
-                var res = PrileDor.Component.Tools.DynamicJson.Parse(coinparkapi.newOrder(price, amount, symbol, type, "2", "0"));
+                var res = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(coinparkapi.newOrder(price, amount, symbol, type, "2", "0"));
                 log.Info("coinpark下单:" +res.ToString());
                 if (!res.IsDefined("error"))
                 {
@@ -286,7 +286,7 @@ namespace DraneTor
             CancelOrderModel m = new CancelOrderModel();
             try
             {
-                var res = PrileDor.Component.Tools.DynamicJson.Parse(coinparkapi.cancel(orderid));
+                var res = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(coinparkapi.cancel(orderid));
                 log.Info("coinpark_cancel_order:" + res.ToString());
                 if (!res.IsDefined("error"))
                 {

@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
 using PrileDor.Component.Restapi.DragonEx;
-using PrileDor.Component.Restapi.Huobi;
 using DraneTor.Entity;
 using DraneTor.Common;
 using System;

@@ -4,14 +4,11 @@ using System.Linq;
 using System.Web;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.FTX;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
-using DraneTor.BasicManage;
 using DraneTor.Common;
 using DraneTor.Entity;
-using DraneTor.ApiParameter;
 namespace DraneTor
 {
     public partial class DragonexApi : IRestApi

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
 using DraneTor.Entity;
-using DraneTor.Tools;
 
 namespace DraneTor
 {

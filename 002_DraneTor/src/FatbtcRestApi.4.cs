@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
-using DraneTor.DAL;
 using DraneTor.Entity;
 using Newtonsoft.Json.Linq;
 using NLog;

@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
 using PrileDor.Component.Restapi.FatBtc;
-using CoinRobotsServerCommon;
 using DraneTor.Common;
 using DraneTor.Entity;
 using Newtonsoft.Json;

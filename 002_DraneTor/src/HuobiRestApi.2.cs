@@ -22,7 +22,7 @@ namespace DraneTor
 
                 // The "step1" argument is passed as a fixed value, so the site parameter is never
                 // read here.
-                var result = PrileDor.Component.Tools.DynamicJson.Parse(huobirest.depth(symbol,"step1"));
+                var result = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(huobirest.depth(symbol,"step1"));
 
 
                 DepthModel de = new DepthModel();
@@ -67,7 +67,7 @@ namespace DraneTor
 
             try
             {
-                var result = PrileDor.Component.Tools.DynamicJson.Parse(huobirest.GetAllAccount());
+                var result = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(huobirest.GetAllAccount());
               
               
                 if (result.status == "ok")

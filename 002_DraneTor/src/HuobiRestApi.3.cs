@@ -3,7 +3,6 @@ using PrileDor.Component.Restapi.HuoBi;
 using PrileDor.Component.Tools;
 using DraneTor.Common;
 using DraneTor.Entity;
-using DraneTor.Properties;
 using NLog;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using NLog;
 using PrileDor.Component.Restapi.HuoBi;
 
-using DraneTor.Restapis;
 using DraneTor.Entity;
 using DraneTor.Common;
 using PrileDor.Component.Tools;
@@ -20,7 +19,7 @@ namespace DraneTor
         {
             string symbols = huobirest.getsymbols();
             // The raw symbol list overwrites the "huobisymbols" cache entry on every call.
-            StackExchangeRedisHelper.Set("huobisymbols", symbols);
+            RedisHelper.Set("huobisymbols", symbols);
             return symbols;
         }
         /// <summary>
@@ -36,7 +35,7 @@ namespace DraneTor
                 string key = "huobi_ticker_" + symbol;
                 string data = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(data)) { ret = JsonConvert.DeserializeObject<TickerModel>(data); return ret; }
-                dynamic rest = PrileDor.Component.Tools.DynamicJson.Parse(huobirest.ticker(symbol));
+                dynamic rest = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(huobirest.ticker(symbol));
                 // Each side arrives as a [price, amount] pair: index 0 is the price, index 1 the
                 // amount, e.g. bid [100.5, 2] gives buy 100.5 and buy_amount 2.
                 ret.buy = Convert.ToDouble(rest.tick.bid[0].ToString());

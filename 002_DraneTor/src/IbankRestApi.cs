@@ -5,7 +5,6 @@ using Newtonsoft;
 using Newtonsoft.Json.Linq;
 using NLog;
 using PrileDor.Component.Tools;
-using PrileDor.Component.Restapi.Json;
 using System.Collections.Generic;
 using System.Timers;
 using PrileDor.Component.Restapi;

@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi.BasicManage;
-using DraneTor.BLL;
 using DraneTor.Common;
 using DraneTor.Entity;
 using Newtonsoft.Json.Linq;
@@ -371,6 +370,16 @@ namespace DraneTor
 
             return "";
 
+        }
+    
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,7 +1,6 @@
 using DraneTor.Entity;
 using System;
 using PrileDor.Component.Tools;
-using PrileDor.Component.Restapi.Response;
 using Newtonsoft.Json;
 using DraneTor;
 using PrileDor.Component.Restapi;

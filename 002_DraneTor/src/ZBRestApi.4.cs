@@ -8,7 +8,7 @@ namespace DraneTor
         public Entity.OrderInfoModel orderinfo(string symbol, string orderid)
         {
             try{
-            dynamic zbData = PrileDor.Component.Tools.DynamicJson.Parse(zbrest.getOrder(symbol, orderid));
+            dynamic zbData = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(zbrest.getOrder(symbol, orderid));
             log.Info("获取zb_orderinfo:" + zbData.ToString());
             var api = new Entity.OrderInfoModel();
             if (!zbData.IsDefined("code")) {

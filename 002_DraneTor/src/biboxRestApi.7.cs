@@ -1,9 +1,4 @@
 using PrileDor.Component.Restapi;
-using PrileDor.Component.Restapi.Log;
-using PrileDor.Component.Restapi.Transaction;
-using PrileDor.Component.Tools.Encode;
-using PrileDor.Component.Tools.Log;
-using PrileDor.Component.Tools.Tools;
 using Newtonsoft.Json.Linq;
 using System;
 

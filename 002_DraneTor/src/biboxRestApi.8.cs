@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
-using DraneTor.Dao;
 using DraneTor.Entity;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DraneTor.Common;
-using Commons;
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Entity;
 using NLog;

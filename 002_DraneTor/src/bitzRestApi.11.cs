@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PrileDor.Component.Restapi.BitZ;
 using NLog;
 using Newtonsoft.Json;
-using PrileDor.Component.Transtool;
 using PrileDor.Component.Restapi;
 
 namespace DraneTor

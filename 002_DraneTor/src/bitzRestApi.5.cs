@@ -7,7 +7,6 @@ using System.Dynamic;
 using Newtonsoft.Json;
 using PrileDor.Component.Tools;
 using System.Security.Cryptography;
-using PrileDor.Component.Restapi.RobotCommon;
 
 namespace DraneTor
 {

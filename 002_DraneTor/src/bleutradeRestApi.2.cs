@@ -3,8 +3,6 @@ using DraneTor.Common;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.Bittrex;
-using PrileDor.Component.Restapi.Model;
-using PrileDor.Component.Restapi.Util;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DraneTor.BasicManage;
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BleuTrade;

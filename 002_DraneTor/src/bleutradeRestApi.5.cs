@@ -3,7 +3,6 @@ using PrileDor.Component.Restapi.BasicManage;
 using System;
 using DraneTor.Entity;
 using NLog;
-using PrileDor.Component.Restapi.BasicManage.CommonException;
 using System.Security.Cryptography;
 
 namespace DraneTor

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using NLog;
 using DraneTor.Common;
-using static PrileDor.Component.Restapi.BasicManage.Public;
 using PrileDor.Component.Restapi.BasicManage;
-using DraneTor.Restapi;
 using DraneTor.Entity;
-using DraneTor.MarketDB;
-using DraneTor.Services.Logger;
-using DraneTor.Services;
 
 namespace DraneTor
 {

@@ -1,8 +1,6 @@
-using DraneTor.Com;
 using DraneTor.Common;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BasicManage;
-using Config;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,4 @@
-using CoinRobotsServer.Entity;
-using CoinRobotsServer.Repository;
-using CoinRobotsServer.Repository.Nicehashapi;
 using DraneTor.Entity;
-using CoinRobotsServerTools;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using PrileDor.Component;
-using PrileDor.Component.Restapi.Common;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.Cobinhood;
 using NLog;
-using static DraneTor.mainProc;
 namespace DraneTor
 {
     public partial class cobinhoodRestApi : IRestApi

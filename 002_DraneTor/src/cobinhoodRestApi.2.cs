@@ -8,8 +8,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Tools;
-using PrileDor.Component.Tools.Enumerate;
-using PrileDor.Component.Tools.Encypt;
 
 namespace DraneTor
 {

@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi.BasicManage;
-using DraneTor.AskBids;
 using DraneTor.Common;
 using DraneTor.Entity;
 using NLog;

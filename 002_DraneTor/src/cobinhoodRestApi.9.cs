@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Tools;
-using Conbinhoodapi;
 using NLog;
 
 namespace DraneTor

@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi;
-using DraneTor.commonnetty;
 using DraneTor.Entity;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.IRestapi.BasicManage;
 using DraneTor.Common;
 using DraneTor.Entity;
 namespace DraneTor

@@ -1,9 +1,7 @@
 using PrileDor.Component.Restapi.BasicManage;
 using PrileDor.Component.Restapi.Cointiger;
-using PrileDor.Component.Restapi.Huobi;
 using DraneTor.Common;
 using DraneTor.Entity;
-using DraneTor.Models;
 using NLog;
 using System;
 using System.Collections;

@@ -8,7 +8,6 @@ using System.Net.Security;
 using PrileDor.Component.Tools;
 using System.Collections.Concurrent;
 using System.Net.NetworkInformation;
-using PrileDor.Component.AccountManage;
 using Newtonsoft.Json;
 using DraneTor.Entity;
 using DraneTor.Common;

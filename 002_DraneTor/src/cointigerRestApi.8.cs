@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi;
-using PrileDor.Component.Tools.RestApi;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;

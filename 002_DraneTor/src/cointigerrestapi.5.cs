@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;//正则
 
 using Autofac;
 using Newtonsoft.Json.Linq;
-using PrileDor.Component.Tools.RuntimeContext.ConfigHelper;
 using DraneTor;
 using DraneTor.Entity;
 

@@ -1,8 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
-using DraneTor.PrileDor;
 using DraneTor.Common;
-using DraneTor.Component;
-using DraneTor.Crypt;
 using DraneTor.Entity;
 using Newtonsoft.Json;
 using NLog;

@@ -1,7 +1,6 @@
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
 using DraneTor.Entity;
-using DraneTor.Service.WithdrawService;
 using NLog;
 using System;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Net.Sockets;
-using DraneTor.Interface;
-using DraneTor.Utils;
 using DraneTor.Common;
 using NLog;
 using Newtonsoft.Json;

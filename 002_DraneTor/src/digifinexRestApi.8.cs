@@ -1,14 +1,11 @@
 using Autofac;
 using DraneTor.Common;
-using DraneTor.Dao;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using PrileDor.Component.Restapi.CreateSign;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.HandlingException;
 
 namespace DraneTor
 {

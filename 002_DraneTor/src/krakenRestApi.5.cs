@@ -1,6 +1,5 @@
 using System;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.QuantCategory;
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Tools;
 

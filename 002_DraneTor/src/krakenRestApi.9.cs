@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.JsonSerializer;
 using DraneTor.Entity;
 using Newtonsoft.Json;
 using NLog;

@@ -1,7 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.DraneTor;
 using PrileDor.Component.Restapi.Kucoin;
-using PrileDor.Component.Restapi.Okex;
 using PrileDor.Component.Tools;
 using DraneTor.Entity;
 using NLog;

@@ -1,4 +1,3 @@
-using PrileDor.Component.Restapi.Bitz;
 using PrileDor.Component.Restapi.Kucoin;
 using DraneTor.Entity;
 using NLog;

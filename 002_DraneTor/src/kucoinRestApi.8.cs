@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
-using DraneTor.Utils;
 
 namespace DraneTor
 {

@@ -1,6 +1,5 @@
 using PrileDor.Component.Restapi.BasicManage;
 using DraneTor.Common;
-using DraneTor.Config;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using PrileDor.Component.Restapi.Interface;
-using PrileDor.Component.Restapi.Result;
 using PrileDor.Component.Restapi.ZBG;
 using DraneTor.Entity;
 using Newtonsoft.Json;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.Error;
 using Newtonsoft.Json;
 using DraneTor.Entity;
 using PrileDor.Component.Restapi.ZBG;
 using DraneTor.Common;
 using NLog;
-using DraneTor.PublicDataCache;
 
 namespace DraneTor
 {

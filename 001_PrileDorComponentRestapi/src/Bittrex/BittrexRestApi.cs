@@ -3,7 +3,6 @@ using System.Text;
 using System.Security.Cryptography;
 using RestSharp;
 using System.Collections;
-using Jayrock.Json;
 using Newtonsoft.Json;
 
 namespace PrileDor.Component.Restapi.Bittrex

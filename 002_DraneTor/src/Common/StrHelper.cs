@@ -9,13 +9,13 @@ namespace DraneTor.Common
     /// <summary>
     /// Parses numeric text from exchange replies.
     /// </summary>
-    public class StrHelper
+    public static class StrHelper
     {
         /// <summary>
         /// Throws on null. Values with an exponent in either case, such as "1.5E-3" giving 0.0015,
         /// go through NumberStyles.Float.
         /// </summary>
-        public static decimal ToDecimal(string value)
+        public static decimal ToDecimal(this string value)
         {
             decimal i = 0.0m;
             if (value.ToUpper().Contains("E"))
@@ -33,7 +33,7 @@ namespace DraneTor.Common
             return i;
         }
 
-        public static double ToDouble(string value)
+        public static double ToDouble(this string value)
         {
             double i = 0.0;
             if (value.Contains("E"))
