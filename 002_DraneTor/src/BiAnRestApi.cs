@@ -242,11 +242,11 @@ namespace DraneTor
                 dynamic obj = DynamicJson.Parse(result);
                 log.Info("撤销订单bian_cancel_order:" + obj);
                 // Any reply that carries "code" counts as a failed cancel. The error text is read
-                // from an "error_code" field.
+                // from its "msg" field.
                 if (obj.IsDefined("code"))
                 {
                     model.result = "false";
-                    model.error = Convert.ToString(obj.error_code);
+                    model.error = Convert.ToString(obj.msg);
                     return model;
                 }
                 model.result = "true";
@@ -443,7 +443,8 @@ namespace DraneTor
                 foreach (var item in job)
                 {
                     // Each candle is read by position: item[0] is the open time, used as id, items
-                    // 1 to 5 are open, high, low, close and volume, and item[8] fills amount.
+                    // 1 to 5 are open, high, low, close and volume, and item[7], the quote
+                    // volume, fills amount.
                     list.Add(new KlineInfo()
                     {
                         id = Convert.ToInt64(item[0].ToString()),
@@ -452,7 +453,7 @@ namespace DraneTor
                         low = item[3].ToString().ToDecimal(),
                         close = item[4].ToString().ToDecimal(),
                         vol = item[5].ToString().ToDecimal(),
-                        amount = item[8].ToString().ToDecimal()
+                        amount = item[7].ToString().ToDecimal()
                     });
                 }
                 return list;

@@ -1,0 +1,60 @@
+using DraneTor;
+using Xunit;
+
+namespace Tests
+{
+    public class BiAnRestApiTests
+    {
+        private static ServerRestApi Connect(string key)
+        {
+            var api = new ServerRestApi("BiAnRestApi");
+            api.SetKey("secret", key);
+            return api;
+        }
+
+        [Fact]
+        public void TradesAreMatchedAndReadBack()
+        {
+            var api = Connect("key-bianrestapi");
+            var sell = api.trade("LTCUSDT", "sell", "100", "2");
+            var buy = api.trade("LTCUSDT", "buy", "101", "0.5");
+            Assert.Equal("0", sell.status);
+            Assert.Equal("0", buy.status);
+
+            var depth = api.depth("LTCUSDT", "5");
+            Assert.Empty(depth.bids);
+            Assert.Equal(100m, depth.asks[0].price);
+            Assert.Equal(1.5m, depth.asks[0].amount);
+
+            var resting = api.orderinfo("LTCUSDT", sell.data);
+            Assert.Equal(("1", "0.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
+            Assert.Equal("2", api.orderinfo("LTCUSDT", buy.data).status);
+
+            var cancel = api.cancel_order("LTCUSDT", sell.data);
+            Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
+            Assert.Equal("-1", api.orderinfo("LTCUSDT", sell.data).status);
+
+            var balances = api.get_balance();
+            var ltc = balances.Find(b => b.symbol == "LTC");
+            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
+            Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
+
+            var candle = Assert.Single(api.get_lineinfo("LTCUSDT", "1min", "10"));
+            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.vol, candle.amount));
+        }
+
+        [Fact]
+        public void ExchangeErrorsGiveTheFailureResult()
+        {
+            var unknownKey = Connect("no-such-key").trade("ETHUSDT", "sell", "10", "1");
+            Assert.Equal("-1", unknownKey.status);
+
+            var api = Connect("key-bianrestapi");
+            Assert.Equal("10010", api.trade("ETHUSDT", "sell", "10", "5000").status);
+            Assert.Equal("-1", api.trade("ETHUSDT", "stop", "10", "1").status);
+            Assert.Null(api.orderinfo("ETHUSDT", "999999"));
+            var cancel = api.cancel_order("ETHUSDT", "999999");
+            Assert.Equal(("false", "Unknown order sent."), (cancel.result, cancel.error));
+        }
+    }
+}
