@@ -1,21 +1,13 @@
-using DraneTor;
 using Xunit;
 
 namespace Tests
 {
     public class BiAnRestApiTests
     {
-        private static ServerRestApi Connect(string key)
-        {
-            var api = new ServerRestApi("BiAnRestApi");
-            api.SetKey("secret", key);
-            return api;
-        }
-
         [Fact]
         public void TradesAreMatchedAndReadBack()
         {
-            var api = Connect("key-bianrestapi");
+            var api = StandIn.Connect("BiAnRestApi");
             var sell = api.trade("LTCUSDT", "sell", "100", "2");
             var buy = api.trade("LTCUSDT", "buy", "101", "0.5");
             Assert.Equal("0", sell.status);
@@ -46,10 +38,10 @@ namespace Tests
         [Fact]
         public void ExchangeErrorsGiveTheFailureResult()
         {
-            var unknownKey = Connect("no-such-key").trade("ETHUSDT", "sell", "10", "1");
+            var unknownKey = StandIn.Connect("BiAnRestApi", "no-such-key").trade("ETHUSDT", "sell", "10", "1");
             Assert.Equal("-1", unknownKey.status);
 
-            var api = Connect("key-bianrestapi");
+            var api = StandIn.Connect("BiAnRestApi");
             Assert.Equal("10010", api.trade("ETHUSDT", "sell", "10", "5000").status);
             Assert.Equal("-1", api.trade("ETHUSDT", "stop", "10", "1").status);
             Assert.Null(api.orderinfo("ETHUSDT", "999999"));

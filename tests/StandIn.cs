@@ -1,0 +1,16 @@
+using DraneTor;
+
+namespace Tests
+{
+    /// <summary>Connectors made as a caller makes them, keyed for the stand-in exchange.</summary>
+    public static class StandIn
+    {
+        /// <summary>The connector of apiType with key (default: its own key in accounts.json, "key-" + apiType in lower case).</summary>
+        public static ServerRestApi Connect(string apiType, string key = null)
+        {
+            var api = new ServerRestApi(apiType);
+            api.SetKey("secret", key ?? "key-" + apiType.ToLowerInvariant(), "passphrase");
+            return api;
+        }
+    }
+}
