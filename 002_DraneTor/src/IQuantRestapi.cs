@@ -292,9 +292,9 @@ namespace DraneTor
                     model.error = s.msg.ToString();
                     return model;
                 }
-                s = DynamicJson.Parse(IQuantapi.iqtexCancelOrder(s.orderId));
+                s = DynamicJson.Parse(IQuantapi.iqtexCancelOrder(orderid));
                 log.Info("IQuantapi_cancel_order:" + s.ToString());
-                if (!s.success)
+                if (s.success)
                 {
                     model.result = "true";
                     model.order_id = orderid;

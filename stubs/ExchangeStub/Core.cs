@@ -57,6 +57,8 @@ namespace ExchangeStub
             });
         }
 
+        public static IEnumerable<Account> All => all.Values;
+
         /// <summary>The account of an API key, or null for a missing or unknown key.</summary>
         public static Account Find(string key) => key != null && all.TryGetValue(key, out var account) ? account : null;
     }
