@@ -104,5 +104,15 @@ namespace DraneTor
             }
 
         }
+    
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
+        }
     }
 }

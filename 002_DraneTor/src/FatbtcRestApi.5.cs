@@ -34,7 +34,7 @@ namespace DraneTor
                 // brackets inside string values disappear; the reply is then read as a single
                 // object.
                 var jobj = DynamicJson.Parse(res.Replace("[", "").Replace("]", ""));
-                if (jobj.Contains("success"))
+                if (res.Contains("success"))
                 {
                     foreach (var objNode in jobj.orders)
                     {

@@ -8,13 +8,11 @@ using System.Linq;
 
 namespace DraneTor
 {
-    public class FatbtcRestApi : IRestApi
+    public partial class FatbtcRestApi : IRestApi
     {
-        private PrileDor.Component.Restapi.FatBtc.FatBtcRestApi fatbtcapi = null;
-        private Logger log = NLog.LogManager.GetCurrentClassLogger();
         /// <summary>
-        /// This must be called before ticker. Until then fatbtcapi is null, so ticker throws, logs
-        /// the error and returns null. extend1 is accepted but not used.
+        /// This must be called before ticker. Until then fatbtcapi holds empty keys. extend1 is
+        /// accepted but not used.
         /// </summary>
         public void SetKey(string sec_key, string api_key, string extend1 = "")
         {
@@ -76,6 +74,16 @@ namespace DraneTor
                 o = null;
             }
             return o;
+        }
+    
+        public string difficulty()
+        {
+            return "";
+        }
+
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -2,6 +2,7 @@ using PrileDor.Component.Restapi;
 using NLog;
 using System;
 using PrileDor.Component.Tools;
+using BasicManage = PrileDor.Component.Restapi.BasicManage;
 
 namespace DraneTor
 {

@@ -311,8 +311,8 @@ namespace DraneTor
                     // line breaks and splitting on commas. For example {"btc": "1.5", "eth": "0"}
                     // becomes ["btc:1.5", "eth:0"]. Each entry is later split on ':' into name and
                     // amount.
-                    string[] final_free = free.Replace("{", "").Replace("}", "").Replace("\"","").Replace(" ","").Replace("\r\n", "").Split(',');
-                    string[] final_freez = freezed.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace("\r\n", "").Split(',');
+                    string[] final_free = free.Replace("{", "").Replace("}", "").Replace("\"","").Replace(" ","").Replace(Environment.NewLine, "").Split(',');
+                    string[] final_freez = freezed.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
                     int order_index = 0;
                     foreach (string fre in final_free)
                     {

@@ -61,7 +61,8 @@ namespace PrileDor.Component.Restapi.BasicManage
         public override bool TryGetIndex(GetIndexBinder binder, object[] indexes, out object result)
         {
             var index = indexes[0];
-            result = ToValue(index is string name ? token[name] : token[Convert.ToInt32(index)]);
+            // An array takes its index as a number, also when it is given as text ("0").
+            result = ToValue(token is JArray ? token[Convert.ToInt32(index)] : token[index]);
             return true;
         }
 

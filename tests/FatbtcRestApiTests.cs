@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace Tests
+{
+    public class FatbtcRestApiTests
+    {
+        [Fact]
+        public void TradesAreMatchedAndReadBack()
+        {
+            var api = StandIn.Connect("FatbtcRestApi");
+            var sell = api.trade("ltcusdt", "sell", "100", "2");
+            var buy = api.trade("ltcusdt", "buy", "101", "0.5");
+            Assert.Equal("0", api.trade("ltcusdt", "buy", "90", "1").status);
+
+            var ticker = api.ticker("ltcusdt");
+            Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            var depth = api.depth("ltcusdt", "5");
+            Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
+
+            var resting = api.orderinfo("ltcusdt", sell.data);
+            Assert.Equal(("0.5", "100", null), (resting.deal_amount, resting.avg_price, resting.status));
+            // A done_time marks the order done, which this connector reports as "1".
+            Assert.Equal("1", api.orderinfo("ltcusdt", buy.data).status);
+
+            Assert.Equal("true", api.cancel_order("ltcusdt", sell.data).result);
+            var again = api.cancel_order("ltcusdt", sell.data);
+            Assert.Equal(("false", "order already finished"), (again.result, again.error));
+
+            var balances = api.get_balance();
+            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
+            Assert.Equal((999910m, 90m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
+        }
+
+        [Fact]
+        public void ExchangeErrorsGiveTheFailureResult()
+        {
+            var unknownKey = StandIn.Connect("FatbtcRestApi", "no-such-key").trade("ethusdt", "sell", "10", "1");
+            Assert.Equal(("-1", "api_key error"), (unknownKey.status, unknownKey.data));
+            Assert.Equal("balance not enough", StandIn.Connect("FatbtcRestApi").trade("ethusdt", "sell", "10", "5000").data);
+            Assert.Null(StandIn.Connect("FatbtcRestApi").orderinfo("ethusdt", "999999"));
+        }
+    }
+}
