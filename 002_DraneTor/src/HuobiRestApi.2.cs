@@ -25,27 +25,26 @@ namespace DraneTor
                 var result = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(huobirest.depth(symbol,"step1"));
 
 
-                DepthModel de = new DepthModel();
+                DepthModel de = new DepthModel { bids = new System.Collections.Generic.List<bidsmodel>(), asks = new System.Collections.Generic.List<bidsmodel>() };
               
                     if (result.status == "ok")
                     {
 
-                        // Only the first element of bids is read. Each entry is treated as a
-                        // [price, amount] pair.
-                        foreach (var item in result.bids[0])
+                        // The book is under tick. Each entry is treated as a [price, amount] pair.
+                        foreach (var item in result.tick.bids)
                         {
                             var dt = new bidsmodel();
-                            dt.price = item[0];
-                            dt.amount = item[1];
+                            dt.price = (decimal)item[0];
+                            dt.amount = (decimal)item[1];
                             de.bids.Add(dt);
                         }
                         // Asks are also stored as bidsmodel, with index 0 as the price and index 1
                         // as the amount.
-                        foreach (var item in result.asks[0])
+                        foreach (var item in result.tick.asks)
                         {
                             var dt = new bidsmodel();
-                            dt.price = item[0];
-                            dt.amount = item[1];
+                            dt.price = (decimal)item[0];
+                            dt.amount = (decimal)item[1];
                             de.asks.Add(dt);
                         }
 

@@ -124,24 +124,24 @@ namespace DraneTor
                 dynamic ret = DynamicJson.Parse(huobirest.trade(accountid.ToString(), symbol, type, price, amount));
                 log.Info("火币下单:" + ret.ToString());
 
-                if (ret.Status.ToString() == "ok")
+                if (ret.status.ToString() == "ok")
                 {
                     tm.status = "0";
-                    tm.data = ret.Data.ToString();
+                    tm.data = ret.data.ToString();
                     return tm;
                 }
                 // These three error codes are reported as status 10010 so callers can tell a
                 // balance shortfall from other failures.
-                if (ret.err_code.ToString() == "account-frozen-balance-insufficient-error"
-                     || ret.err_code.ToString() == "order-accountbalance-error"
-                     || ret.err_code.ToString() == "account-transfer-balance-insufficient-error")
+                if (ret["err-code"].ToString() == "account-frozen-balance-insufficient-error"
+                     || ret["err-code"].ToString() == "order-accountbalance-error"
+                     || ret["err-code"].ToString() == "account-transfer-balance-insufficient-error")
                 {
                     tm.status = "10010";
-                    tm.data = ret.err_code.ToString();
+                    tm.data = ret["err-code"].ToString();
                     return tm;
                 }
                 tm.status = "-1";
-                tm.data = ret.Data.ToString();
+                tm.data = ret.data.ToString();
 
             }
             catch (Exception ex)

@@ -47,10 +47,10 @@ namespace DraneTor
             {
                 dynamic Data = DynamicJson.Parse(huobirest.submitcancel(orderid));
                 log.Info("火币cancel_order:" + Data.ToString());
-                if (Data.Status.ToString() == "ok")
+                if (Data.status.ToString() == "ok")
                 {
                     cancel_model.result = "true";
-                    cancel_model.order_id= Data.Data.ToString();
+                    cancel_model.order_id= Data.data.ToString();
                     return cancel_model;
                 }
                 else
@@ -61,10 +61,10 @@ namespace DraneTor
                         if (orderinfo_.status == "0" || orderinfo_.status == "1"||orderinfo_.status=="5")
                         {
                             Data =  DynamicJson.Parse(huobirest.submitcancel(orderid));
-                            if (Data.Status.ToString() == "ok")
+                            if (Data.status.ToString() == "ok")
                             {
                                 cancel_model.result = "true";
-                                cancel_model.order_id = Data.Data.ToString();
+                                cancel_model.order_id = Data.data.ToString();
                                 return cancel_model;
                             }
                             else
@@ -84,7 +84,7 @@ namespace DraneTor
                     // After a failed retry loop or an early break, the error holds the Data field
                     // of the last cancel response. If the first response had no Data, this throws
                     // and the catch returns the exception message instead.
-                    cancel_model.error = Data.Data.ToString();
+                    cancel_model.error = Data.data.ToString();
                     return cancel_model;
                 }
             }
@@ -191,6 +191,16 @@ namespace DraneTor
                 log.Error("huobi_get_balance:" + ex.Message);
                 return null;
             }
+        }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
     }
 }
