@@ -21,11 +21,11 @@ namespace ExchangeStub.Exchanges
                         ["price-precision"] = 8, ["amount-precision"] = 8, ["symbol-partition"] = "main",
                     }).ToList());
             }).RequireHost(host);
-            app.MapGet("/market/depth", (string symbol) =>
+            app.MapGet("/market/depth", (string symbol, string type) =>
             {
                 var (bids, asks) = exchange.Depth(Markets.Split(symbol).Base, Markets.Split(symbol).Quote, 150);
                 object Levels(List<Level> levels) => levels.Select(l => new[] { l.Price, l.Amount });
-                return Tick(symbol, "depth.step0", new { bids = Levels(bids), asks = Levels(asks), ts = Http.Ms(DateTime.UtcNow), version = Http.Ms(DateTime.UtcNow) });
+                return Tick(symbol, "depth." + type, new { bids = Levels(bids), asks = Levels(asks), ts = Http.Ms(DateTime.UtcNow), version = Http.Ms(DateTime.UtcNow) });
             }).RequireHost(host);
             app.MapGet("/market/detail/merged", (string symbol) =>
             {
