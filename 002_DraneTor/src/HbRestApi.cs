@@ -373,9 +373,9 @@ namespace DraneTor
                 // count of "2000" candles.
                 dynamic lineinfo = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(hbapi.getKline(symbol, "2000"));
                 dynamic zhi = JArray.Parse(lineinfo.data.ToString());
-                // The list only gets filled when the parsed data array contains the token "data".
-                // Otherwise an empty list comes back, not null.
-                if (zhi.Contains("data"))
+                // The list only gets filled when the reply holds "data". Otherwise an empty list
+                // comes back, not null.
+                if (lineinfo.IsDefined("data"))
                 {
                     foreach (dynamic item in zhi)
                     {
@@ -425,9 +425,9 @@ namespace DraneTor
                     var rO = JObject.Parse(_orderlist);
                     foreach (var item in rO["data"]["list"])
                     {
-                        // _status always starts at "0", so the switch always takes its first case.
-                        // Every listed order is reported with status "0", whatever its real state.
-                        string _status = "0";
+                        // The order's state is mapped as in orderinfo: "0" open, "1" filled, "2"
+                        // cancelled.
+                        string _status = ((object)item["state"]).ToString();
                         switch (_status)
                         {
                             case "0":
@@ -466,6 +466,11 @@ namespace DraneTor
                 log.Debug("获取hb_orderlist" + ex.Message);
                 return null;
             }
+        }
+    
+        public string difficulty()
+        {
+            return "";
         }
     }
 }
