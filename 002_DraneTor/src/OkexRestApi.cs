@@ -55,7 +55,7 @@ namespace DraneTor
                     s.buy_amount = Convert.ToDouble(json.bids[0][1].ToString());
                     s.sell = Convert.ToDouble(json.asks[0][0].ToString());
                     s.sell_amount = Convert.ToDouble(json.asks[0][1].ToString());
-                    RedisCommon.SetDepth(redisname, res); //设置redis缓存
+                    RedisCommon.SetDepth(redisname, JsonConvert.SerializeObject(s)); //设置redis缓存
                     return s;
                 }
             }
@@ -361,6 +361,14 @@ namespace DraneTor
                 log.Error("okex_balance:" + ex.Message);
                 return null;
             }
+        }
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+        public string difficulty()
+        {
+            return "";
         }
     }
 }
