@@ -384,7 +384,7 @@ namespace DraneTor
                 //日期 开 高 低 收 可交易币数量 主交易币数量 计价币数量
                 JArray json = JArray.Parse(jsonstr);
 
-                if (json.Contains("close"))
+                if (json.Count > 0)
                 {
                     foreach (var item in json)
                     {
@@ -399,6 +399,16 @@ namespace DraneTor
                 log.Error("okexapi_get_lineinfo:" + ex.Message);
                 return null;
             }
+        }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
     }
 }

@@ -1,0 +1,54 @@
+using Xunit;
+
+namespace Tests
+{
+    public class OKexVRestApiTests
+    {
+        [Fact]
+        public void TradesAreMatchedAndReadBack()
+        {
+            var api = StandIn.Connect("OKexVRestApi");
+            var sell = api.trade("ETH-USDT", "sell", "100", "2");
+            var buy = api.trade("ETH-USDT", "buy", "101", "0.5");
+            var bid = api.trade("ETH-USDT", "buy", "99", "1");
+            Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
+
+            var depth = api.depth("ETH-USDT", "5");
+            Assert.Equal((99m, 1m), (depth.bids[0].price, depth.bids[0].amount));
+            Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
+            var ticker = api.ticker("ETH-USDT");
+            Assert.Equal((99d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+
+            // The connector maps the exchange's "part_filled" to "-1".
+            var resting = api.orderinfo("ETH-USDT", sell.data);
+            Assert.Equal(("-1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
+            Assert.Equal("2", api.orderinfo("ETH-USDT", buy.data).status);
+            Assert.Equal("0", api.orderinfo("ETH-USDT", bid.data).status);
+
+            var cancel = api.cancel_order("ETH-USDT", sell.data);
+            Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
+            Assert.Equal("true", api.cancel_order("ETH-USDT", bid.data).result);
+
+            var balances = api.get_balance();
+            var eth = balances.Find(b => b.symbol == "ETH");
+            Assert.Equal((1000m, 0m), (eth.balance, eth.frozen));
+            Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
+
+            var candle = Assert.Single(api.get_lineinfo("ETH-USDT", "1min", "10"));
+            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+        }
+
+        [Fact]
+        public void ExchangeErrorsGiveTheFailureResult()
+        {
+            var unknownKey = StandIn.Connect("OKexVRestApi", "no-such-key").trade("BTC-USDT", "sell", "10", "1");
+            Assert.Equal(("-1", "Invalid OK-ACCESS-KEY"), (unknownKey.status, unknownKey.data));
+
+            var api = StandIn.Connect("OKexVRestApi");
+            Assert.Equal("Greater than the maximum available balance", api.trade("BTC-USDT", "sell", "10", "5000").data);
+            Assert.Null(api.orderinfo("BTC-USDT", "999999"));
+            var cancel = api.cancel_order("BTC-USDT", "999999");
+            Assert.Equal(("false", "Order does not exist"), (cancel.result, cancel.error));
+        }
+    }
+}
