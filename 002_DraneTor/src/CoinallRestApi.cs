@@ -1,5 +1,4 @@
 using PrileDor.Component.Restapi.BasicManage;
-using PrileDor.Component.Restapi.Coinex;
 using DraneTor.Common;
 using DraneTor.Entity;
 using NLog;
@@ -414,9 +413,7 @@ namespace DraneTor
                 // period itself is never passed to the call.
                 string result = coinallapi.getCandles(symbol, DateTime.UtcNow.AddMinutes(-30), DateTime.UtcNow, limit);
                 JArray array = JArray.Parse(result);
-                // JArray.Contains compares whole elements, so rows are added only when some
-                // element of the array equals the string "z". Otherwise the list stays empty.
-                if (array.Contains("z"))
+                if (array.Count > 0)
                 {
                     foreach (var item in array)
                     {
