@@ -18,6 +18,8 @@ namespace Tests
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
             var ticker = api.ticker("ltc_usdt");
             Assert.Equal((99d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            var cached = api.ticker("ltc_usdt"); // within 10 seconds: from the Redis cache
+            Assert.Equal((99d, 100d), (cached.buy, cached.sell));
 
             var resting = api.orderinfo("ltc_usdt", sell.data);
             Assert.Equal(("1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));

@@ -2,6 +2,8 @@
 // PrileDor.Component.Restapi.OKex.StockRestApi (spot API v1, API key in the api_key form field) and
 // PrileDor.Component.Restapi.OKEx.OKExRestApi (spot API v3, API key in the OK-ACCESS-KEY header) call.
 // Both APIs trade on the same books. MapV3 also serves CoinAll, which runs the same v3 API.
+using System.Globalization;
+
 namespace ExchangeStub.Exchanges
 {
     public static class Okex
@@ -118,8 +120,9 @@ namespace ExchangeStub.Exchanges
             {
                 var p = await Http.Params(request);
                 var (baseCurrency, quote) = Markets.Split(instrument);
-                var start = DateTime.TryParse(p.GetValueOrDefault("start"), null, System.Globalization.DateTimeStyles.AdjustToUniversal, out var from) ? from : DateTime.MinValue;
-                var end = DateTime.TryParse(p.GetValueOrDefault("end"), null, System.Globalization.DateTimeStyles.AdjustToUniversal, out var to) ? to : DateTime.MaxValue;
+                DateTime Time(string name, DateTime otherwise) => DateTime.TryParse(p.GetValueOrDefault(name), CultureInfo.InvariantCulture,
+                    DateTimeStyles.AdjustToUniversal, out var time) ? time : otherwise;
+                var (start, end) = (Time("start", DateTime.MinValue), Time("end", DateTime.MaxValue));
                 var granularity = TimeSpan.FromSeconds(p.ContainsKey("granularity") ? (double)Http.Dec(p["granularity"]) : 60);
                 return Http.Json(exchange.Candles(baseCurrency, quote, granularity, (int)Http.Dec(p.GetValueOrDefault("limit")))
                     .Where(c => c.Start + granularity > start && c.Start <= end).Reverse().Select(candle));
