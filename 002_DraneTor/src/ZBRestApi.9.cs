@@ -1,4 +1,6 @@
 using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
 using NLog;
 using DraneTor.Entity;
 using DraneTor.Common;
@@ -7,5 +9,14 @@ namespace DraneTor
 {
     public partial class ZBRestApi : IRestApi
     {
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
+        }
     }
 }
