@@ -32,14 +32,12 @@ namespace DraneTor
                 DepthModel depthModel = depth(symbol, "5");
                 if (depthModel != null && depthModel.asks.Count > 0 && depthModel.bids.Count > 0)
                 {
-                    // Reads the fifth level of each side, so the quote is taken five levels deep
-                    // rather than at the best price. If either side has fewer than five levels,
-                    // the index throws and the catch below returns null.
-                    model.buy = StrHelper.ToDouble(depthModel.bids[4].price.ToString());
-                    model.buy_amount = StrHelper.ToDouble(depthModel.bids[4].amount.ToString());
+                    // Reads the first (best) level of each side.
+                    model.buy = StrHelper.ToDouble(depthModel.bids[0].price.ToString());
+                    model.buy_amount = StrHelper.ToDouble(depthModel.bids[0].amount.ToString());
 
-                    model.sell = StrHelper.ToDouble(depthModel.asks[4].price.ToString());
-                    model.sell_amount = StrHelper.ToDouble(depthModel.asks[4].amount.ToString());
+                    model.sell = StrHelper.ToDouble(depthModel.asks[0].price.ToString());
+                    model.sell_amount = StrHelper.ToDouble(depthModel.asks[0].amount.ToString());
                     return model;
                 }
                 return model;
@@ -243,6 +241,16 @@ namespace DraneTor
         public string difficulty()
         {
             return "";
+        }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
+        {
+            throw new NotSupportedException();
         }
 
         public List<BalanceInfo> get_balance()
