@@ -10,11 +10,8 @@ using System.Runtime.CompilerServices;
 
 namespace DraneTor
 {
-    public class zbgRestApi : IRestApi
+    public partial class zbgRestApi : IRestApi
     {
-        private ZBGRestApi ZBGapi;
-        private Logger log;
-
         /// <summary>
         /// Returns the highest bid and lowest ask with their amounts, or null when the reply code
         /// is not "1" or anything throws; callers must handle null.
@@ -29,7 +26,7 @@ namespace DraneTor
                 dynamic result_json = DynamicJson.Parse(result);
                 // Only code "1" is treated as success; any other reply is logged whole and yields
                 // null.
-                if (result_json.datas.resMsg.code == "1" )
+                if (result_json.resMsg.code == "1" )
                 {
                     List<bidsmodel> buy = new List<bidsmodel>();
 

@@ -9,16 +9,8 @@ using NLog;
 
 namespace DraneTor
 {
-    public class zbgRestApi : IRestApi
+    public partial class zbgRestApi : IRestApi
     {
-        private ZBGRestApi ZBGapi;
-        Logger log = LogManager.GetCurrentClassLogger();
-        /// <summary>
-        /// 存储币种简称与币种ID的对应关系
-        /// </summary>
-        Dictionary<string, string> CurrencyIds = null;
-
-        
         /// <summary>
         /// 获得现有余额-BR101
         /// </summary>
