@@ -315,10 +315,6 @@ namespace DraneTor
                     return null;
                 }
                 log.Info("AEXapi_cancel_order:" + jsonStr);
-                // Parsing runs before the success check, so a reply that is not JSON lands in the
-                // catch as a failed cancel.
-                var keyValuePairs = DynamicJson.Parse(jsonStr);
-                log.Info("AEXapi_cancel_order:" + keyValuePairs.ToString());
                 // Unlike trade, this needs the reply to be exactly "succ"; text around it counts
                 // as failure.
                 if (jsonStr == "succ")
