@@ -62,9 +62,9 @@ namespace DraneTor
                 // becomes the error data.
                 if (errorKey.ContainsKey(StrHelper.ToString(p.status)))
                 {
-                    // Success needs the status both listed in errorKey and equal to "成功"; only
-                    // then is data the new order id.
-                    if (StrHelper.ToString(p.status) == "成功") {
+                    // Success needs the status listed in errorKey and mapped to "成功"; only then
+                    // is data the new order id.
+                    if (errorKey[StrHelper.ToString(p.status)] == "成功") {
                         result.status = "0";
                         result.data = p.data.id.ToString();
                     }

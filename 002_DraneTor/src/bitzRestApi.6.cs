@@ -7,11 +7,8 @@ using System.Collections.Generic;
 
 namespace DraneTor
 {
-    public class bitzRestApi:IRestApi
+    public partial class bitzRestApi:IRestApi
     {
-        BitzRestApi Bitzapi;
-        Logger log;
-        Dictionary<string, string> errorKey;
         /// <summary>
         /// Returns null, not a model, when the exchange reply is empty, so callers must check for
         /// null as well as result. Every other path, including a thrown exception, returns a model
