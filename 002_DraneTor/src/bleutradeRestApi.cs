@@ -7,14 +7,10 @@ using DraneTor.Common;
 namespace DraneTor
 {
     /// <summary>
-    /// Adapter from the bleutrade order book to a TickerModel; SetKey must run before ticker, since
-    /// the client is only created there.
+    /// Adapter from the bleutrade order book to a TickerModel.
     /// </summary>
-    public class bleutradeRestApi : IRestApi
+    public partial class bleutradeRestApi : IRestApi
     {
-        PrileDor.Component.Restapi.BleuTrade.BleuTradeRestApi bleuTradeapi;
-        NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
-
         public void SetKey(string sec_key, string api_key, string extend1 = "")
         {
             bleuTradeapi = new PrileDor.Component.Restapi.BleuTrade.BleuTradeRestApi(sec_key, api_key, extend1);
