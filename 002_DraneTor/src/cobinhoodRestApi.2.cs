@@ -36,9 +36,9 @@ namespace DraneTor
                                     List<bidsmodel> bidsmodels1 = bidsmodels;
                                     bidsmodel _bidsmodel = new bidsmodel();
                                     // Each order book entry is an array holding the price at index
-                                    // 0 and the amount at index 1.
+                                    // 0, the order count at 1 and the amount at index 2.
                                     _bidsmodel.price = Convert.ToDecimal(StrHelper.ToDecimal(obj1[0]));
-                                    _bidsmodel.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj1[1]));
+                                    _bidsmodel.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj1[2]));
                                     bidsmodels1.Add(_bidsmodel);
                               }
                               // Sorting by price descending puts the highest bid first, which
@@ -55,7 +55,7 @@ namespace DraneTor
                                     List<bidsmodel> bidsmodels3 = bidsmodels2;
                                     bidsmodel _bidsmodel1 = new bidsmodel();
                                     _bidsmodel1.price = Convert.ToDecimal(StrHelper.ToDecimal(obj2[0]));
-                                    _bidsmodel1.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj2[1]));
+                                    _bidsmodel1.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj2[2]));
                                     bidsmodels3.Add(_bidsmodel1);
                               }
                               // Sorting by price ascending puts the lowest ask first, which

@@ -51,7 +51,7 @@ namespace DraneTor
                         bidsmodel buy = new bidsmodel
                         {
                             price = StrHelper.ToDecimal(bid[0]),
-                            amount = StrHelper.ToDecimal(bid[1])
+                            amount = StrHelper.ToDecimal(bid[2])
                         };
                         listbids.Add(buy);
                     }
@@ -64,7 +64,7 @@ namespace DraneTor
                         bidsmodel buy = new bidsmodel
                         {
                             price = StrHelper.ToDecimal(ask[0]),
-                            amount = StrHelper.ToDecimal(ask[1])
+                            amount = StrHelper.ToDecimal(ask[2])
                         };
                         listask.Add(buy);
                     }

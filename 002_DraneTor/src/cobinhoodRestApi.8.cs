@@ -18,7 +18,7 @@ namespace DraneTor
         /// successful reply with no candles gives an empty list, so callers must check for null
         /// separately from empty.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string period)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string size)
         {
             try
             {
