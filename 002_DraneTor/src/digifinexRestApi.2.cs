@@ -46,9 +46,7 @@ namespace DraneTor
                     }
                     else
                     {
-                        // This lookup uses status, not code, so a missing or unlisted status
-                        // throws and is logged by the catch.
-                        log.Error("DigiFinexapi_ticker" + errorKey[StrHelper.ToString(jsonDe.status)]);
+                        log.Error("DigiFinexapi_ticker" + errorKey[StrHelper.ToString(jsonDe.code)]);
                         return null;
                     }
                 }

@@ -32,7 +32,7 @@ namespace DraneTor
                     // code logs its text and returns null.
                     if (errorKey[StrHelper.ToString(dynObj.code)] == "成功")
                     {
-                        foreach (var row in (IEnumerable)dynObj.free)
+                        foreach (dynamic row in (IEnumerable)dynObj.free)
                         {
                             var prop = row.Key;
                             // If free repeats a currency, the first amount is kept and later ones
@@ -50,7 +50,7 @@ namespace DraneTor
 
                         // Runs after the free pass so frozen amounts land on existing entries; a
                         // currency only in frozen gets free "0".
-                        foreach (var row in (IEnumerable)dynObj.frozen)
+                        foreach (dynamic row in (IEnumerable)dynObj.frozen)
                         {
                             var prop = row.Key;
                             if (data.ContainsKey(prop))

@@ -15,7 +15,7 @@ namespace DraneTor
         /// Returns null on every failure, but an empty list when a successful reply carries no
         /// rows, so callers can tell the two apart.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string resolution)
+        public List<KlineInfo> get_lineinfo(string symbol, string resolution, string size)
         {
             try
             {
