@@ -32,7 +32,7 @@ namespace DraneTor
                         List<bidsmodel> buys = new List<bidsmodel>();//用于临时保存买方信息
                         // The cap of 20 applies to each side separately.
                         int qty = Convert.ToInt32("20");//前20条
-                        foreach (var item in jarr.data.tick.depth_data.buys)//保存买方信息
+                        foreach (var item in jarr.data.depth_data.tick.buys)//保存买方信息
                         {
                             buys.Add(new bidsmodel()
                             {
@@ -51,7 +51,7 @@ namespace DraneTor
                         //======卖方=======
                         List<bidsmodel> sells = new List<bidsmodel>();
 
-                        foreach (var item in jarr.data.tick.depth_data.asks)
+                        foreach (var item in jarr.data.depth_data.tick.asks)
                         {
                             sells.Add(new bidsmodel()
                             {

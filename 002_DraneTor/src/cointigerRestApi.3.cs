@@ -21,7 +21,7 @@ namespace DraneTor
                 DepthModel depthmodel = new DepthModel();
                 string result = "";
                 string key = "cointigerapi_depth_" + symbol;
-                string redisdata = RedisCommon.GetDepth(symbol);
+                string redisdata = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(redisdata))
                 {
                     result = redisdata;

@@ -19,5 +19,10 @@ namespace DraneTor
 
         }
 
+        public string difficulty()
+        {
+            return "";
+        }
+
     }
 }
