@@ -23,13 +23,13 @@ namespace DraneTor
                 var retdata = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(retdatastr);
                 foreach (var item in retdata)
                 {
-                    // Each currency's "hold" amount becomes frozen; balance is copied from the
+                    // Each currency's "frozen" amount becomes frozen; balance is copied from the
                     // reply's balance field as is.
                     blarry.Add(new BalanceInfo()
                     {
                         symbol = item.currencyCode.ToString(),
                         balance = StrHelper.ToDecimal(item.balance.ToString()),
-                        frozen = StrHelper.ToDecimal(item.hold.ToString()),
+                        frozen = StrHelper.ToDecimal(item.frozen.ToString()),
                     });
                 }
                 return blarry;

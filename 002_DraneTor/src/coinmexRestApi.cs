@@ -15,6 +15,11 @@ namespace DraneTor
         {
             coinmexapi = new CoinmexRestApi(sec_key, api_key, extend1);
         }
+
+        public string difficulty()
+        {
+            return "";
+        }
         /// <summary>
         /// 获取交易深度
         /// </summary>
@@ -71,7 +76,7 @@ namespace DraneTor
                 string key = "coinmexapi_depth_" + symbol;
                 // A cached order book is used when present; only on a miss is the exchange queried
                 // and the response stored.
-                var value = RedisCommon.GetDepth(symbol);
+                var value = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(value))
                 {
                     str = value;
