@@ -263,8 +263,8 @@ namespace DraneTor
                     // Flattens the "available" object text into "COIN:amount" pieces, e.g.
                     // {"BTC":"1.5","ETH":"2"} becomes "BTC:1.5" and "ETH:2". This assumes no key
                     // or value contains a comma or colon.
-                    string[] restr1 = resultqe.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace("\r\n", "").Split(',');
-                    string[] resultloc1 = resultlock.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace("\r\n", "").Split(',');
+                    string[] restr1 = resultqe.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
+                    string[] resultloc1 = resultlock.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
                     int index = 0;
                     foreach (string restr in restr1)
                     {
@@ -309,7 +309,7 @@ namespace DraneTor
                         // Volume fills both vol and amount.
                         list.Add(new KlineInfo
                         {
-                            id = Convert.ToInt32(j[0].ToString()),
+                            id = Convert.ToInt64(j[0].ToString()),
                             open = j[5].ToString().ToDecimal(),
                             close = j[2].ToString().ToDecimal(),
                             high = j[3].ToString().ToDecimal(),
@@ -326,6 +326,16 @@ namespace DraneTor
                 log.Error("coinex_get_lineinfo:" + ex.Message);
                 return null;
             }
+        }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
     }
 }
