@@ -352,7 +352,7 @@ namespace DraneTor
                     {
                         list.Add(new KlineInfo()
                         {
-                            id = Convert.ToInt32(item["timestamp"].ToString()),
+                            id = Convert.ToInt64(item["timestamp"].ToString()),
                             open = Common.StrHelper.ToDecimal(item["open_price"].ToString()),
                             close = Common.StrHelper.ToDecimal(item["current_price"].ToString()),
                             high = Common.StrHelper.ToDecimal(item["highest_price"].ToString()),
