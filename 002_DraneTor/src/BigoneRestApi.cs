@@ -279,6 +279,21 @@ namespace DraneTor
             return "";
         }
 
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<BalanceInfo> get_balance()
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion
     }
 }
