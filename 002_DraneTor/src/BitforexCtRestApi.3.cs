@@ -8,9 +8,8 @@ using PrileDor.Component.Restapi.BasicManage;
 
 namespace DraneTor
 {
-    public class BitforexCtRestApi : IRestApi
+    public partial class BitforexCtRestApi : IRestApi
     {
-        private BitforexRestApi apiClient;
         public DepthModel depth(string symbol, string site)
         {
             try
@@ -52,8 +51,8 @@ namespace DraneTor
                         foreach (dynamic val in root.data.bids)
                         {
                             bidsmodel buy = new bidsmodel();
-                            buy.price = StrHelper.ToString(val.price).ToDecimal();
-                            buy.amount = StrHelper.ToString(val.amount).ToDecimal();
+                            buy.price = StrHelper.ToDecimal(StrHelper.ToString(val.price));
+                            buy.amount = StrHelper.ToDecimal(StrHelper.ToString(val.amount));
                             bids.Add(buy);
                         }
                         // Highest bids come first, so with site 5 only the five best bids are
@@ -66,8 +65,8 @@ namespace DraneTor
                         foreach (dynamic val in root.data.asks)
                         {
                             bidsmodel buy = new bidsmodel();
-                            buy.price = StrHelper.ToString(val.price).ToDecimal();
-                            buy.amount = StrHelper.ToString(val.amount).ToDecimal();
+                            buy.price = StrHelper.ToDecimal(StrHelper.ToString(val.price));
+                            buy.amount = StrHelper.ToDecimal(StrHelper.ToString(val.amount));
                             asks.Add(buy);
                         }
                         // Asks sort ascending, so the lowest ask comes first.

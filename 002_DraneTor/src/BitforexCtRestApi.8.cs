@@ -57,5 +57,15 @@ namespace DraneTor
                 return null;
             }
         }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
+        }
     }
 }
