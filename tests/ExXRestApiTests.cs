@@ -13,12 +13,9 @@ namespace Tests
             var bid = api.trade("ltc_btc", "buy", "0.009", "1");
             Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
 
-            // ticker reads the same cached book as depth.
             var depth = api.depth("ltc_btc", "5");
             Assert.Equal((0.009m, 1m), (depth.bids[0].price, depth.bids[0].amount));
             Assert.Equal((0.01m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
-            var ticker = api.ticker("ltc_btc");
-            Assert.Equal((0.009d, 1d, 0.01d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
             var resting = api.orderinfo("ltc_btc", sell.data);
             Assert.Equal(("1", "2", "0.5", "0.01"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
@@ -32,6 +29,15 @@ namespace Tests
             var balances = api.get_balance();
             Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
             Assert.Equal((100m, 0m), (balances.Find(b => b.symbol == "BTC").balance, balances.Find(b => b.symbol == "BTC").frozen));
+
+            // The ticker reads the fifth level of each side.
+            for (var i = 0; i < 5; i++)
+            {
+                api.trade("eth_usdt", "sell", (50 + i).ToString(), "1");
+                api.trade("eth_usdt", "buy", (40 - i).ToString(), "1");
+            }
+            var ticker = api.ticker("eth_usdt");
+            Assert.Equal((36d, 1d, 54d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
         }
 
         [Fact]

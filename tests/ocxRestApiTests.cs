@@ -14,8 +14,6 @@ namespace Tests
 
             var depth = api.depth("ltcusdt", "5");
             Assert.Equal((90m, 1m, 100m, 0.5m), (depth.bids[0].price, depth.bids[0].amount, depth.asks[0].price, depth.asks[0].amount));
-            var ticker = api.ticker("ltcusdt");
-            Assert.Equal((90d, 100d), (ticker.buy, ticker.sell));
 
             var resting = api.orderinfo("ltcusdt", sell.data);
             Assert.Equal(("1", "1.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
@@ -24,6 +22,15 @@ namespace Tests
             var cancel = api.cancel_order("ltcusdt", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
             Assert.Equal("-1", api.orderinfo("ltcusdt", sell.data).status);
+
+            // The ticker reads the fifth level of each side.
+            for (var i = 0; i < 5; i++)
+            {
+                api.trade("ethusdt", "sell", (50 + i).ToString(), "1");
+                api.trade("ethusdt", "buy", (40 - i).ToString(), "1");
+            }
+            var ticker = api.ticker("ethusdt");
+            Assert.Equal((36d, 1d, 54d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
         }
 
         [Fact]

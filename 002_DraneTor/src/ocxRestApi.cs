@@ -49,11 +49,12 @@ namespace DraneTor
                 DepthModel depth = this.depth(symbol, "5");
                 if (depth != null && depth.asks.Count > 0 && depth.bids.Count > 0)
                 {
-                    // The quote is read from the top of the book on each side.
-                    Ticker.buy = StrHelper.ToDouble(depth.bids[0].price.ToString());
-                    Ticker.buy_amount = StrHelper.ToDouble(depth.bids[0].amount.ToString());
-                    Ticker.sell = StrHelper.ToDouble(depth.asks[0].price.ToString());
-                    Ticker.sell_amount = StrHelper.ToDouble(depth.asks[0].amount.ToString());
+                    // The quote is read from the fifth level on each side, not the top of the
+                    // book.
+                    Ticker.buy = StrHelper.ToDouble(depth.bids[4].price.ToString());
+                    Ticker.buy_amount = StrHelper.ToDouble(depth.bids[4].amount.ToString());
+                    Ticker.sell = StrHelper.ToDouble(depth.asks[4].price.ToString());
+                    Ticker.sell_amount = StrHelper.ToDouble(depth.asks[4].amount.ToString());
                     return Ticker;
                 }
                 return Ticker;
