@@ -104,7 +104,7 @@ namespace DraneTor
                     if (state == "INSUFFICIENT_FUNDS")
                     {
                         result.status = "10010"; //余额不足
-                        result.data = json.msg.ToString();
+                        result.data = json.message.ToString();
 
                         return result;
                     }
@@ -144,11 +144,11 @@ namespace DraneTor
                 log.Info("撤销订单bittrex_order:"+reslut.ToString());
 
                 // Only the success flag decides the outcome. A failure returns "false" with
-                // error_code, and an exception returns "false" with the exception message.
+                // message, and an exception returns "false" with the exception message.
                 if (!reslut.success)
                 {
                     result.result = "false";
-                    result.error = reslut.error_code.ToString();
+                    result.error = reslut.message.ToString();
 
                     return result;
                 }
