@@ -103,7 +103,7 @@ namespace DraneTor
                 string key = "hitbtcapi_depth_" + symbol;
                 // A cached book for the symbol is used when present, so results can be as old as
                 // the cache entry. Only a cache miss calls the exchange.
-                string depth_hit = Common.RedisCommon.GetDepth(symbol);
+                string depth_hit = Common.RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(depth_hit))
                 {
                     ret = depth_hit;
@@ -456,6 +456,11 @@ namespace DraneTor
                 log.Debug("cointiger_orderinfo:" + ex.Message);
                 return null;
             }
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
     }
 }
