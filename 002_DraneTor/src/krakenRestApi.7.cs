@@ -14,7 +14,7 @@ namespace DraneTor
         /// Returns null on an empty response, an exchange error or any exception; otherwise a list,
         /// which may be empty.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string period)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string size)
         {
             try
             {

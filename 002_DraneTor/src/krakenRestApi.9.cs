@@ -35,7 +35,7 @@ namespace DraneTor
                     // Trades arrive as an object keyed by trade id, so each Item is a key/value
                     // pair and the fields are read from Item.Value.
                     IEnumerable trades = dy_result.result.trades;
-                    foreach (var Item in trades)
+                    foreach (dynamic Item in trades)
                     {
                         // Each trade is treated as fully filled: price doubles as average price
                         // and vol as both amount and filled amount.
