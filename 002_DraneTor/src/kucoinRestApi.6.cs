@@ -27,16 +27,15 @@ namespace DraneTor
                 {
                     ltm.result = "true";
                     ltm.order_id = orderid;
-                    
+                    return ltm;
                 }
                 else {
                     ltm.result = "false";
                     ltm.error = s.ToString();
                 }
-                // The SELL attempt overwrites the BUY outcome, so the returned result and error
-                // always reflect this second call alone.
+                // Only a failed BUY attempt goes on to SELL, so the returned result and error
+                // then reflect this second call alone.
                 s = Kucoinapi.cancel(symbol, "SELL", orderid);
-                // Returns null here even if the BUY cancel above already succeeded.
                 if (s == "")
                 {
                     return null;
