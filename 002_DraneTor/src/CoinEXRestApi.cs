@@ -223,7 +223,7 @@ namespace DraneTor
                         case "not_deal": orderInfoModel.status = "0"; break;
                         case "part_deal": orderInfoModel.status = "1"; break;
                         case "done": orderInfoModel.status = "2"; break;
-                        case "cance": orderInfoModel.status = "-1"; break;
+                        case "cancel": orderInfoModel.status = "-1"; break;
                     }
                     return orderInfoModel;
                 }
@@ -385,6 +385,16 @@ namespace DraneTor
                 log.Error("coinex_get_balance:" + ex.Message);
                 return null;
             }
+        }
+
+        public List<OrderListModel> orderlist(string symbol, string before, string after, string limit)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
     }
 
