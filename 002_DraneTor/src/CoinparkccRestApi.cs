@@ -37,17 +37,17 @@ namespace DraneTor
             try
             {
                 TickerModel t = new TickerModel();
-                // Five levels are requested, and each price and amount is read from index 4, the
-                // fifth entry on each side.
+                // Five levels are requested, and each price and amount is read from index 0, the
+                // best entry on each side.
                 DepthModel d = this.depth(symbol, "5");
                 // When the book is missing or a side is empty, a TickerModel with default values
                 // is returned instead of null. Null comes only from an exception.
                 if (d != null && d.asks.Count > 0 && d.bids.Count > 0)
                 {
-                    t.buy = StrHelper.ToDouble(d.bids[4].price.ToString());
-                    t.buy_amount = StrHelper.ToDouble(d.bids[4].amount.ToString());
-                    t.sell = StrHelper.ToDouble(d.asks[4].price.ToString());
-                    t.sell_amount = StrHelper.ToDouble(d.asks[4].amount.ToString());
+                    t.buy = StrHelper.ToDouble(d.bids[0].price.ToString());
+                    t.buy_amount = StrHelper.ToDouble(d.bids[0].amount.ToString());
+                    t.sell = StrHelper.ToDouble(d.asks[0].price.ToString());
+                    t.sell_amount = StrHelper.ToDouble(d.asks[0].amount.ToString());
                     
                     return t;
                 }
@@ -153,8 +153,8 @@ namespace DraneTor
                 OrderInfoModel o = new OrderInfoModel();
                 if (!res.IsDefined("error"))
                 {
-                    // Only the first entry of the result array is read.
-                    var r = res.result[0];
+                    // Only the result of the first command is read.
+                    var r = res.result[0].result;
                     o.amount = r.amount.ToString();
                     o.order_id = r.id.ToString();
                     o.deal_amount = r.deal_amount.ToString();
@@ -244,9 +244,8 @@ namespace DraneTor
                 if (!res.IsDefined("error"))
                 {
                     t.status = "0";
-                    // On success, data holds the first element of the result, which is used as the
-                    // order reference.
-                    t.data = res.result[0].ToString();
+                    // On success, data holds the result of the first command, the order id.
+                    t.data = res.result[0].result.ToString();
                 }
                 else
                 {
