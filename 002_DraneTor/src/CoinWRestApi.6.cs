@@ -19,9 +19,9 @@ namespace DraneTor
         string apiResult = coinwapi.getKline(symbol, "60");
         dynamic dynamicobj = DynamicJson.Parse(apiResult);
         dynamic dataArray = JArray.Parse(Convert.ToString(dynamicobj.data));
-        // Records are built only when the text of data.lists contains "["; otherwise an empty list
-        // is returned, not null.
-        if (Convert.ToString(dynamicobj.data.lists).Contains("["))
+        // Records are built only when the text of data contains "["; otherwise an empty list is
+        // returned, not null.
+        if (Convert.ToString(dynamicobj.data).Contains("["))
         {
           foreach (var item in dataArray)
           {

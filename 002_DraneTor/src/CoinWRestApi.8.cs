@@ -29,7 +29,7 @@ namespace DraneTor
                 dynamic resultData = DynamicJson.Parse(value);
                 // Only a response without an "error" key is read as orders; an empty data list
                 // yields an empty list, not null.
-                if (!resultData.Contains("error"))
+                if (!resultData.IsDefined("error"))
                 {
                     foreach (var item in resultData.data)
                     {

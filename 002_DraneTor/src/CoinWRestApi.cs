@@ -9,13 +9,10 @@ using System.Linq;
 
 namespace DraneTor
 {
-    public class CoinWRestApi : IRestApi
+    public partial class CoinWRestApi : IRestApi
     {
 
 
-        PrileDor.Component.Restapi.Coinw.CoinwRestApi coinwapi;
-
-        Logger log = LogManager.GetCurrentClassLogger();
         public void SetKey(string sec_key, string api_key, string extend1 = "")
         {
 
@@ -92,6 +89,11 @@ namespace DraneTor
 
 
 
+        }
+
+        public string difficulty()
+        {
+            return "";
         }
 
     }
