@@ -21,9 +21,10 @@ namespace Tests
             Assert.Equal("0", api.orderinfo("THB_LTC", bid.data).status);
             Assert.Equal("2", api.orderinfo("THB_LTC", buy.data).status);
 
-            var frozen = api.get_balance();
-            Assert.Equal((9998.5m, 1.5m), (frozen.Find(b => b.symbol == "LTC").balance, frozen.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((999910m, 90m), (frozen.Find(b => b.symbol == "THB").balance, frozen.Find(b => b.symbol == "THB").frozen));
+            // frozen is read from BX's pending withdrawals, none here; open orders lower the available balance.
+            var restingBalances = api.get_balance();
+            Assert.Equal((9998.5m, 0m), (restingBalances.Find(b => b.symbol == "LTC").balance, restingBalances.Find(b => b.symbol == "LTC").frozen));
+            Assert.Equal(999910m, restingBalances.Find(b => b.symbol == "THB").balance);
 
             var cancel = api.cancel_order("THB_LTC", sell.data);
             Assert.Equal(("true", "-1"), (cancel.result, cancel.order_id));

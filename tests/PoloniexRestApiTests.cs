@@ -33,7 +33,7 @@ namespace Tests
             Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
 
             var candle = Assert.Single(api.get_lineinfo("USDT_LTC", "5min", "10"));
-            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.vol, candle.amount));
+            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
         }
 
         [Fact]

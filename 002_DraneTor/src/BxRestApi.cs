@@ -108,9 +108,9 @@ namespace DraneTor
                     }
                     else
                     {
-                        var result_buy = JsonConvert.DeserializeObject<orders[]>(json_buy.orders.ToString());
+                        var result_buy = DynamicJson.Parse(json_buy.orders.ToString());
                         int b = ((orders[])result_buy).Where(s => s.order_id == orderid).Count();
-                        var result_sell = JsonConvert.DeserializeObject<orders[]>(json_sell.orders.ToString());
+                        var result_sell = DynamicJson.Parse(json_sell.orders.ToString());
                         int s_ = ((orders[])result_sell).Where(s => s.order_id == orderid).Count();
                         log.Info("bx->count:"+b);
                         log.Info("bx->sellcount:" + s_);
@@ -303,7 +303,7 @@ namespace DraneTor
                         {
                             symbol = key.ToUpper(),
                             balance = Common.StrHelper.ToDecimal(value["available"].ToString()),
-                            frozen = Common.StrHelper.ToDecimal(value["orders"].ToString())
+                            frozen = Common.StrHelper.ToDecimal(value["withdrawals"].ToString())
                         });
                     }
                     return info;

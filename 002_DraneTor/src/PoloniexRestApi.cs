@@ -390,9 +390,8 @@ namespace DraneTor
                         close = Common.StrHelper.ToDecimal(j.close.ToString()),
                         low = Common.StrHelper.ToDecimal(j.low.ToString()),
                         high = Common.StrHelper.ToDecimal(j.high.ToString()),
-                        // Poloniex's volume is in the pair's first currency and quoteVolume in the second.
-                        vol = Common.StrHelper.ToDecimal(j.quoteVolume.ToString()),
-                        amount = Common.StrHelper.ToDecimal(j.volume.ToString()),
+                        vol = Common.StrHelper.ToDecimal(j.volume.ToString()),
+                        amount = Common.StrHelper.ToDecimal(j.quoteVolume.ToString()),
                     });
                 }
                 return list;

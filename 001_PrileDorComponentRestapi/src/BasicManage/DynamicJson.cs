@@ -66,10 +66,15 @@ namespace PrileDor.Component.Restapi.BasicManage
             return true;
         }
 
+        /// <summary>
+        /// A cast gives the JSON text as string, this object as one of its own types, or the JSON
+        /// read into any other type, such as an array of a model class.
+        /// </summary>
         public override bool TryConvert(ConvertBinder binder, out object result)
         {
-            result = binder.Type == typeof(string) ? ToString() : (object)this;
-            return binder.Type.IsInstanceOfType(result);
+            result = binder.Type == typeof(string) ? ToString()
+                : binder.Type.IsInstanceOfType(this) ? this : token.ToObject(binder.Type);
+            return true;
         }
 
         public IEnumerator GetEnumerator()
