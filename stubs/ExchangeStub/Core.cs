@@ -203,11 +203,11 @@ namespace ExchangeStub
             lock (Sync) return orders.FirstOrDefault(o => o.Id == id);
         }
 
-        /// <summary>The owner's orders in a market, newest first.</summary>
-        public List<Order> Orders(Account owner, string baseCurrency, string quoteCurrency)
+        /// <summary>The owner's orders in a market (or, without one, in every market), newest first.</summary>
+        public List<Order> Orders(Account owner, string baseCurrency = null, string quoteCurrency = null)
         {
             lock (Sync)
-                return orders.Where(o => o.Owner == owner && o.Base == baseCurrency && o.Quote == quoteCurrency)
+                return orders.Where(o => o.Owner == owner && (baseCurrency == null || (o.Base == baseCurrency && o.Quote == quoteCurrency)))
                     .OrderByDescending(o => o.Id).ToList();
         }
 

@@ -8,8 +8,6 @@ namespace ExchangeStub.Exchanges
     public static class Bibox
     {
         private static readonly Exchange exchange = new();
-        // The markets traded here, so that an account's orders can be listed without a pair.
-        private static readonly HashSet<(string Base, string Quote)> markets = new();
 
         public static void Map(WebApplication app)
         {
@@ -59,7 +57,6 @@ namespace ExchangeStub.Exchanges
                         {
                             var order = exchange.Place(account, baseCurrency, quote, Field(body, "order_side") == "1" ? Side.Buy : Side.Sell,
                                 Http.Dec(Field(body, "price")), Http.Dec(Field(body, "amount")), Field(body, "order_type") == "1");
-                            lock (markets) markets.Add((baseCurrency, quote));
                             return Result(order.Id, cmd);
                         }
                         catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
@@ -87,9 +84,7 @@ namespace ExchangeStub.Exchanges
                     case "orderpending/pendingHistoryList":
                         var page = Math.Max(1, (int)Http.Dec(Field(body, "page")));
                         var size = Math.Max(1, (int)Http.Dec(Field(body, "size")));
-                        List<(string Base, string Quote)> traded;
-                        lock (markets) traded = markets.ToList();
-                        var orders = traded.SelectMany(m => exchange.Orders(account, m.Base, m.Quote)).OrderByDescending(o => o.Id).ToList();
+                        var orders = exchange.Orders(account);
                         return Result(new { count = orders.Count, page, items = orders.Skip((page - 1) * size).Take(size).Select(Item) }, cmd);
                     default:
                         return Error("3001", "cmd not found", cmd);

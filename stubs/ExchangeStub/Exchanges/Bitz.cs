@@ -5,8 +5,6 @@ namespace ExchangeStub.Exchanges
     public static class Bitz
     {
         private static readonly Exchange exchange = new();
-        // The markets traded here, so that an account's orders can be listed without a pair.
-        private static readonly HashSet<(string Base, string Quote)> markets = new();
 
         public static void Map(WebApplication app)
         {
@@ -56,7 +54,6 @@ namespace ExchangeStub.Exchanges
                 {
                     var order = exchange.Place(account, baseCurrency, quote, p["type"] == "1" ? Side.Buy : Side.Sell,
                         Http.Dec(p.GetValueOrDefault("price")), Http.Dec(p.GetValueOrDefault("number")));
-                    lock (markets) markets.Add((baseCurrency, quote));
                     return Reply(Item(order));
                 }
                 catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
@@ -107,9 +104,7 @@ namespace ExchangeStub.Exchanges
                 if (account == null) return Error(-300069, "api_key不合法");
                 var page = Math.Max(1, (int)Http.Dec(p.GetValueOrDefault("page")));
                 var size = Http.Dec(p.GetValueOrDefault("pageSize")) > 0 ? (int)Http.Dec(p["pageSize"]) : 10;
-                List<(string Base, string Quote)> traded;
-                lock (markets) traded = markets.ToList();
-                var open = traded.SelectMany(m => exchange.Orders(account, m.Base, m.Quote)).Where(o => o.IsActive).OrderByDescending(o => o.Id).ToList();
+                var open = exchange.Orders(account).Where(o => o.IsActive).ToList();
                 return Reply(new
                 {
                     data = open.Skip((page - 1) * size).Take(size).Select(Item),

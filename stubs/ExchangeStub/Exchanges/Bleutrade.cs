@@ -8,8 +8,6 @@ namespace ExchangeStub.Exchanges
     public static class Bleutrade
     {
         private static readonly Exchange exchange = new();
-        // The markets traded here, so that market=ALL can list an account's orders.
-        private static readonly HashSet<(string Base, string Quote)> markets = new();
 
         public static void Map(WebApplication app)
         {
@@ -45,7 +43,6 @@ namespace ExchangeStub.Exchanges
                 {
                     var order = exchange.Place(account, baseCurrency, quote, side == "buylimit" ? Side.Buy : Side.Sell,
                         Http.Dec(p.GetValueOrDefault("rate")), Http.Dec(p.GetValueOrDefault("quantity")));
-                    lock (markets) markets.Add((baseCurrency, quote));
                     return Reply(new { orderid = order.Id.ToString() });
                 }
                 catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
@@ -86,11 +83,9 @@ namespace ExchangeStub.Exchanges
                 var p = await Http.Params(request);
                 var account = Accounts.Find(p.GetValueOrDefault("apikey"));
                 if (account == null) return InvalidKey();
-                List<(string Base, string Quote)> traded;
-                lock (markets) traded = markets.ToList();
                 var market = p.GetValueOrDefault("market", "ALL");
-                if (market != "ALL") traded = new() { Markets.Split(market) };
-                return Reply(traded.SelectMany(m => exchange.Orders(account, m.Base, m.Quote)).OrderByDescending(o => o.Id).Select(Item));
+                var orders = market == "ALL" ? exchange.Orders(account) : exchange.Orders(account, Markets.Split(market).Base, Markets.Split(market).Quote);
+                return Reply(orders.Select(Item));
             }).RequireHost(host);
             app.MapGet("/api/v2/account/getbalances", async (HttpRequest request) =>
             {

@@ -11,8 +11,6 @@ namespace ExchangeStub.Exchanges
     {
         private static readonly Exchange exchange = new();
         private static readonly ConcurrentDictionary<string, Account> tokens = new();
-        /// <summary>The markets orders were placed in, for the queries that span all markets.</summary>
-        private static readonly ConcurrentDictionary<string, bool> markets = new();
 
         public static void Map(WebApplication app)
         {
@@ -45,7 +43,7 @@ namespace ExchangeStub.Exchanges
                             available = Http.Num(account.AvailableOf(c)), freeze = Http.Num(account.FrozenOf(c)),
                         }));
                     case "order.query":
-                        return Page(Number(args, 1), Number(args, 2), markets.Keys.SelectMany(m => Orders(account, m)).Where(o => o.IsActive));
+                        return Page(Number(args, 1), Number(args, 2), exchange.Orders(account).Where(o => o.IsActive));
                     case "order.limit":
                     case "order.market":
                         var (baseCurrency, quote) = Markets.Split(Text(args, 1));
@@ -55,7 +53,6 @@ namespace ExchangeStub.Exchanges
                         {
                             var order = exchange.Place(account, baseCurrency, quote, side, market ? 0 : Number(args, 4),
                                 market && side == Side.Buy ? 0 : Number(args, 3), market, market && side == Side.Buy ? Number(args, 3) : 0);
-                            markets[Text(args, 1)] = true;
                             return Result(Detail(order, Text(args, 1)));
                         }
                         catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
