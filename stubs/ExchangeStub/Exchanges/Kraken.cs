@@ -5,8 +5,6 @@ namespace ExchangeStub.Exchanges
     public static class Kraken
     {
         private static readonly Exchange exchange = new();
-        /// <summary>Every order placed here: TradesHistory spans all markets.</summary>
-        private static readonly List<Order> placed = new();
 
         public static void Map(WebApplication app)
         {
@@ -46,7 +44,6 @@ namespace ExchangeStub.Exchanges
                 {
                     var order = exchange.Place(account, baseCurrency, quote, p["type"] == "buy" ? Side.Buy : Side.Sell,
                         Http.Dec(p.GetValueOrDefault("price")), Http.Dec(p.GetValueOrDefault("volume")), ordertype == "market");
-                    lock (placed) placed.Add(order);
                     return Result(new { descr = new { order = Description(order, p["pair"]) }, txid = new[] { Txid(order.Id) } });
                 }
                 catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
@@ -100,9 +97,8 @@ namespace ExchangeStub.Exchanges
                 if (account == null) return InvalidKey();
                 var p = await Http.Params(request);
                 var start = Http.Dec(p.GetValueOrDefault("start"));
-                List<Order> filled;
                 // The core keeps no order ids on its trades: each order's fills are given as one trade.
-                lock (placed) filled = placed.Where(o => o.Owner == account && o.Filled > 0 && Http.Sec(o.Created) >= start).Reverse().ToList();
+                var filled = exchange.Orders(account).Where(o => o.Filled > 0 && Http.Sec(o.Created) >= start).ToList();
                 var trades = filled.ToDictionary(o => "T" + Txid(o.Id)[1..], o => (object)new
                 {
                     ordertxid = Txid(o.Id), postxid = "", pair = o.Base + o.Quote, time = Http.Ms(o.Created) / 1000m,
