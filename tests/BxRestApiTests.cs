@@ -23,7 +23,7 @@ namespace Tests
 
             // frozen is read from BX's pending withdrawals, none here; open orders lower the available balance.
             var restingBalances = api.get_balance();
-            Assert.Equal((9998.5m, 0m), (restingBalances.Find(b => b.symbol == "LTC").balance, restingBalances.Find(b => b.symbol == "LTC").frozen));
+            Assert.Equal((9998.5m, 0m), StandIn.Holding(restingBalances, "LTC"));
             Assert.Equal(999910m, restingBalances.Find(b => b.symbol == "THB").balance);
 
             var cancel = api.cancel_order("THB_LTC", sell.data);
@@ -32,8 +32,8 @@ namespace Tests
             Assert.Equal("true", api.cancel_order("THB_LTC", bid.data).result);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "THB").balance, balances.Find(b => b.symbol == "THB").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "THB"));
         }
 
         [Fact]

@@ -33,8 +33,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("LTC_USDT", sell.data).status);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((999910m, 90m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("LTC_USDT", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));

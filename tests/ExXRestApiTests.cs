@@ -27,8 +27,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("ltc_btc", sell.data).status);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((100m, 0m), (balances.Find(b => b.symbol == "BTC").balance, balances.Find(b => b.symbol == "BTC").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((100m, 0m), StandIn.Holding(balances, "BTC"));
 
             // The ticker reads the fifth level of each side.
             for (var i = 0; i < 5; i++)

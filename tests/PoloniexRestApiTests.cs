@@ -30,7 +30,7 @@ namespace Tests
             var balances = api.get_balance();
             var ltc = balances.Find(b => b.symbol == "LTC");
             Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("USDT_LTC", "5min", "10"));
             Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using DraneTor;
+using DraneTor.Entity;
 
 namespace Tests
 {
@@ -11,6 +13,13 @@ namespace Tests
             var api = new ServerRestApi(apiType);
             api.SetKey("secret", key ?? "key-" + apiType.ToLowerInvariant(), "passphrase");
             return api;
+        }
+
+        /// <summary>The available and the frozen amount of one currency in a get_balance list.</summary>
+        public static (decimal, decimal) Holding(List<BalanceInfo> balances, string symbol)
+        {
+            var info = balances.Find(b => b.symbol == symbol);
+            return (info.balance, info.frozen);
         }
     }
 }

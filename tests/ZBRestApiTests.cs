@@ -30,8 +30,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("ltc_qc", sell.data).status);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "QC").balance, balances.Find(b => b.symbol == "QC").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "QC"));
 
             var candle = Assert.Single(api.get_lineinfo("ltc_qc", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));

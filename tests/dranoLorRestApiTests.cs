@@ -25,8 +25,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("ltc_usdt", sell.data).status);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((999910m, 90m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace Tests
             var balances = api.get_balance();
             var ltc = balances.Find(b => b.symbol == "LTC");
             Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "USD").balance, balances.Find(b => b.symbol == "USD").frozen));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USD"));
 
             var candle = Assert.Single(api.get_lineinfo("LTCUSD", "D1", "60"));
             Assert.Equal((100m, 100m, 100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.high, candle.low, candle.vol, candle.amount));

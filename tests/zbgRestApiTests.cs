@@ -33,8 +33,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("ltc_usdt", sell.data).status);
 
             var balances = api.get_balance();
-            Assert.Equal((10000m, 0m), (balances.Find(b => b.symbol == "LTC").balance, balances.Find(b => b.symbol == "LTC").frozen));
-            Assert.Equal((1000000m, 0m), (balances.Find(b => b.symbol == "USDT").balance, balances.Find(b => b.symbol == "USDT").frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1M", "10"));
             Assert.Equal((100m, 100m, 0.5m), (candle.open, candle.close, candle.amount));
