@@ -11,7 +11,8 @@ namespace Tests
         public static ServerRestApi Connect(string apiType, string key = null)
         {
             var api = new ServerRestApi(apiType);
-            api.SetKey("secret", key ?? "key-" + apiType.ToLowerInvariant(), "passphrase");
+            // The secret is base64 text, as some exchanges (Kraken) give theirs; the stand-in checks no signature.
+            api.SetKey("c2VjcmV0", key ?? "key-" + apiType.ToLowerInvariant(), "passphrase");
             return api;
         }
 

@@ -1,23 +1,14 @@
 using System.Linq;
-using DraneTor;
 using Xunit;
 
 namespace Tests
 {
     public class krakenRestApiTests
     {
-        /// <summary>Kraken's secrets are base64 (the client decodes it to sign), so its key pair is set here.</summary>
-        private static ServerRestApi Connect(string key = "key-krakenrestapi")
-        {
-            var api = StandIn.Connect("krakenRestApi", key);
-            api.SetKey("c2VjcmV0", key);
-            return api;
-        }
-
         [Fact]
         public void TradesAreMatchedAndReadBack()
         {
-            var api = Connect();
+            var api = StandIn.Connect("krakenRestApi");
             var sell = api.trade("LTCUSD", "sell", "100", "2");
             var buy = api.trade("LTCUSD", "buy", "101", "0.5");
             var bid = api.trade("LTCUSD", "buy", "90", "1");
@@ -52,11 +43,11 @@ namespace Tests
         [Fact]
         public void ExchangeErrorsGiveTheFailureResult()
         {
-            var unknownKey = Connect("no-such-key").trade("ETHUSD", "sell", "10", "1");
+            var unknownKey = StandIn.Connect("krakenRestApi", "no-such-key").trade("ETHUSD", "sell", "10", "1");
             Assert.Equal("-1", unknownKey.status);
             Assert.Contains("EAPI:Invalid key", unknownKey.data);
 
-            var api = Connect();
+            var api = StandIn.Connect("krakenRestApi");
             var poor = api.trade("ETHUSD", "sell", "10", "5000");
             Assert.Equal("-1", poor.status);
             Assert.Contains("EOrder:Insufficient funds", poor.data);
