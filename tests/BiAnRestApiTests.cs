@@ -27,8 +27,7 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("LTCUSDT", sell.data).status);
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "LTC");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
             var candle = Assert.Single(api.get_lineinfo("LTCUSDT", "1min", "10"));

@@ -31,10 +31,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("coin-usdt-ltc", bid.data).status);
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "ltc");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            var usdt = balances.Find(b => b.symbol == "usdt");
-            Assert.Equal((1000000m, 0m), (usdt.balance, usdt.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "ltc"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "usdt"));
 
             var candle = Assert.Single(api.get_lineinfo("coin-usdt-ltc", "1min", "10"));
             Assert.Equal((100m, 100m, 100m, 100m, 0.5m), (candle.open, candle.high, candle.low, candle.close, candle.vol));

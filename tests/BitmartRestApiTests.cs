@@ -34,10 +34,8 @@ namespace Tests
             Assert.Equal("-1", api.orderinfo("LTC_BTC", sell.data).status);
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "LTC");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            var btc = balances.Find(b => b.symbol == "BTC");
-            Assert.Equal((100m - 0.009m, 0.009m), (btc.balance, btc.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((100m - 0.009m, 0.009m), StandIn.Holding(balances, "BTC"));
 
             var candle = Assert.Single(api.get_lineinfo("LTC_BTC", "1min", "10"));
             Assert.Equal((0.01m, 0.01m, 0.005m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));

@@ -30,8 +30,7 @@ namespace Tests
             Assert.Equal("true", api.cancel_order("ETH-USDT", bid.data).result);
 
             var balances = api.get_balance();
-            var eth = balances.Find(b => b.symbol == "ETH");
-            Assert.Equal((1000m, 0m), (eth.balance, eth.frozen));
+            Assert.Equal((1000m, 0m), StandIn.Holding(balances, "ETH"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
             var candle = Assert.Single(api.get_lineinfo("ETH-USDT", "1min", "10"));

@@ -28,8 +28,7 @@ namespace Tests
             Assert.Equal("true", api.cancel_order("USDT_LTC", bid.data).result);
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "LTC");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("USDT_LTC", "5min", "10"));

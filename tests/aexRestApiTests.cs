@@ -38,10 +38,8 @@ namespace Tests
             Assert.Equal(("2", 0.5m), (cancelled.status, decimal.Parse(cancelled.deal_amount)));
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "ltc");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            var usdt = balances.Find(b => b.symbol == "usdt");
-            Assert.Equal((1000000m, 0m), (usdt.balance, usdt.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "ltc"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "usdt"));
         }
 
         [Fact]

@@ -32,8 +32,7 @@ namespace Tests
             Assert.Equal("true", api.cancel_order("LTCUSD", bid.data).result);
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "LTC");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USD"));
 
             var candle = Assert.Single(api.get_lineinfo("LTCUSD", "D1", "60"));

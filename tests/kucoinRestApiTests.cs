@@ -30,10 +30,8 @@ namespace Tests
             Assert.Equal(("true", bid.data), (cancelBid.result, cancelBid.order_id));
 
             var balances = api.get_balance();
-            var ltc = balances.Find(b => b.symbol == "LTC");
-            Assert.Equal((10000m, 0m), (ltc.balance, ltc.frozen));
-            var usdt = balances.Find(b => b.symbol == "USDT");
-            Assert.Equal((1000000m, 0m), (usdt.balance, usdt.frozen));
+            Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
+            Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("LTC-USDT", "30min", "60"));
             Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
