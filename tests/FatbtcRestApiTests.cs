@@ -17,14 +17,14 @@ namespace Tests
             var depth = api.depth("ltcusdt", "5");
             Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
 
+            // Each fill carries a done_time, which this connector reports as status "1".
             var resting = api.orderinfo("ltcusdt", sell.data);
-            Assert.Equal(("0.5", "100", null), (resting.deal_amount, resting.avg_price, resting.status));
-            // A done_time marks the order done, which this connector reports as "1".
-            Assert.Equal("1", api.orderinfo("ltcusdt", buy.data).status);
+            Assert.Equal(("0.5", "100", "1"), (resting.deal_amount, resting.avg_price, resting.status));
+            Assert.Equal(("100", "0.5"), (api.orderinfo("ltcusdt", buy.data).price, api.orderinfo("ltcusdt", buy.data).amount));
 
             Assert.Equal("true", api.cancel_order("ltcusdt", sell.data).result);
             var again = api.cancel_order("ltcusdt", sell.data);
-            Assert.Equal(("false", "order already finished"), (again.result, again.error));
+            Assert.Equal(("false", "ORDER_IS_DONE_OR_CANCELED"), (again.result, again.error));
 
             var balances = api.get_balance();
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
@@ -35,8 +35,8 @@ namespace Tests
         public void ExchangeErrorsGiveTheFailureResult()
         {
             var unknownKey = StandIn.Connect("FatbtcRestApi", "no-such-key").trade("ethusdt", "sell", "10", "1");
-            Assert.Equal(("-1", "api_key error"), (unknownKey.status, unknownKey.data));
-            Assert.Equal("balance not enough", StandIn.Connect("FatbtcRestApi").trade("ethusdt", "sell", "10", "5000").data);
+            Assert.Equal(("-1", "ILLEGAL_API_KEY"), (unknownKey.status, unknownKey.data));
+            Assert.Equal("NO_SUFFICIENT_FUNDS", StandIn.Connect("FatbtcRestApi").trade("ethusdt", "sell", "10", "5000").data);
             Assert.Null(StandIn.Connect("FatbtcRestApi").orderinfo("ethusdt", "999999"));
         }
     }

@@ -80,6 +80,8 @@ namespace ExchangeStub
         public decimal FilledQuote { get; internal set; }
         public OrderState State { get; internal set; }
         public DateTime Created { get; init; } = DateTime.UtcNow;
+        /// <summary>The trades this order took part in, oldest first.</summary>
+        public List<Trade> Fills { get; } = new();
         internal decimal Held;
 
         public decimal Remaining => Amount - Filled;
@@ -158,7 +160,10 @@ namespace ExchangeStub
                 }
                 if (amount <= 0) break;
                 Fill(taker.Side == Side.Buy ? taker : maker, taker.Side == Side.Sell ? taker : maker, maker.Price, amount);
-                trades.Add(new Trade(taker.Base, taker.Quote, maker.Price, amount, taker.Side, DateTime.UtcNow));
+                var trade = new Trade(taker.Base, taker.Quote, maker.Price, amount, taker.Side, DateTime.UtcNow);
+                trades.Add(trade);
+                taker.Fills.Add(trade);
+                maker.Fills.Add(trade);
             }
             if (!taker.IsMarket)
                 taker.State = taker.Remaining == 0 ? OrderState.Filled : taker.Filled > 0 ? OrderState.PartlyFilled : OrderState.Open;

@@ -7,16 +7,22 @@ using RestSharp;
 namespace PrileDor.Component.Restapi.DragonEx
 {
     /// <summary>
-    /// DragonEx open API client (v1). Private calls are JSON POSTs signed in the auth header as
+    /// DragonEx open API client (v1). Every request is signed in the auth header as
     /// "key:signature", the Base64 HMAC-SHA1 of method, Content-Sha1, Content-Type, Date and
-    /// path. Markets are named by their symbol_id. The raw reply text is returned.
+    /// path, and carries Date. Private calls are JSON POSTs that also carry the token got from
+    /// /api/v1/token/new/, got anew once it expires. Markets are named by their symbol_id. The raw
+    /// reply text is returned.
     /// </summary>
     public class DragonExRestApi
     {
         public static string apiUrl = "https://openapi.dragonex.io";
 
+        const string tokenPath = "/api/v1/token/new/";
+
         string apiKey = "";
         string secretKey = "";
+        string token = "";
+        long tokenExpire = 0;
 
         public DragonExRestApi(string secret_key, string api_key)
         {
@@ -71,32 +77,64 @@ namespace PrileDor.Component.Restapi.DragonEx
         private string httpGet(string path)
         {
             var client = new RestClient(apiUrl + path);
-            return client.Execute(new RestRequest(Method.GET)).Content.ToString();
+            var request = new RestRequest(Method.GET);
+            request.AddHeader("Content-Type", "application/json");
+            sign(request, "GET", "", path.Split('?')[0]);
+            return client.Execute(request).Content.ToString();
         }
 
         private string httpPost(string path, JObject body)
         {
+            if (path != tokenPath && (token == "" || DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= tokenExpire))
+            {
+                newToken();
+            }
             string content = body.ToString(Newtonsoft.Json.Formatting.None);
-            string date = DateTime.UtcNow.ToString("r");
             string contentSha1;
             using (var sha1 = SHA1.Create())
             {
                 contentSha1 = BitConverter.ToString(sha1.ComputeHash(Encoding.UTF8.GetBytes(content))).Replace("-", "").ToLower();
             }
-            string signature;
-            using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(secretKey)))
-            {
-                string text = "POST\n" + contentSha1 + "\napplication/json\n" + date + "\n" + path;
-                signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text)));
-            }
             var client = new RestClient(apiUrl + path);
             var request = new RestRequest(Method.POST);
-            request.AddHeader("auth", apiKey + ":" + signature);
-            request.AddHeader("Date", date);
+            if (path != tokenPath)
+            {
+                request.AddHeader("token", token);
+            }
             request.AddHeader("Content-Sha1", contentSha1);
+            sign(request, "POST", contentSha1, path);
             request.AddParameter("application/json", content, ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
             return response.Content.ToString();
+        }
+
+        /// <summary>
+        /// Gets a new token, which replaces the key's earlier one; a refused request leaves none.
+        /// </summary>
+        private void newToken()
+        {
+            var reply = JObject.Parse(httpPost(tokenPath, new JObject()));
+            if (reply.Value<bool>("ok"))
+            {
+                token = (string)reply["data"]["token"];
+                tokenExpire = (long)reply["data"]["expire_time"];
+            }
+        }
+
+        /// <summary>
+        /// Adds the Date header and auth, "key:signature".
+        /// </summary>
+        private void sign(RestRequest request, string method, string contentSha1, string path)
+        {
+            string date = DateTime.UtcNow.ToString("r");
+            string signature;
+            using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(secretKey)))
+            {
+                string text = method + "\n" + contentSha1 + "\napplication/json\n" + date + "\n" + path;
+                signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text)));
+            }
+            request.AddHeader("auth", apiKey + ":" + signature);
+            request.AddHeader("Date", date);
         }
     }
 }

@@ -1,11 +1,18 @@
 // The stand-in for the exchanges' servers: DragonEx (openapi.dragonex.io), the endpoints that
 // PrileDor.Component.Restapi.DragonEx.DragonExRestApi calls, the API key read from the auth header
-// ("key:signature"). Markets are named by symbol_id, as the exchange lists them.
+// ("key:signature"). Every request must carry Date; a private POST must also carry the key's current
+// token from /api/v1/token/new/. Markets are named by symbol_id, as the exchange lists them.
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
+
 namespace ExchangeStub.Exchanges
 {
     public static class DragonEx
     {
         private static readonly Exchange exchange = new();
+
+        /// <summary>Each key's current token: a new one replaces the earlier.</summary>
+        private static readonly ConcurrentDictionary<string, string> tokens = new();
 
         private static readonly Dictionary<string, (string Base, string Quote)> symbols = new()
         {
@@ -15,10 +22,19 @@ namespace ExchangeStub.Exchanges
         public static void Map(WebApplication app)
         {
             const string host = "openapi.dragonex.io";
-            app.MapGet("/api/v1/market/buy/", (string symbol_id) => Book(symbol_id, Side.Buy)).RequireHost(host);
-            app.MapGet("/api/v1/market/sell/", (string symbol_id) => Book(symbol_id, Side.Sell)).RequireHost(host);
-            app.MapGet("/api/v1/market/kline/", (string symbol_id, int count, int kline_type) =>
+            app.MapPost("/api/v1/token/new/", (HttpRequest request) =>
             {
+                var account = Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
+                if (account == null) return Failure(9003);
+                var token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(20));
+                tokens[account.Key] = token;
+                return Reply(new { token, expire_time = Http.Sec(DateTime.UtcNow.AddDays(1)) });
+            }).RequireHost(host);
+            app.MapGet("/api/v1/market/buy/", (HttpRequest request, string symbol_id) => Book(request, symbol_id, Side.Buy)).RequireHost(host);
+            app.MapGet("/api/v1/market/sell/", (HttpRequest request, string symbol_id) => Book(request, symbol_id, Side.Sell)).RequireHost(host);
+            app.MapGet("/api/v1/market/kline/", (HttpRequest request, string symbol_id, int count, int kline_type) =>
+            {
+                if (request.Headers.Date.Count == 0) return Failure(9019);
                 var (baseCurrency, quote) = symbols[symbol_id];
                 var minutes = new[] { 1, 1, 5, 15, 30, 60, 1440 }[Math.Clamp(kline_type, 1, 6)];
                 var candles = exchange.Candles(baseCurrency, quote, TimeSpan.FromMinutes(minutes), count);
@@ -36,8 +52,7 @@ namespace ExchangeStub.Exchanges
             app.MapPost("/api/v1/order/sell/", (HttpRequest request) => Place(request, Side.Sell)).RequireHost(host);
             app.MapPost("/api/v1/order/cancel/", async (HttpRequest request) =>
             {
-                var account = Owner(request);
-                if (account == null) return Failure(9003);
+                if (Refusal(request, out var account) is { } refusal) return refusal;
                 try
                 {
                     return Reply(OrderData(exchange.Cancel(account, (long)Http.Dec((await Http.Params(request)).GetValueOrDefault("order_id")))));
@@ -49,15 +64,13 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapPost("/api/v1/order/detail2/", async (HttpRequest request) =>
             {
-                var account = Owner(request);
-                if (account == null) return Failure(9003);
+                if (Refusal(request, out var account) is { } refusal) return refusal;
                 var order = exchange.Find((long)Http.Dec((await Http.Params(request)).GetValueOrDefault("order_id")));
                 return order == null || order.Owner != account ? Failure(7) : Reply(OrderData(order));
             }).RequireHost(host);
             app.MapPost("/api/v1/user/own/", (HttpRequest request) =>
             {
-                var account = Owner(request);
-                if (account == null) return Failure(9003);
+                if (Refusal(request, out var account) is { } refusal) return refusal;
                 return Reply(account.Currencies.Select(c => new
                 {
                     code = c.ToLowerInvariant(), volume = Http.Num(account.AvailableOf(c)), frozen = Http.Num(account.FrozenOf(c)),
@@ -65,18 +78,27 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
         }
 
-        private static Account Owner(HttpRequest request) => Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
-
-        private static IResult Book(string symbolId, Side side)
+        /// <summary>
+        /// The failure reply for an unknown key (9003) or a request without the key's current token
+        /// (9005), else null.
+        /// </summary>
+        private static IResult Refusal(HttpRequest request, out Account account)
         {
+            account = Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
+            if (account == null) return Failure(9003);
+            return tokens.TryGetValue(account.Key, out var token) && token == request.Headers["token"] ? null : Failure(9005);
+        }
+
+        private static IResult Book(HttpRequest request, string symbolId, Side side)
+        {
+            if (request.Headers.Date.Count == 0) return Failure(9019);
             var (bids, asks) = exchange.Depth(symbols[symbolId].Base, symbols[symbolId].Quote);
             return Reply((side == Side.Buy ? bids : asks).Select(l => new { price = Http.Num(l.Price), volume = Http.Num(l.Amount) }));
         }
 
         private static async Task<IResult> Place(HttpRequest request, Side side)
         {
-            var account = Owner(request);
-            if (account == null) return Failure(9003);
+            if (Refusal(request, out var account) is { } refusal) return refusal;
             var p = await Http.Params(request);
             if (!symbols.TryGetValue(p.GetValueOrDefault("symbol_id") ?? "", out var market)) return Failure(8);
             try
