@@ -20,7 +20,8 @@ namespace Tests
             // Each fill carries a done_time, which this connector reports as status "1".
             var resting = api.orderinfo("ltcusdt", sell.data);
             Assert.Equal(("0.5", "100", "1"), (resting.deal_amount, resting.avg_price, resting.status));
-            Assert.Equal(("100", "0.5"), (api.orderinfo("ltcusdt", buy.data).price, api.orderinfo("ltcusdt", buy.data).amount));
+            var filled = api.orderinfo("ltcusdt", buy.data);
+            Assert.Equal(("100", "0.5"), (filled.price, filled.amount));
 
             Assert.Equal("true", api.cancel_order("ltcusdt", sell.data).result);
             var again = api.cancel_order("ltcusdt", sell.data);

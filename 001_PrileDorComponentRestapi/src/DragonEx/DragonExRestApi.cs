@@ -85,10 +85,6 @@ namespace PrileDor.Component.Restapi.DragonEx
 
         private string httpPost(string path, JObject body)
         {
-            if (path != tokenPath && (token == "" || DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= tokenExpire))
-            {
-                newToken();
-            }
             string content = body.ToString(Newtonsoft.Json.Formatting.None);
             string contentSha1;
             using (var sha1 = SHA1.Create())
@@ -99,6 +95,10 @@ namespace PrileDor.Component.Restapi.DragonEx
             var request = new RestRequest(Method.POST);
             if (path != tokenPath)
             {
+                if (token == "" || DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= tokenExpire)
+                {
+                    newToken();
+                }
                 request.AddHeader("token", token);
             }
             request.AddHeader("Content-Sha1", contentSha1);

@@ -24,7 +24,7 @@ namespace ExchangeStub.Exchanges
             const string host = "openapi.dragonex.io";
             app.MapPost("/api/v1/token/new/", (HttpRequest request) =>
             {
-                var account = Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
+                var account = Owner(request);
                 if (account == null) return Failure(9003);
                 var token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(20));
                 tokens[account.Key] = token;
@@ -78,13 +78,15 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
         }
 
+        private static Account Owner(HttpRequest request) => Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
+
         /// <summary>
         /// The failure reply for an unknown key (9003) or a request without the key's current token
         /// (9005), else null.
         /// </summary>
         private static IResult Refusal(HttpRequest request, out Account account)
         {
-            account = Accounts.Find(request.Headers["auth"].ToString().Split(':')[0]);
+            account = Owner(request);
             if (account == null) return Failure(9003);
             return tokens.TryGetValue(account.Key, out var token) && token == request.Headers["token"] ? null : Failure(9005);
         }

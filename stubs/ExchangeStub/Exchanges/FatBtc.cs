@@ -21,8 +21,7 @@ namespace ExchangeStub.Exchanges
             app.MapPost("/order/api/order", async (HttpRequest request) =>
             {
                 var p = await Http.Params(request);
-                var account = Accounts.Find(p.GetValueOrDefault("api_key"));
-                if (Refusal(account, p.GetValueOrDefault("timestamp")) is { } refusal) return refusal;
+                if (Refusal(p.GetValueOrDefault("api_key"), p.GetValueOrDefault("timestamp"), out var account) is { } refusal) return refusal;
                 var (baseCurrency, quote) = Markets.Split(p["symbol"]);
                 var side = p["o_type"] == "buy" ? Side.Buy : Side.Sell;
                 var market = p["o_price_type"] == "market";
@@ -42,8 +41,7 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapGet("/m/api/o/order/trades/{symbol}/{id}/{api_key}/{timestamp}/{sign_type}/{sign}", (string symbol, long id, string api_key, string timestamp) =>
             {
-                var account = Accounts.Find(api_key);
-                if (Refusal(account, timestamp) is { } refusal) return refusal;
+                if (Refusal(api_key, timestamp, out var account) is { } refusal) return refusal;
                 var order = exchange.Find(id);
                 if (order == null || order.Owner != account) return Failure("ORDER_DOES_NOT_EXIST");
                 // One entry a fill; o_id, prize (the fill's price) and the order's time are the
@@ -63,8 +61,7 @@ namespace ExchangeStub.Exchanges
             app.MapDelete("/order/api/order", async (HttpRequest request) =>
             {
                 var p = await Http.Params(request);
-                var account = Accounts.Find(p.GetValueOrDefault("api_key"));
-                if (Refusal(account, p.GetValueOrDefault("timestamp")) is { } refusal) return refusal;
+                if (Refusal(p.GetValueOrDefault("api_key"), p.GetValueOrDefault("timestamp"), out var account) is { } refusal) return refusal;
                 try
                 {
                     exchange.Cancel(account, (long)Http.Dec(p.GetValueOrDefault("id")));
@@ -78,8 +75,7 @@ namespace ExchangeStub.Exchanges
             app.MapGet("/m/api/o/orders/{symbol}/{page}/{pageSize}/{status}/{api_key}/{timestamp}/{sign_type}/{sign}",
                 (string symbol, int page, int pageSize, int status, string api_key, string timestamp) =>
             {
-                var account = Accounts.Find(api_key);
-                if (Refusal(account, timestamp) is { } refusal) return refusal;
+                if (Refusal(api_key, timestamp, out var account) is { } refusal) return refusal;
                 var (baseCurrency, quote) = Markets.Split(symbol);
                 // status 0: open orders, 1: done or cancelled, 2: all.
                 var orders = exchange.Orders(account, baseCurrency, quote).Where(o => status == 2 || o.IsActive == (status == 0)).ToList();
@@ -105,8 +101,7 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapGet("/m/api/a/accounts/{site_id}/{api_key}/{timestamp}/{sign_type}/{sign}", (string api_key, string timestamp) =>
             {
-                var account = Accounts.Find(api_key);
-                if (Refusal(account, timestamp) is { } refusal) return refusal;
+                if (Refusal(api_key, timestamp, out var account) is { } refusal) return refusal;
                 return Http.Json(new
                 {
                     status = 1, msg = "success",
@@ -123,8 +118,9 @@ namespace ExchangeStub.Exchanges
         /// The failure reply for an unknown key, or a timestamp that is not this time in seconds
         /// (within 10 seconds); else null.
         /// </summary>
-        private static IResult Refusal(Account account, string timestamp)
+        private static IResult Refusal(string key, string timestamp, out Account account)
         {
+            account = Accounts.Find(key);
             if (account == null) return Failure("ILLEGAL_API_KEY");
             return long.TryParse(timestamp, out var seconds) && Math.Abs(seconds - Http.Sec(DateTime.UtcNow)) <= 10 ? null : Failure("ILLEGAL_TIMESTAMP");
         }
