@@ -33,6 +33,9 @@ namespace Tests
 
             var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+
+            var market = api.orderinfo("ltc_usdt", api.trade("ltc_usdt", "sell-market", "95", "0.5").data);
+            Assert.Equal(("2", "0.5", "90"), (market.status, market.deal_amount, market.avg_price));
         }
 
         [Fact]
@@ -41,6 +44,7 @@ namespace Tests
             var unknownKey = StandIn.Connect("HbRestApi", "no-such-key").trade("eth_usdt", "sell", "10", "1");
             Assert.Equal(("-1", "api_key not found"), (unknownKey.status, unknownKey.data));
             var api = StandIn.Connect("HbRestApi");
+            Assert.Equal("-1", api.trade("eth_usdt", "sel", "10", "1").status);
             var cancel = api.cancel_order("eth_usdt", "999999");
             Assert.Equal(("false", "order not found"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("eth_usdt", "999999"));

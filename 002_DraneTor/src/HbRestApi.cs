@@ -177,14 +177,22 @@ namespace DraneTor
                         _type = "sell";
                         break;
 
-                    // Only "buy" and "sell" are recognised. Any other type still places an order
-                    // with _type left at "buy", because type is not used after this switch.
-                    default:
-                        type = "";
+                    case "buy-market":
+                        type = "market";
+                        _type = "buy";
                         break;
+
+                    case "sell-market":
+                        type = "market";
+                        _type = "sell";
+                        break;
+
+                    // Any other type places no order: the catch below returns the failure result.
+                    default:
+                        throw new ArgumentException("unknown order type: " + type);
                 }
 
-                string _trade = hbapi.newOrder(symbol, _type, price, amount);
+                string _trade = hbapi.newOrder(symbol, _type, type, price, amount);
                 dynamic _tradeO = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(_trade);
                 log.Info("hbapi下单:" + _tradeO.ToString());
                 // Code "0" means the order was accepted. status "0" then carries the new order id

@@ -40,13 +40,13 @@ namespace PrileDor.Component.Restapi.HB
         }
 
         /// <summary>
-        /// Places a limit order; side is "buy" or "sell".
+        /// Places an order; side is "buy" or "sell", type "limit" or "market" (a market order's price is not used).
         /// </summary>
-        public string newOrder(string symbol, string side, string price, string amount)
+        public string newOrder(string symbol, string side, string type, string price, string amount)
         {
             return httpRequest(Method.POST, "/order/place", new SortedDictionary<string, string>
             {
-                { "symbol", symbol }, { "side", side }, { "price", price }, { "amount", amount },
+                { "symbol", symbol }, { "side", side }, { "type", type }, { "price", price }, { "amount", amount },
             }, true);
         }
 

@@ -28,7 +28,8 @@ namespace ExchangeStub.Exchanges
                 var (baseCurrency, quote) = Markets.Split(p["symbol"]);
                 try
                 {
-                    var order = exchange.Place(account, baseCurrency, quote, p["side"] == "sell" ? Side.Sell : Side.Buy, Http.Dec(p["price"]), Http.Dec(p["amount"]));
+                    var order = exchange.Place(account, baseCurrency, quote, p["side"] == "sell" ? Side.Sell : Side.Buy, Http.Dec(p["price"]), Http.Dec(p["amount"]),
+                        p.GetValueOrDefault("type") == "market");
                     return Ok(new { id = order.Id });
                 }
                 catch (ExchangeError error)
