@@ -24,6 +24,8 @@ namespace Tests
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
             var ticker = api.ticker("ltc_usdt");
             Assert.Equal((90.0, 1.0, 100.0, 1.5), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            var market = api.orderinfo("ltc_usdt", api.trade("ltc_usdt", "buy_market", "95", "0.5").data);
+            Assert.Equal(("2", "0.5", "100"), (market.status, market.deal_amount, market.avg_price));
 
             var cancel = api.cancel_order("ltc_usdt", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
@@ -35,7 +37,7 @@ namespace Tests
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
             var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "hour1", "60"));
-            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            Assert.Equal((100m, 100m, 100m, 1m), (candle.open, candle.close, candle.vol, candle.amount));
         }
 
         [Fact]
@@ -47,6 +49,7 @@ namespace Tests
             var api = StandIn.Connect("IbankRestApi");
             var poor = api.trade("eth_usdt", "sell", "10", "5000");
             Assert.Equal(("-1", "账户币数量不足"), (poor.status, poor.data));
+            Assert.Equal("-1", api.trade("eth_usdt", "bye", "10", "1").status);
             Assert.Null(api.orderinfo("eth_usdt", "999999"));
             var cancel = api.cancel_order("eth_usdt", "999999");
             Assert.Equal(("false", "非法参数"), (cancel.result, cancel.error));

@@ -225,8 +225,7 @@ namespace DraneTor
             try
             {
                 string typestr = "buy";
-                // Only the side (typestr) reaches newOrder. The limit or market value assigned to
-                // type is not passed on.
+                // newOrder gets the side (typestr) and the limit or market choice (type).
                 switch (type)
                 {
                     case "buy":
@@ -246,11 +245,10 @@ namespace DraneTor
                         typestr = "sell";
                         break;
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
                 
-                var tradestr = ibankapi.newOrder(symbol, typestr, price, amount);
+                var tradestr = ibankapi.newOrder(symbol, typestr, price, amount, type);
                 log.Info("ibank_neworder:" + tradestr); 
                 var tradeobj = DynamicJson.Parse(tradestr);
                 // result.status "0" means success, and data holds the order id. "-1" means

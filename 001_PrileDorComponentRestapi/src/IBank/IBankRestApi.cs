@@ -62,12 +62,13 @@ namespace PrileDor.Component.Restapi.IBank
             }
         }
 
-        //下单 type：buy 或 sell
-        public string newOrder(string symbol, string type, string price, string amount)
+        //下单 type：buy 或 sell，order_type：limit 或 market（市价单不用 price）
+        public string newOrder(string symbol, string type, string price, string amount, string order_type)
         {
             SortedDictionary<string, string> paras = new SortedDictionary<string, string>(StringComparer.Ordinal);
             paras.Add("symbol", symbol);
             paras.Add("type", type);
+            paras.Add("order_type", order_type);
             paras.Add("price", price);
             paras.Add("amount", amount);
             try

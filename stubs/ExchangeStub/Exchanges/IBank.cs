@@ -33,7 +33,8 @@ namespace ExchangeStub.Exchanges
                 var side = p.GetValueOrDefault("type") == "sell" ? Side.Sell : Side.Buy;
                 try
                 {
-                    var order = exchange.Place(account, baseCurrency, quote, side, Http.Dec(p.GetValueOrDefault("price")), Http.Dec(p.GetValueOrDefault("amount")));
+                    var order = exchange.Place(account, baseCurrency, quote, side, Http.Dec(p.GetValueOrDefault("price")), Http.Dec(p.GetValueOrDefault("amount")),
+                        p.GetValueOrDefault("order_type") == "market");
                     return Http.Json(new { result = true, order_id = order.Id });
                 }
                 catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
