@@ -44,6 +44,7 @@ namespace Tests
             var api = StandIn.Connect("PoloniexRestApi");
             var tooMuch = api.trade("BTC_ETH", "sell", "0.1", "5000");
             Assert.Equal(("-1", "Not enough ETH."), (tooMuch.status, tooMuch.data));
+            Assert.Equal("-1", api.trade("BTC_ETH", "bye", "0.1", "1").status);
             Assert.Null(api.orderinfo("BTC_ETH", "999999"));
             var cancel = api.cancel_order("BTC_ETH", "999999");
             Assert.Equal(("false", "Invalid order number, or you are not the person who placed the order."), (cancel.result, cancel.error));

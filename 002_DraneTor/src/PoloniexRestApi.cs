@@ -193,8 +193,7 @@ namespace DraneTor
                         remoteType = "sell";
                         break;
                     default:
-                        order_type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
 
                 // symbol, price and amount are passed through as given.
