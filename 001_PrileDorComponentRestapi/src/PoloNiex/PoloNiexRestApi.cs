@@ -111,9 +111,9 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "returnBalances");
 
                 paraskey.Add("2", "nonce");
-                // The nonce is in whole seconds, so two private calls in the same second send the
-                // same nonce; the exchange expects it to increase.
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                // The nonce is in milliseconds, so each private call sends a greater one than the
+                // last, as the exchange requires.
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 result = httpPost(apiUrl + @"/tradingApi", paraskey, parasvalue);
 
@@ -139,7 +139,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "returnOpenOrders");
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 paraskey.Add("3", "currencyPair");
                 parasvalue.Add("currencyPair", symbol);
@@ -168,7 +168,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "returnCompleteBalances");
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 result = httpPost(apiUrl + @"/tradingApi", paraskey, parasvalue);
 
@@ -194,7 +194,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "returnTradeHistory");
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 paraskey.Add("3", "currencyPair");
                 parasvalue.Add("currencyPair", symbol);
@@ -223,7 +223,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "returnOrderTrades");
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 paraskey.Add("3", "orderNumber");
                 parasvalue.Add("orderNumber", orderNumber);
@@ -254,7 +254,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", side);
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 paraskey.Add("3", "currencyPair");
                 parasvalue.Add("currencyPair", currencyPair);
@@ -289,7 +289,7 @@ namespace PrileDor.Component.Restapi.PoloNiex
                 parasvalue.Add("command", "cancelOrder");
 
                 paraskey.Add("2", "nonce");
-                parasvalue.Add("nonce", GetTimeStamp(true, DateTime.UtcNow));
+                parasvalue.Add("nonce", GetTimeStamp(false, DateTime.UtcNow));
 
                 paraskey.Add("3", "orderNumber");
                 parasvalue.Add("orderNumber", orderNumber);

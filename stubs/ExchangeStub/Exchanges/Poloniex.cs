@@ -7,6 +7,7 @@ namespace ExchangeStub.Exchanges
     public static class Poloniex
     {
         private static readonly Exchange exchange = new();
+        private static readonly Dictionary<Account, decimal> nonces = new();
 
         public static void Map(WebApplication app)
         {
@@ -40,6 +41,14 @@ namespace ExchangeStub.Exchanges
                 var p = await Http.Params(request);
                 var account = Accounts.Find(request.Headers["Key"]);
                 if (account == null) return Error("Invalid API key/secret pair.");
+                // Each call's nonce must be greater than the last one of that key.
+                var nonce = Http.Dec(p.GetValueOrDefault("nonce"));
+                lock (nonces)
+                {
+                    if (nonce <= nonces.GetValueOrDefault(account))
+                        return Error($"Nonce must be greater than {nonces.GetValueOrDefault(account)}. You provided {nonce}.");
+                    nonces[account] = nonce;
+                }
                 var command = p.GetValueOrDefault("command");
                 switch (command)
                 {
