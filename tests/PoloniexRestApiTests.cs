@@ -20,7 +20,8 @@ namespace Tests
             Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
             var resting = api.orderinfo("USDT_LTC", sell.data);
-            Assert.Equal(("0.5", "100"), (resting.deal_amount, resting.avg_price));
+            Assert.Equal(("1", "0.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
+            Assert.Equal("2", api.orderinfo("USDT_LTC", buy.data).status);
             Assert.Null(api.orderinfo("USDT_LTC", bid.data));
 
             var cancel = api.cancel_order("USDT_LTC", sell.data);

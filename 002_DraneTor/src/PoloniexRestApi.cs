@@ -251,8 +251,10 @@ namespace DraneTor
                     orderInfo.avg_price = j.rate.ToString();//成交均价
                     orderInfo.deal_amount = j.amount.ToString();//成交数量
                     orderInfo.create_date = "";//下单时间
-                    // The switch value is the constant "2", so status is always set to "2".
-                    switch ("2")
+                    // The order has trades: still among the open orders it is partly filled, gone
+                    // from them it is filled.
+                    var open = JArray.Parse(poloapi.getOpenOrders(symbol)).Any(o => o["orderNumber"].ToString() == orderid);
+                    switch (open ? "1" : "2")
                     {
                         // -1已撤销  0未成交  1部分成交  2完全成交
                         case "0":

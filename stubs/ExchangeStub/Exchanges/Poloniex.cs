@@ -82,6 +82,16 @@ namespace ExchangeStub.Exchanges
                             date = order.Created.ToString("yyyy-MM-dd HH:mm:ss"),
                         });
                     }
+                    case "returnOpenOrders":
+                    {
+                        var market = Market(p.GetValueOrDefault("currencyPair") ?? "");
+                        return Http.Json(exchange.Orders(account, market.Base, market.Quote).Where(o => o.IsActive).Select(o => new
+                        {
+                            orderNumber = o.Id.ToString(), type = o.Side == Side.Buy ? "buy" : "sell", rate = Http.Num(o.Price),
+                            startingAmount = Http.Num(o.Amount), amount = Http.Num(o.Remaining), total = Http.Num(o.Remaining * o.Price),
+                            date = o.Created.ToString("yyyy-MM-dd HH:mm:ss"),
+                        }));
+                    }
                     case "cancelOrder":
                         try
                         {
