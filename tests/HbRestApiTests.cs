@@ -18,7 +18,7 @@ namespace Tests
             Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
 
             var resting = api.orderinfo("ltc_usdt", sell.data);
-            Assert.Equal(("0", "0.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
+            Assert.Equal(("0", "100", "2", "0.5", "100"), (resting.status, resting.price, resting.amount, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ltc_usdt", buy.data).status);
 
             Assert.Equal("true", api.cancel_order("ltc_usdt", sell.data).result);

@@ -288,11 +288,11 @@ namespace DraneTor
                 {
                     var rO = JObject.Parse(_d);
                     rO = JObject.Parse(rO["data"].ToString());
-                    // price, amount, id and state are read from the top level of the dynamic
-                    // response, while the fill figures come from its data object.
-                    orderinfos.price = _dO.price.ToString();
-                    orderinfos.amount = _dO.amount.ToString();
-                    orderinfos.order_id = _dO.id.ToString();
+                    // price, amount, id and state are read from the data object, as are the fill
+                    // figures.
+                    orderinfos.price = _dO.data.price.ToString();
+                    orderinfos.amount = _dO.data.amount.ToString();
+                    orderinfos.order_id = _dO.data.id.ToString();
                     // Average fill price is field-cash-amount divided by field-amount, e.g. 300 /
                     // 2 = 150. An unfilled order has a field-amount of 0, so the division gives a
                     // non-finite double rather than an exception.
@@ -301,7 +301,7 @@ namespace DraneTor
                     orderinfos.create_date = "";
                     // Only exchange states "0", "1" and "2" are mapped, to "0", "2" and "-1". Any
                     // other state leaves status at the model's default.
-                    switch ((string)_dO.state.ToString())
+                    switch ((string)_dO.data.state.ToString())
                     {
                         case "0":
                             orderinfos.status = "0";

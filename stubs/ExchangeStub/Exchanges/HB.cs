@@ -52,17 +52,17 @@ namespace ExchangeStub.Exchanges
                     return error.Kind == ErrorKind.UnknownOrder ? Failure("20003", "order not found") : Failure("20004", "order is finished");
                 }
             }).RequireHost(host);
-            // The order's own figures at the top level, its fills in data.
+            // The order's own figures and its fills, all in data.
             app.MapGet("/v1/order/info", (HttpRequest request, long order_id) =>
             {
                 var account = Accounts.Find(request.Query["api_key"]);
                 if (account == null) return InvalidKey();
                 var order = exchange.Find(order_id);
                 if (order == null || order.Owner != account) return Failure("20003", "order not found");
-                return Http.Json(new Dictionary<string, object>
+                return Ok(new Dictionary<string, object>
                 {
-                    ["code"] = "0", ["id"] = order.Id, ["price"] = Http.Num(order.Price), ["amount"] = Http.Num(order.Amount), ["state"] = State(order.State),
-                    ["data"] = new Dictionary<string, object> { ["field-amount"] = Http.Num(order.Filled), ["field-cash-amount"] = Http.Num(order.FilledQuote) },
+                    ["id"] = order.Id, ["price"] = Http.Num(order.Price), ["amount"] = Http.Num(order.Amount), ["state"] = State(order.State),
+                    ["field-amount"] = Http.Num(order.Filled), ["field-cash-amount"] = Http.Num(order.FilledQuote),
                 });
             }).RequireHost(host);
             app.MapGet("/v1/order/list", (HttpRequest request, string symbol) =>
