@@ -15,10 +15,10 @@ namespace Tests
             var resting = api.orderinfo("ltc_usdt", sell.data);
             Assert.Equal(("1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ltc_usdt", buy.data).status);
-            var open = Assert.Single(api.manager.orderlist("ltc_usdt", "1", "", "10"));
-            Assert.Equal((sell.data, "1", "0.5"), (open.order_id, open.status, open.deal_amount));
 
             var bid = api.trade("ltc_usdt", "buy", "90", "1");
+            var open = api.manager.orderlist("ltc_usdt", "1", "", "10");
+            Assert.Equal((2, bid.data, sell.data, "1", "0.5"), (open.Count, open[0].order_id, open[1].order_id, open[1].status, open[1].deal_amount));
             var depth = api.depth("ltc_usdt", "5");
             Assert.Equal((90m, 1m), (depth.bids[0].price, depth.bids[0].amount));
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));

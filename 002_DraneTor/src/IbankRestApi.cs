@@ -543,41 +543,43 @@ namespace DraneTor
                 if (Convert.ToString(tradestr.ToString()).Contains("order_id"))
                 {
 
-                    // Same bracket stripping as in orderinfo, so the result list holds at most one
-                    // order built from the "orders" object.
-                    JObject so = JObject.Parse(tradestr.Replace("[", "").Replace("]", ""));
-                    var status = so["orders"]["status"].ToString();
-                    // Same mapping as orderinfo: exchange 4 becomes 3. An unlisted code is kept
-                    // here as the raw value.
-                    switch (status)
+                    // Each entry of the "orders" array becomes one order of the list.
+                    JObject so = JObject.Parse(tradestr);
+                    foreach (JToken order in so["orders"])
                     {
-                        case "0":
-                            status = "0";
-                            break;
-                        case "1":
-                            status = "1";
-                            break;
-                        case "2":
-                            status = "2";
-                            break;
-                        case "4":
-                            status = "3";
-                            break;
-                        case "-1":
-                            status = "-1";
-                            break;
-                    }
+                        var status = order["status"].ToString();
+                        // Same mapping as orderinfo: exchange 4 becomes 3. An unlisted code is kept
+                        // here as the raw value.
+                        switch (status)
+                        {
+                            case "0":
+                                status = "0";
+                                break;
+                            case "1":
+                                status = "1";
+                                break;
+                            case "2":
+                                status = "2";
+                                break;
+                            case "4":
+                                status = "3";
+                                break;
+                            case "-1":
+                                status = "-1";
+                                break;
+                        }
 
-                    list.Add(new Entity.OrderListModel
-                    {
-                        price = so["orders"]["price"].ToString(),
-                        amount = so["orders"]["amount"].ToString(),
-                        order_id = so["orders"]["order_id"].ToString(),
-                        avg_price = so["orders"]["avg_price"].ToString(),
-                        deal_amount = so["orders"]["deal_amount"].ToString(),
-                        create_date = Convert.ToString(GetTime(so["orders"]["create_time"].ToString())),
-                        status = status,
-                    });
+                        list.Add(new Entity.OrderListModel
+                        {
+                            price = order["price"].ToString(),
+                            amount = order["amount"].ToString(),
+                            order_id = order["order_id"].ToString(),
+                            avg_price = order["avg_price"].ToString(),
+                            deal_amount = order["deal_amount"].ToString(),
+                            create_date = Convert.ToString(GetTime(order["create_time"].ToString())),
+                            status = status,
+                        });
+                    }
 
                     return list;
                 }
