@@ -36,8 +36,8 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "hour1", "60"));
-            Assert.Equal((100m, 100m, 100m, 1m), (candle.open, candle.close, candle.vol, candle.amount));
+            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "day1", "10"));
+            Assert.Equal((System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 * 86400, 100m, 100m, 100m, 1m), (candle.id, candle.open, candle.close, candle.vol, candle.amount));
         }
 
         [Fact]

@@ -465,9 +465,9 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> linelist = new List<KlineInfo>();
-                // The request is fixed at hourly candles, 60 of them, whatever period and limit
-                // are passed in.
-                var tradestr = ibankapi.getkline(symbol, "60", "hour1");
+                // period is the exchange's kline type (min1, min5, min15, min30, hour1, hour4, day1,
+                // week1) and limit the number of candles.
+                var tradestr = ibankapi.getkline(symbol, limit, period);
                 // Each row is read as [time, open, high, low, close, volume].
                 JArray ja = JArray.Parse(tradestr);
                 if (tradestr.Contains("["))
