@@ -32,8 +32,8 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("USDT_LTC", "5min", "10"));
-            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            var candle = Assert.Single(api.get_lineinfo("USDT_LTC", "86400", "10"));
+            Assert.Equal((System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 * 86400, 100m, 100m, 50m, 0.5m), (candle.id, candle.open, candle.close, candle.vol, candle.amount));
         }
 
         [Fact]

@@ -365,7 +365,7 @@ namespace DraneTor
         /// 查询K线趋势
         /// </summary>
         /// <param name="symbol">symbol</param>
-        /// <param name="period">周期：1min 5min 15min 30min 60min 4hour 1day 1week</param>
+        /// <param name="period">周期（秒）：300 900 1800 7200 14400 86400</param>
         /// <param name="limit">返回个数：</param>
         /// <returns></returns>
         public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
@@ -373,9 +373,8 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> list = new List<KlineInfo>();
-                // Only the symbol is sent, so the reply is keyed by each candle's start time in
-                // seconds.
-                var json = poloapi.getKline(symbol);
+                // The reply is keyed by each candle's start time in seconds.
+                var json = poloapi.getKline(symbol, period, limit);
                 //{"1511884500":{"date":1511884500,"high":0.068,"low":0.0678,"open":0.068,"close":0.068,"volume":0,"quoteVolume":0,"weightedAverage":0}
                 JObject joinArray = JObject.Parse(json);
                 // Candles are added in the order the reply lists them, with no sorting.

@@ -76,8 +76,8 @@ namespace PrileDor.Component.Restapi.PoloNiex
             return result;
         }
 
-        //获取K线图数据
-        public string getKline(String symbol)
+        //获取K线图数据 period：300, 900, 1800, 7200, 14400, 86400 秒 limit：条数
+        public string getKline(String symbol, String period, String limit)
         {
             String result = "";
             Hashtable paraskey = new Hashtable();
@@ -85,11 +85,11 @@ namespace PrileDor.Component.Restapi.PoloNiex
 
             try
             {
-                // This requests the last 24 hours of 300-second candles, so up to 288 points.
-                DateTime startTime = DateTime.UtcNow.AddDays(-1);
+                // This requests the candles of the last limit periods, so up to limit points.
+                DateTime startTime = DateTime.UtcNow.AddSeconds(-Convert.ToDouble(period) * Convert.ToDouble(limit));
                 String start = GetTimeStamp(true, startTime);
                 String end = GetTimeStamp(true, DateTime.UtcNow);
-                result = httpGet(apiUrl + @"/public?command=returnChartData&currencyPair="+symbol+"&start="+start+"&end="+end+"&period=300", paraskey, parasvalue);
+                result = httpGet(apiUrl + @"/public?command=returnChartData&currencyPair="+symbol+"&start="+start+"&end="+end+"&period="+period, paraskey, parasvalue);
             }
             catch (Exception e)
             {
