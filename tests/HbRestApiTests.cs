@@ -31,8 +31,8 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1min", "10"));
-            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1day", "10"));
+            Assert.Equal((System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 * 86400, 100m, 100m, 0.5m, 50m), (candle.id, candle.open, candle.close, candle.amount, candle.vol));
 
             var market = api.orderinfo("ltc_usdt", api.trade("ltc_usdt", "sell-market", "95", "0.5").data);
             Assert.Equal(("2", "0.5", "90"), (market.status, market.deal_amount, market.avg_price));

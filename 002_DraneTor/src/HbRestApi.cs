@@ -377,9 +377,9 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> kline = new List<KlineInfo>();
-                // The period and limit arguments are not passed on. Each call requests a fixed
-                // count of "2000" candles.
-                dynamic lineinfo = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(hbapi.getKline(symbol, "2000"));
+                // period (1min, 5min, 15min, 30min, 60min, 1day, 1week) and limit, the number of
+                // candles, are passed on.
+                dynamic lineinfo = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(hbapi.getKline(symbol, period, limit));
                 dynamic zhi = JArray.Parse(lineinfo.data.ToString());
                 // The list only gets filled when the reply holds "data". Otherwise an empty list
                 // comes back, not null.

@@ -34,9 +34,12 @@ namespace PrileDor.Component.Restapi.HB
             return httpRequest(Method.GET, "/market/depth", new SortedDictionary<string, string> { { "symbol", symbol }, { "size", size } }, false);
         }
 
-        public string getKline(string symbol, string size)
+        /// <summary>
+        /// The last size candles of a period: 1min, 5min, 15min, 30min, 60min, 1day or 1week.
+        /// </summary>
+        public string getKline(string symbol, string period, string size)
         {
-            return httpRequest(Method.GET, "/market/kline", new SortedDictionary<string, string> { { "symbol", symbol }, { "size", size } }, false);
+            return httpRequest(Method.GET, "/market/kline", new SortedDictionary<string, string> { { "symbol", symbol }, { "period", period }, { "size", size } }, false);
         }
 
         /// <summary>

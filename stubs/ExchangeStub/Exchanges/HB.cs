@@ -15,9 +15,9 @@ namespace ExchangeStub.Exchanges
                 object Levels(List<Level> levels) => levels.Select(l => new { price = Http.Num(l.Price), volume = Http.Num(l.Amount) });
                 return Ok(new { buy = Levels(bids), sell = Levels(asks) });
             }).RequireHost(host);
-            app.MapGet("/v1/market/kline", (string symbol, int size) =>
+            app.MapGet("/v1/market/kline", (string symbol, string period, int size) =>
             {
-                var candles = exchange.Candles(Markets.Split(symbol).Base, Markets.Split(symbol).Quote, TimeSpan.FromMinutes(1), size);
+                var candles = exchange.Candles(Markets.Split(symbol).Base, Markets.Split(symbol).Quote, Period(period), size);
                 return Ok(candles.Select(c => new object[] { Http.Sec(c.Start), c.Open, c.High, c.Close, c.Low, c.Volume }));
             }).RequireHost(host);
             app.MapPost("/v1/order/place", async (HttpRequest request) =>
@@ -98,6 +98,13 @@ namespace ExchangeStub.Exchanges
         private static IResult Failure(string code, string message) => Http.Json(new { code, detailMsg = message, errorMsg = message });
 
         private static IResult InvalidKey() => Failure("10001", "api_key not found");
+
+        /// <summary>Kline periods: 1min, 5min, 15min, 30min, 60min, 1day, 1week.</summary>
+        private static TimeSpan Period(string period)
+        {
+            var count = int.Parse(new string(period.TakeWhile(char.IsDigit).ToArray()));
+            return period.EndsWith("min") ? TimeSpan.FromMinutes(count) : TimeSpan.FromDays(period.EndsWith("week") ? 7 * count : count);
+        }
 
         /// <summary>"0" open or partly filled, "1" filled, "2" cancelled.</summary>
         private static string State(OrderState state) => state == OrderState.Filled ? "1" : state == OrderState.Cancelled ? "2" : "0";
