@@ -47,6 +47,7 @@ namespace Tests
             Assert.Equal(("-1", "秘钥不存在"), (unknownKey.status, unknownKey.data));
 
             var api = StandIn.Connect("IbankRestApi");
+            api.SetKey("c2VjcmV0", "key-ibankrestapi");
             var poor = api.trade("eth_usdt", "sell", "10", "5000");
             Assert.Equal(("-1", "账户币数量不足"), (poor.status, poor.data));
             Assert.Equal("-1", api.trade("eth_usdt", "bye", "10", "1").status);

@@ -50,10 +50,11 @@ namespace DraneTor
         /// <param name="api_key"></param>
         public void SetKey(string sec_key, string api_key,string extend1="")
         {
-            // Hashtable.Add throws ArgumentException on a duplicate key, so calling SetKey a
-            // second time on the same instance throws here. The exception is not caught.
+            // The table is emptied first, so a second SetKey on the same instance fills it again
+            // instead of throwing on a duplicate key.
             ibankapi = new IBankRestApi(sec_key, api_key);
             //错误码
+            errorKey.Clear();
             errorKey.Add("10000", "内部错误");
             errorKey.Add("10001", "必要参数不能为空");
             errorKey.Add("10002", "验证不通过");
