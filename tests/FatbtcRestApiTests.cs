@@ -10,18 +10,22 @@ namespace Tests
             var api = StandIn.Connect("FatbtcRestApi");
             var sell = api.trade("ltcusdt", "sell", "100", "2");
             var buy = api.trade("ltcusdt", "buy", "101", "0.5");
-            Assert.Equal("0", api.trade("ltcusdt", "buy", "90", "1").status);
+            var bid = api.trade("ltcusdt", "buy", "90", "1");
+            Assert.Equal("0", bid.status);
 
             var ticker = api.ticker("ltcusdt");
             Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
             var depth = api.depth("ltcusdt", "5");
             Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
 
-            // Each fill carries a done_time, which this connector reports as status "1".
+            // A second fill of the resting sell; an order with fills reports status "1", one without "0".
+            Assert.Equal("0", api.trade("ltcusdt", "buy", "100", "0.25").status);
             var resting = api.orderinfo("ltcusdt", sell.data);
-            Assert.Equal(("0.5", "100", "1"), (resting.deal_amount, resting.avg_price, resting.status));
+            Assert.Equal(("0.75", "100", "1"), (resting.deal_amount, resting.avg_price, resting.status));
             var filled = api.orderinfo("ltcusdt", buy.data);
             Assert.Equal(("100", "0.5"), (filled.price, filled.amount));
+            var open = api.orderinfo("ltcusdt", bid.data);
+            Assert.Equal(("0", "0"), (open.status, open.deal_amount));
 
             Assert.Equal("true", api.cancel_order("ltcusdt", sell.data).result);
             var again = api.cancel_order("ltcusdt", sell.data);

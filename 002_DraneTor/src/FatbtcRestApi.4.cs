@@ -16,27 +16,33 @@ namespace DraneTor
             {
                 var info = fatbtcapi.getOrderDetail(symbol,orderid);
                 log.Info("fatbtcapi_orderinfo:" + info);
-                // Every square bracket is stripped before parsing, so a one-element trades array
-                // reads as a plain object and res.trades.price can be reached directly.
-                dynamic res = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(info.Replace("[", "").Replace("]", ""));
-                // Success is judged by the word "success" appearing anywhere in the raw reply
-                // text, not by a parsed field.
-                if (StrHelper.ToString(info.ToString()).Contains("success"))
+                dynamic res = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(info);
+                // Success is judged by the reply's status, 1 for success.
+                if (StrHelper.ToString(res.status) == "1")
                 {
+                    // trades holds the order's fills, none while it is open: the last one gives the
+                    // fields read below, and their volumes add up to the amount dealt.
+                    dynamic trade = null;
+                    decimal volume = 0;
+                    foreach (var item in res.trades)
+                    {
+                        trade = item;
+                        volume += StrHelper.ToDecimal(StrHelper.ToString(item.volume));
+                    }
                     OrderInfoModel msg = new OrderInfoModel
                     {
-                        price = StrHelper.ToString(res.trades.price),
-                        amount = StrHelper.ToString(res.trades.volume),
-                        order_id = StrHelper.ToString(res.trades.o_id),
-                        avg_price = StrHelper.ToString(res.trades.prize),
-                        deal_amount = StrHelper.ToString((res.trades.volume)),
+                        price = StrHelper.ToString(trade?.price),
+                        amount = volume.ToString(),
+                        order_id = StrHelper.ToString(trade?.o_id ?? orderid),
+                        avg_price = StrHelper.ToString(trade?.prize),
+                        deal_amount = volume.ToString(),
                         create_date = StrHelper.ToString(res.time),
                     };
-                    string ss = "0";
-                    // A non-empty done_time is the only signal read; through the switch it becomes
-                    // status "1". Otherwise ss stays "0", no case matches, and status is left
-                    // unset.
-                    if (StrHelper.ToString(res.trades.done_time) != "")
+                    string ss = "1";
+                    // A fill (it has a done_time) makes the order at least partly filled, status
+                    // "1"; without one the order is open, status "0". The fills alone do not tell a
+                    // filled order from a partly filled one.
+                    if (StrHelper.ToString(trade?.done_time) != "")
                     {
                         ss = "2";
                     }
