@@ -27,6 +27,11 @@ namespace Tests
             var open = api.orderinfo("ltcusdt", bid.data);
             Assert.Equal(("0", "0"), (open.status, open.deal_amount));
 
+            var orders = api.manager.orderlist("ltcusdt", "", "1", "10");
+            Assert.Equal(4, orders.Count);
+            var listed = orders.Find(o => o.order_id == sell.data);
+            Assert.Equal(("1", "0.75", "100"), (listed.status, listed.deal_amount, listed.price));
+
             Assert.Equal("true", api.cancel_order("ltcusdt", sell.data).result);
             var again = api.cancel_order("ltcusdt", sell.data);
             Assert.Equal(("false", "ORDER_IS_DONE_OR_CANCELED"), (again.result, again.error));

@@ -30,17 +30,14 @@ namespace DraneTor
                     return null;
                 log.Info(@"fatbtcapi_orderlist:" + res.ToString());
                 List<OrderListModel> list = new List<OrderListModel>();
-                // All square brackets are stripped before parsing, so the orders array and any
-                // brackets inside string values disappear; the reply is then read as a single
-                // object.
-                var jobj = DynamicJson.Parse(res.Replace("[", "").Replace("]", ""));
-                if (res.Contains("success"))
+                var jobj = DynamicJson.Parse(res);
+                if (StrHelper.ToString(jobj.status) == "1")
                 {
                     foreach (var objNode in jobj.orders)
                     {
-                        // Each node is stripped of brackets again and re-parsed, so its fields can
-                        // be read dynamically.
-                        var order = DynamicJson.Parse(Convert.ToString(objNode).Replace("[", "").Replace("]", ""));
+                        // Each node is re-parsed from its text, so its fields can be read
+                        // dynamically.
+                        var order = DynamicJson.Parse(Convert.ToString(objNode));
                         string status = order.status.ToString();
 
                         // Exchange states 1 to 4 map onto the common codes 0, 1, 2 and -1; any
@@ -83,7 +80,7 @@ namespace DraneTor
                 }
                 else
                 {
-                    // Any reply without "success" is logged and returns null.
+                    // Any reply whose status is not 1 is logged and returns null.
                     log.Info(@"fatbtcapi_orderlist:" + res.ToString());
                     return null;
                 }
