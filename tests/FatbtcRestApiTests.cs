@@ -47,6 +47,7 @@ namespace Tests
             var unknownKey = StandIn.Connect("FatbtcRestApi", "no-such-key").trade("ethusdt", "sell", "10", "1");
             Assert.Equal(("-1", "ILLEGAL_API_KEY"), (unknownKey.status, unknownKey.data));
             Assert.Equal("NO_SUFFICIENT_FUNDS", StandIn.Connect("FatbtcRestApi").trade("ethusdt", "sell", "10", "5000").data);
+            Assert.Equal("-1", StandIn.Connect("FatbtcRestApi").trade("ethusdt", "bogus", "10", "1").status);
             Assert.Null(StandIn.Connect("FatbtcRestApi").orderinfo("ethusdt", "999999"));
         }
     }

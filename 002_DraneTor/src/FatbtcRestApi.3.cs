@@ -39,18 +39,15 @@ namespace DraneTor
                         type = "market";
                         tradeType = "sell";
                         break;
-                    // An unknown kind sends an empty order type with side "buy", leaving the
-                    // exchange to reject it.
+                    // An unknown kind sends no order; the catch below returns the failure.
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
                 string order = fatbtcapi.newOrder(tradeType, type, symbol, price, amount);
                 log.Info("fatbtcapi_neworder:" + order);
                 dynamic json = DynamicJson.Parse(order);
-                // Success is judged only by "success" appearing in the reply's msg text, not by
-                // any code field.
-                if (StrHelper.ToString(json.msg).ToString().Contains("success"))
+                // Success is judged by the reply's status, 1 for success.
+                if (StrHelper.ToString(json.status) == "1")
                 {
                     tm.status = "0";
                     tm.data = json.data.ToString();

@@ -21,10 +21,8 @@ namespace DraneTor
                 dynamic obj = BasicManage.DynamicJson.Parse(ret);
                 log.Info("fatbtcapi_cancel_order:" + obj.ToString());
 
-                // The whole serialized reply is searched, so "success" anywhere in it, key or
-                // value, counts as a successful cancel; a reply lacking that text is treated as
-                // failure.
-                if (Common.StrHelper.ToString(obj).ToString().Contains("success"))
+                // The reply's status is 1 when the cancel succeeded; any other reply is a failure.
+                if (Common.StrHelper.ToString(obj.status) == "1")
                 {
 
                     cancelorderinf.result = "true";
