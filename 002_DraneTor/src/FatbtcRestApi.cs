@@ -48,8 +48,8 @@ namespace DraneTor
 
                 }
                 var buytake1 = buylist.OrderByDescending(s => s.price).Take(volume).ToList();
-                o.buy = buylist[0].price.ToString().ToDouble();
-                o.buy_amount = buylist[0].amount.ToString().ToDouble();
+                o.buy = buytake1[0].price.ToString().ToDouble();
+                o.buy_amount = buytake1[0].amount.ToString().ToDouble();
 
                 List<bidsmodel> selllist = new List<bidsmodel>();
                 foreach (var item in data.asks)
@@ -63,8 +63,8 @@ namespace DraneTor
 
                 }
                 var selltake1 = selllist.OrderBy(s => s.price).Take(volume).ToList();
-                o.sell = selllist[0].price.ToString().ToDouble();
-                o.sell_amount = selllist[0].amount.ToString().ToDouble();
+                o.sell = selltake1[0].price.ToString().ToDouble();
+                o.sell_amount = selltake1[0].amount.ToString().ToDouble();
             }
             catch (Exception e)
             {
