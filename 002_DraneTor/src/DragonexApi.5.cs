@@ -18,7 +18,7 @@ namespace DraneTor
             {
                 List<BalanceInfo> lstbalance = new List<BalanceInfo>();
 
-                string restr = dragapi.getAllSymbols();
+                string restr = dragapi.getUserOwn();
 
                 //实现JSON转Object   
                 dynamic resobj= PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(restr);
@@ -36,7 +36,8 @@ namespace DraneTor
                         lstbalance.Add(new BalanceInfo
                         {
                             symbol = item["code"].ToString().ToUpper(),
-                            balance = DraneTor.Common.StrHelper.ToDecimal(item["volume"].ToString()),
+                            // volume is the coin's total, frozen included.
+                            balance = DraneTor.Common.StrHelper.ToDecimal(item["volume"].ToString()) - DraneTor.Common.StrHelper.ToDecimal(item["frozen"].ToString()),
                             frozen = DraneTor.Common.StrHelper.ToDecimal(item["frozen"].ToString())
                         });
                     }

@@ -67,9 +67,17 @@ namespace PrileDor.Component.Restapi.DragonEx
         }
 
         /// <summary>
-        /// The account's coins with their available and frozen volume.
+        /// The exchange's markets, each symbol with its symbol_id.
         /// </summary>
         public string getAllSymbols()
+        {
+            return httpGet("/api/v1/symbol/all/");
+        }
+
+        /// <summary>
+        /// The account's coins, each with its total volume and the part of it frozen.
+        /// </summary>
+        public string getUserOwn()
         {
             return httpPost("/api/v1/user/own/", new JObject());
         }

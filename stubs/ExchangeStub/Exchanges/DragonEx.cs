@@ -73,7 +73,7 @@ namespace ExchangeStub.Exchanges
                 if (Refusal(request, out var account) is { } refusal) return refusal;
                 return Reply(account.Currencies.Select(c => new
                 {
-                    code = c.ToLowerInvariant(), volume = Http.Num(account.AvailableOf(c)), frozen = Http.Num(account.FrozenOf(c)),
+                    code = c.ToLowerInvariant(), volume = Http.Num(account.AvailableOf(c) + account.FrozenOf(c)), frozen = Http.Num(account.FrozenOf(c)),
                 }));
             }).RequireHost(host);
         }
