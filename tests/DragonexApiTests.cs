@@ -36,10 +36,13 @@ namespace Tests
         [Fact]
         public void ExchangeErrorsGiveTheFailureResult()
         {
-            var unknownKey = StandIn.Connect("DragonexApi", "no-such-key").trade("101", "sell", "10", "1");
+            var api = StandIn.Connect("DragonexApi", "no-such-key");
+            var unknownKey = api.trade("101", "sell", "10", "1");
             Assert.Equal(("-1", "密钥无效"), (unknownKey.status, unknownKey.data));
-            var api = StandIn.Connect("DragonexApi");
+            // A second SetKey on the same adapter changes its key.
+            api.SetKey("c2VjcmV0", "key-dragonexapi");
             Assert.Equal("余额不足", api.trade("101", "sell", "10", "5000").data);
+            Assert.Equal("-1", api.trade("101", "bogus", "10", "1").status);
             var cancel = api.cancel_order("101", "999999");
             Assert.Equal(("false", "无内容"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("101", "999999"));

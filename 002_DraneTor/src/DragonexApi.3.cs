@@ -50,9 +50,9 @@ namespace DraneTor
                         type = "market";
                         direction = "sell";
                         break;
+                    // An unknown kind sends no order; the catch below returns the failure.
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
                 string order = "";
                 //下单买

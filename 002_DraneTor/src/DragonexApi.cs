@@ -15,6 +15,7 @@ namespace DraneTor
         {
             // Each call replaces the client, so later requests use the newest credentials.
             dragapi = new DragonExRestApi(sec_key, api_key);
+            errorKey.Clear();
             errorKey.Add("1", "ok");
             errorKey.Add("2", "超时");
             errorKey.Add("3", "网络错误");
