@@ -29,8 +29,9 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("104", "1min", "10"));
-            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            // kline_type 6: day candles, each starting at a day's start.
+            var candle = Assert.Single(api.get_lineinfo("104", "6", "10"));
+            Assert.Equal((100m, 100m, 50m, 0.5m, 0L), (candle.open, candle.close, candle.vol, candle.amount, candle.id % 86400));
         }
 
         [Fact]

@@ -23,9 +23,9 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> lists = new List<KlineInfo>();
-                // The symbol, period and limit parameters are never passed on; the request always
-                // uses the fixed values shown here.
-                string dataresult = dragapi.getMarketKLine(symbol, "0", "2", "10", "1");
+                // From now (st 0) backwards (direction 2): limit candles of the period, given as
+                // DragonEx's kline_type.
+                string dataresult = dragapi.getMarketKLine(symbol, "0", "2", limit, period);
                 dynamic obj = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(dataresult);
                 if (Convert.ToString(obj.ok).ToLower().ToString() == "true")
                 {
