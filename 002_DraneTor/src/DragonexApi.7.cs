@@ -25,21 +25,22 @@ namespace DraneTor
                 // accepted.
                 if (StrHelper.ToString(data.ok).ToLower() == "true")
                 {
-                    // A successful reply without an order_id field still yields null.
+                    // data is a list of the order's rows; a successful reply without an order_id
+                    // field still yields null.
                     if (StrHelper.ToString(result.ToString()).Contains("order_id"))
                     {
                         OrderInfoModel model = new OrderInfoModel();
-                        model.price = StrHelper.ToString(data.data.price);
+                        model.price = StrHelper.ToString(data.data[0].price);
 
-                        model.amount = StrHelper.ToString(data.data.volume);
-                        model.order_id = StrHelper.ToString(data.data.order_id);
+                        model.amount = StrHelper.ToString(data.data[0].volume);
+                        model.order_id = StrHelper.ToString(data.data[0].order_id);
                         // avg_price is filled from the order price, so it matches price.
-                        model.avg_price= StrHelper.ToString(data.data.price);
-                        model.deal_amount= StrHelper.ToString(data.data.trade_volume);
-                        model.create_date= StrHelper.ToString(data.data.timestamp);
+                        model.avg_price= StrHelper.ToString(data.data[0].price);
+                        model.deal_amount= StrHelper.ToString(data.data[0].trade_volume);
+                        model.create_date= StrHelper.ToString(data.data[0].timestamp);
                         // Only statuses 1 to 4 are mapped: 1 becomes "0", 2 stays "2", and 3 and 4
                         // both become "-1". Any other value leaves status unset.
-                        switch (StrHelper.ToString(data.data.status))
+                        switch (StrHelper.ToString(data.data[0].status))
                         {
                             case "1":
                                 model.status = "0";

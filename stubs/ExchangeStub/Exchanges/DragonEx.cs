@@ -66,7 +66,8 @@ namespace ExchangeStub.Exchanges
             {
                 if (Refusal(request, out var account) is { } refusal) return refusal;
                 var order = exchange.Find((long)Http.Dec((await Http.Params(request)).GetValueOrDefault("order_id")));
-                return order == null || order.Owner != account ? Failure(7) : Reply(OrderData(order));
+                // detail2's data is a list, here the order's one row.
+                return order == null || order.Owner != account ? Failure(7) : Reply(new[] { OrderData(order) });
             }).RequireHost(host);
             app.MapPost("/api/v1/user/own/", (HttpRequest request) =>
             {
