@@ -29,17 +29,21 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("104", "1min", "10"));
-            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            // kline_type 6: day candles, each starting at a day's start.
+            var candle = Assert.Single(api.get_lineinfo("104", "6", "10"));
+            Assert.Equal((100m, 100m, 50m, 0.5m, 0L), (candle.open, candle.close, candle.vol, candle.amount, candle.id % 86400));
         }
 
         [Fact]
         public void ExchangeErrorsGiveTheFailureResult()
         {
-            var unknownKey = StandIn.Connect("DragonexApi", "no-such-key").trade("101", "sell", "10", "1");
+            var api = StandIn.Connect("DragonexApi", "no-such-key");
+            var unknownKey = api.trade("101", "sell", "10", "1");
             Assert.Equal(("-1", "密钥无效"), (unknownKey.status, unknownKey.data));
-            var api = StandIn.Connect("DragonexApi");
+            // A second SetKey on the same adapter changes its key.
+            api.SetKey("c2VjcmV0", "key-dragonexapi");
             Assert.Equal("余额不足", api.trade("101", "sell", "10", "5000").data);
+            Assert.Equal("-1", api.trade("101", "bogus", "10", "1").status);
             var cancel = api.cancel_order("101", "999999");
             Assert.Equal(("false", "无内容"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("101", "999999"));
