@@ -47,6 +47,7 @@ namespace Tests
             var rejected = api.trade("eth_usdt", "sell", "10", "5000");
             Assert.Equal(("10010", "10010"), (rejected.status, rejected.data));
             Assert.Equal("-1", api.trade("eth_usdt", "stop", "10", "1").status);
+            Assert.Null(api.orderinfo("eth_usdt", "999999"));
         }
     }
 }

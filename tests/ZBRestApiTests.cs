@@ -46,6 +46,7 @@ namespace Tests
             var api = StandIn.Connect("ZBRestApi");
             Assert.Equal("10010", api.trade("eth_qc", "sell", "10", "5000").status);
             Assert.Equal("-1", api.trade("eth_qc", "stop", "10", "1").status);
+            Assert.Null(api.orderinfo("eth_qc", "999999"));
         }
     }
 }

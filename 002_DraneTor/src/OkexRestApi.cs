@@ -175,10 +175,8 @@ namespace DraneTor
                 OrderInfoModel s = new OrderInfoModel();
                 if (json.IsDefined("error_code"))
                 {
-                    // An error response is retried by calling this method again with the same
-                    // arguments and no delay, until a response without error_code arrives or an
-                    // exception ends it.
-                    return orderinfo(symbol, orderid);
+                    // An error response (logged above) gives null, like any other failure.
+                    return null;
                 }
                 else
                 {

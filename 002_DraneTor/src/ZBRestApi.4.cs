@@ -40,10 +40,8 @@ namespace DraneTor
             }
             log.Error("zb_orderinfo:" + zbData.ToString());
 
-            // An error reply has a "code" field and leads to a fresh query with the same
-            // arguments. There is no limit on retries, so a persistent error repeats the call
-            // indefinitely.
-            return orderinfo(symbol, orderid);
+            // An error reply has a "code" field and gives null to the caller.
+            return null;
 
             }catch(Exception ex){
                 // Any parse or field failure returns null to the caller.
