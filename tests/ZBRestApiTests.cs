@@ -11,10 +11,12 @@ namespace Tests
             var sell = api.trade("ltc_qc", "sell", "100", "2");
             var buy = api.trade("ltc_qc", "buy", "101", "0.5");
             var bid = api.trade("ltc_qc", "buy", "90", "1");
-            Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
+            var low = api.trade("ltc_qc", "buy", "80", "1");
+            Assert.Equal(("0", "0", "0", "0"), (sell.status, buy.status, bid.status, low.status));
 
+            Assert.Single(api.depth("ltc_qc", "1").bids);
             var depth = api.depth("ltc_qc", "5");
-            Assert.Equal((90m, 1m), (depth.bids[0].price, depth.bids[0].amount));
+            Assert.Equal((90m, 1m, 80m), (depth.bids[0].price, depth.bids[0].amount, depth.bids[1].price));
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
             var ticker = api.ticker("ltc_qc");
             Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
@@ -26,7 +28,7 @@ namespace Tests
 
             var cancel = api.cancel_order("ltc_qc", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
-            Assert.Equal("true", api.cancel_order("ltc_qc", bid.data).result);
+            Assert.Equal(("true", "true"), (api.cancel_order("ltc_qc", bid.data).result, api.cancel_order("ltc_qc", low.data).result));
             Assert.Equal("-1", api.orderinfo("ltc_qc", sell.data).status);
 
             var balances = api.get_balance();

@@ -27,8 +27,8 @@ namespace DraneTor
             {
                 DepthModel model = new DepthModel();
                 string result = "";
-                string redisKey = "ibankapi_depth:"+ symbol;
-                // A cached copy, stored by symbol alone, skips the exchange call entirely.
+                string redisKey = "zbapi_depth:"+ symbol + ":" + site;
+                // A cached copy, stored by symbol and site, skips the exchange call entirely.
                 string cache = RedisCommon.GetDepth(redisKey);
                 if (!string.IsNullOrEmpty(cache))
                 {
