@@ -11,23 +11,26 @@ namespace Tests
             var sell = api.trade("ETH-USDT", "sell", "100", "2");
             var buy = api.trade("ETH-USDT", "buy", "101", "0.5");
             var bid = api.trade("ETH-USDT", "buy", "99", "1");
-            Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
+            var low = api.trade("ETH-USDT", "buy", "98", "1");
+            Assert.Equal(("0", "0", "0", "0"), (sell.status, buy.status, bid.status, low.status));
 
+            Assert.Single(api.depth("ETH-USDT", "1").bids);
             var depth = api.depth("ETH-USDT", "5");
-            Assert.Equal((99m, 1m), (depth.bids[0].price, depth.bids[0].amount));
+            Assert.Equal((99m, 1m, 98m), (depth.bids[0].price, depth.bids[0].amount, depth.bids[1].price));
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
             var ticker = api.ticker("ETH-USDT");
             Assert.Equal((99d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
-            // The connector maps the exchange's "part_filled" to "-1".
             var resting = api.orderinfo("ETH-USDT", sell.data);
-            Assert.Equal(("-1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
+            Assert.Equal(("1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ETH-USDT", buy.data).status);
-            Assert.Equal("0", api.orderinfo("ETH-USDT", bid.data).status);
+            var open = api.orderinfo("ETH-USDT", bid.data);
+            Assert.Equal(("0", "0"), (open.status, open.avg_price));
 
             var cancel = api.cancel_order("ETH-USDT", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
-            Assert.Equal("true", api.cancel_order("ETH-USDT", bid.data).result);
+            Assert.Equal("-1", api.orderinfo("ETH-USDT", sell.data).status);
+            Assert.Equal(("true", "true"), (api.cancel_order("ETH-USDT", bid.data).result, api.cancel_order("ETH-USDT", low.data).result));
 
             var balances = api.get_balance();
             Assert.Equal((1000m, 0m), StandIn.Holding(balances, "ETH"));

@@ -100,10 +100,9 @@ namespace DraneTor
             {
                 DepthModel model = new DepthModel();
                 string result = "";
-                string redisKey = "coinallapi_depth_" + symbol;
-                // The depth cache is keyed only by symbol, not by site. A cached entry written for
-                // one depth size is reused for any later request, and the Take(count) below can
-                // only trim it, never extend it.
+                // The depth cache is keyed by symbol and site, so a cached entry serves only a
+                // request for the same depth size.
+                string redisKey = "coinallapi_depth_" + symbol + "_" + site;
                 string value = RedisCommon.GetDepth(redisKey);
                 if (!string.IsNullOrEmpty(value))
                 {
@@ -310,13 +309,12 @@ namespace DraneTor
                     model.price = result.price.ToString();
                     model.amount = result.size.ToString();
                     model.order_id = result.order_id.ToString();
-                    // The average price is executed_value divided by filled_size. With nothing
-                    // filled, dividing a double by zero gives NaN or infinity rather than
-                    // throwing, and that result is what gets converted to a string.
-                    model.avg_price = StrHelper.ToString(StrHelper.ToDouble(result.executed_value.ToString()) / StrHelper.ToDouble(result.filled_size.ToString()));
+                    // The average price is executed_value divided by filled_size; with nothing
+                    // filled it is 0.
+                    model.avg_price = StrHelper.ToString(StrHelper.ToDouble(result.filled_size.ToString()) > 0 ? StrHelper.ToDouble(result.executed_value.ToString()) / StrHelper.ToDouble(result.filled_size.ToString()) : 0);
                     model.deal_amount = result.filled_size.ToString();
                     model.create_date = "";
-                    // Only open, done and part_filled are mapped. Any other status leaves
+                    // open, done, part_filled and cancelled are mapped. Any other status leaves
                     // model.status at its default, so callers cannot tell an unmapped state from
                     // an unset one.
                     switch ((string)result.status.ToString())
@@ -328,6 +326,9 @@ namespace DraneTor
                             model.status = "2";
                             break;
                         case "part_filled":
+                            model.status = "1";
+                            break;
+                        case "cancelled":
                             model.status = "-1";
                             break;
                     }

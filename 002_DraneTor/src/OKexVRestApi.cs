@@ -78,10 +78,9 @@ namespace DraneTor
             {
                 DepthModel md = new DepthModel();
                 string jsonstr = "";
-                // The cache key depends only on the symbol, not on site. A cached body fetched
-                // with one site value can serve a request for another, and Take(iSite) below then
-                // trims it.
-                string key = "okexapi_depth_" + symbol;
+                // The cache key holds the symbol and site, so a cached body serves only a request
+                // for the same number of levels.
+                string key = "okexapi_depth_" + symbol + "_" + site;
                 string cachedata = RedisCommon.GetDepth(key);
                 // An empty cached value counts as a miss, so the API is called again.
                 if (!string.IsNullOrEmpty(cachedata))
@@ -275,13 +274,13 @@ namespace DraneTor
                     md.amount = json.size.ToString();
                     md.order_id = json.order_id.ToString();
                     // The average fill price is executed value over filled size, for example 150
-                    // over 3 gives 50.
-                    md.avg_price = StrHelper.ToString(StrHelper.ToDouble(json.executed_value.ToString()) / StrHelper.ToDouble(json.filled_size.ToString()));
+                    // over 3 gives 50; with nothing filled it is 0.
+                    md.avg_price = StrHelper.ToString(StrHelper.ToDouble(json.filled_size.ToString()) > 0 ? StrHelper.ToDouble(json.executed_value.ToString()) / StrHelper.ToDouble(json.filled_size.ToString()) : 0);
                     md.deal_amount = json.filled_size.ToString();
                     // The reply fields read here carry no creation date, so it is left blank.
                     md.create_date = "";
 
-                    ///订单状态 0 等待成交 挂单中 2 交易完成 -1 订单取消
+                    ///订单状态 0 等待成交 挂单中 1 部分成交 2 交易完成 -1 订单取消
                     switch (json.status.ToString())
                     {
                         case "open":
@@ -291,6 +290,9 @@ namespace DraneTor
                             md.status = "2";
                             break;
                         case "part_filled":
+                            md.status = "1";
+                            break;
+                        case "cancelled":
                             md.status = "-1";
                             break;
                         default:
