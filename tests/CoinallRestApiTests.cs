@@ -36,8 +36,7 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
-            var candle = Assert.Single(api.get_lineinfo("LTC-USDT", "1min", "10"));
-            Assert.Equal((100m, 100m, 100m, 100m, 0.5m, 50m), (candle.open, candle.high, candle.low, candle.close, candle.amount, candle.vol));
+            OKexVRestApiTests.CandlesFollowThePeriod(api, "LTC-USDT");
         }
 
         [Fact]

@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using DraneTor;
 using Xunit;
 
 namespace Tests
@@ -36,8 +39,22 @@ namespace Tests
             Assert.Equal((1000m, 0m), StandIn.Holding(balances, "ETH"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
-            var candle = Assert.Single(api.get_lineinfo("ETH-USDT", "1min", "10"));
-            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+            CandlesFollowThePeriod(api, "ETH-USDT");
+        }
+
+        /// <summary>
+        /// After a trade at 100, two more on symbol, 97 then 102, in the next minute: two one-minute
+        /// candles but one daily candle. CoinAll runs the same v3 API, so its test uses this too.
+        /// </summary>
+        internal static void CandlesFollowThePeriod(ServerRestApi api, string symbol)
+        {
+            Thread.Sleep(60500 - DateTime.UtcNow.Second * 1000 - DateTime.UtcNow.Millisecond);
+            Assert.Equal(("0", "0"), (api.trade(symbol, "sell", "97", "1").status, api.trade(symbol, "sell", "102", "1").status));
+            Assert.Equal("0", api.trade(symbol, "buy", "102", "2").status);
+            var minutes = api.get_lineinfo(symbol, "60", "10");
+            Assert.Equal((2, 97m, 102m, 100m), (minutes.Count, minutes[0].open, minutes[0].close, minutes[1].open));
+            var day = Assert.Single(api.get_lineinfo(symbol, "86400", "10"));
+            Assert.Equal((100m, 102m, 97m, 102m, 2.5m, 255m), (day.open, day.high, day.low, day.close, day.amount, day.vol));
         }
 
         [Fact]

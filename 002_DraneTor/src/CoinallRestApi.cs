@@ -401,7 +401,7 @@ namespace DraneTor
         ///k线数据查询
         /// </summary>
         /// <param name="symbol">交易对:eth_btc</param>
-        /// <param name="period">周期：1min, 3min, 5min, 15min, 30min, 60min, 1day, 3day, 1week, 1hour, 2hour, 4hour, 6hour, 12hour</param>
+        /// <param name="period">周期（秒）：60, 180, 300, 900, 1800, 3600, 7200, 14400, 21600, 43200, 86400, 604800</param>
         /// <param name="limit">获取数量1=50</param>
         /// <returns></returns>
         public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
@@ -410,9 +410,8 @@ namespace DraneTor
             {
                 List<KlineInfo> models = new List<KlineInfo>();
 
-                // The window is always the last 30 minutes in UTC, whatever period is given, and
-                // period itself is never passed to the call.
-                string result = coinallapi.getCandles(symbol, DateTime.UtcNow.AddMinutes(-30), DateTime.UtcNow, limit);
+                // The window in UTC spans limit candles of period seconds.
+                string result = coinallapi.getCandles(symbol, period, DateTime.UtcNow.AddSeconds(-Convert.ToDouble(period) * Convert.ToDouble(limit)), DateTime.UtcNow, limit);
                 JArray array = JArray.Parse(result);
                 if (array.Count > 0)
                 {
@@ -421,10 +420,10 @@ namespace DraneTor
                         models.Add(new KlineInfo
                         {
                             id = Convert.ToInt32(0),
-                            open = StrHelper.ToDecimal(item[3].ToString()),
+                            open = StrHelper.ToDecimal(item[1].ToString()),
                             close = StrHelper.ToDecimal(item[4].ToString()),
                             high = StrHelper.ToDecimal(item[2].ToString()),
-                            low = StrHelper.ToDecimal(item[1].ToString()),
+                            low = StrHelper.ToDecimal(item[3].ToString()),
                             vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[4].ToString()),
                             amount = StrHelper.ToDecimal(item[5].ToString()),
 

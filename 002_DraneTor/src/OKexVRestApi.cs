@@ -379,9 +379,9 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> md = new List<KlineInfo>();
-                // The candle window is always the last 30 minutes in UTC, and limit caps how many
-                // candles come back.
-                var jsonstr = okexapi.getCandles(symbol, DateTime.UtcNow.AddMinutes(-30), DateTime.UtcNow, limit);
+                // period is the candle length in seconds (60, 3600, 86400, ...); the window in UTC
+                // spans limit candles of it, and limit caps how many come back.
+                var jsonstr = okexapi.getCandles(symbol, period, DateTime.UtcNow.AddSeconds(-Convert.ToDouble(period) * Convert.ToDouble(limit)), DateTime.UtcNow, limit);
                 //[["2018-01-31T08:49:00.000Z","4",2,3,0.579,1.33,5],} 
                 //日期 开 高 低 收 可交易币数量 主交易币数量 计价币数量
                 JArray json = JArray.Parse(jsonstr);
@@ -390,7 +390,7 @@ namespace DraneTor
                 {
                     foreach (var item in json)
                     {
-                        md.Add(new KlineInfo { id = Convert.ToInt32(0), open = StrHelper.ToDecimal(item[3].ToString()), close = StrHelper.ToDecimal(item[0].ToString()), high = StrHelper.ToDecimal(item[1].ToString()), low = StrHelper.ToDecimal(item[2].ToString()), vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[0].ToString()), amount = StrHelper.ToDecimal(item[5].ToString()) });
+                        md.Add(new KlineInfo { id = Convert.ToInt32(0), open = StrHelper.ToDecimal(item[1].ToString()), close = StrHelper.ToDecimal(item[4].ToString()), high = StrHelper.ToDecimal(item[2].ToString()), low = StrHelper.ToDecimal(item[3].ToString()), vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[4].ToString()), amount = StrHelper.ToDecimal(item[5].ToString()) });
                     }
                 }
 

@@ -7,9 +7,6 @@ namespace ExchangeStub.Exchanges
     {
         private static readonly Exchange exchange = new();
 
-        public static void Map(WebApplication app) =>
-            // The candle row as CoinAll sends it: time, low, high, open, close, volume.
-            Okex.MapV3(app, "www.coinall.com", exchange, c => new[]
-                { Okex.Iso(c.Start), Http.Num(c.Low), Http.Num(c.High), Http.Num(c.Open), Http.Num(c.Close), Http.Num(c.Volume) });
+        public static void Map(WebApplication app) => Okex.MapV3(app, "www.coinall.com", exchange);
     }
 }

@@ -101,12 +101,11 @@ namespace ExchangeStub.Exchanges
                     account.Currencies.ToDictionary(c => c.ToLowerInvariant(), c => Http.Num(amount(c)));
                 return Http.Json(new { info = new { funds = new { free = Funds(account.AvailableOf), freezed = Funds(account.FrozenOf) } }, result = true });
             }).RequireHost(host);
-            // The v3 candle row as OKEx sends it: close, high, low, open, time, volume.
-            MapV3(app, host, exchange, c => new[] { Http.Num(c.Close), Http.Num(c.High), Http.Num(c.Low), Http.Num(c.Open), Iso(c.Start), Http.Num(c.Volume) });
+            MapV3(app, host, exchange);
         }
 
-        /// <summary>The spot API v3 endpoints on host, trading on exchange; candle gives one candle's row.</summary>
-        internal static void MapV3(WebApplication app, string host, Exchange exchange, Func<Candle, object[]> candle)
+        /// <summary>The spot API v3 endpoints on host, trading on exchange.</summary>
+        internal static void MapV3(WebApplication app, string host, Exchange exchange)
         {
             app.MapGet("/api/spot/v3/instruments/{instrument}/book", async (HttpRequest request, string instrument) =>
             {
@@ -124,8 +123,10 @@ namespace ExchangeStub.Exchanges
                     DateTimeStyles.AdjustToUniversal, out var time) ? time : otherwise;
                 var (start, end) = (Time("start", DateTime.MinValue), Time("end", DateTime.MaxValue));
                 var granularity = TimeSpan.FromSeconds(p.ContainsKey("granularity") ? (double)Http.Dec(p["granularity"]) : 60);
+                // Newest first, each row time, open, high, low, close, volume.
                 return Http.Json(exchange.Candles(baseCurrency, quote, granularity, (int)Http.Dec(p.GetValueOrDefault("limit")))
-                    .Where(c => c.Start + granularity > start && c.Start <= end).Reverse().Select(candle));
+                    .Where(c => c.Start + granularity > start && c.Start <= end).Reverse()
+                    .Select(c => new[] { Iso(c.Start), Http.Num(c.Open), Http.Num(c.High), Http.Num(c.Low), Http.Num(c.Close), Http.Num(c.Volume) }));
             }).RequireHost(host);
             app.MapPost("/api/spot/v3/orders", async (HttpRequest request) =>
             {
