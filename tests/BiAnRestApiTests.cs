@@ -10,13 +10,13 @@ namespace Tests
             var api = StandIn.Connect("BiAnRestApi");
             var sell = api.trade("LTCUSDT", "sell", "100", "2");
             var buy = api.trade("LTCUSDT", "buy", "101", "0.5");
-            Assert.Equal("0", sell.status);
-            Assert.Equal("0", buy.status);
+            var bid = api.trade("LTCUSDT", "buy", "99", "1");
+            Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
 
             var depth = api.depth("LTCUSDT", "5");
-            Assert.Empty(depth.bids);
-            Assert.Equal(100m, depth.asks[0].price);
-            Assert.Equal(1.5m, depth.asks[0].amount);
+            Assert.Equal((99m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
+            var ticker = api.ticker("LTCUSDT"); // within 10 seconds of depth, each from its own cache entry
+            Assert.Equal((99d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
             var resting = api.orderinfo("LTCUSDT", sell.data);
             Assert.Equal(("1", "0.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
@@ -25,6 +25,7 @@ namespace Tests
             var cancel = api.cancel_order("LTCUSDT", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
             Assert.Equal("-1", api.orderinfo("LTCUSDT", sell.data).status);
+            Assert.Equal("true", api.cancel_order("LTCUSDT", bid.data).result);
 
             var balances = api.get_balance();
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));

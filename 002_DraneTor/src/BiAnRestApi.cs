@@ -40,9 +40,7 @@ namespace DraneTor
                 TickerModel tickerInfo = new TickerModel();
                 //先判断redis
                 var key = "bian_ticker_" + symbol;
-                // A cached value is returned as it is, with no fresh exchange call. The same key
-                // is also written by depth with the raw order-book text, so what is read here
-                // depends on which method stored it.
+                // A cached value is returned as it is, with no fresh exchange call.
                 var redisstr = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(redisstr))
                 {
@@ -79,7 +77,7 @@ namespace DraneTor
             {
                 string result = "";
                 //先判断redis
-                var key = "bian_ticker_" + symbol;
+                var key = "bian_depth_" + symbol;
                 var redisstr = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(redisstr))
                 {
@@ -87,10 +85,9 @@ namespace DraneTor
                 }
                 else
                 {
-                    // Each reply is read from and cached under the same "bian_ticker_" key that
-                    // ticker uses, so whichever method fills the key first decides what the other
-                    // reads. The ",[]" removal drops empty trailing elements from the raw text
-                    // before it is parsed.
+                    // The raw book is cached under its own "bian_depth_" key, apart from the
+                    // ticker that ticker caches. The ",[]" removal drops empty trailing elements
+                    // from the raw text before it is parsed.
                     result = bianrest.getdepth(symbol, "20").Replace(",[]", "");
                     RedisCommon.SetDepth(key, result);
                 }
