@@ -462,11 +462,11 @@ namespace PrileDor.Component.Restapi.BiAn
                     hashkeys.Add("2", "recvWindow");
                     hashvalues.Add("recvWindow", recvWindow);
                 }
-                param = param + "&timestamp=" + timeStamp ?? "";
+                param = (param + "&timestamp=" + timeStamp).TrimStart('&');
                 hashkeys.Add("3", "timestamp");
                 hashvalues.Add("timestamp", timeStamp);
-                // When symbol is empty, param starts with the recvWindow or timestamp pair, and
-                // the signature is computed over that string as it stands.
+                // When symbol is empty, the leading separator is trimmed, so the signed string
+                // starts with the recvWindow or timestamp pair as the sent query does.
                 string signature = GenerateSignature(secretKey, param);
                 hashkeys.Add("4", "signature");
                 hashvalues.Add("signature", signature);
@@ -514,7 +514,7 @@ namespace PrileDor.Component.Restapi.BiAn
                     hashkeys.Add("4", "recvWindow");
                     hashvalues.Add("recvWindow", recvWindow);
                 }
-                param = param + "&timestamp=" + timeStamp ?? "";
+                param = (param + "&timestamp=" + timeStamp).TrimStart('&');
                 hashkeys.Add("5", "timestamp");
                 hashvalues.Add("timestamp", timeStamp);
                 string signature = GenerateSignature(secretKey, param);
@@ -546,10 +546,11 @@ namespace PrileDor.Component.Restapi.BiAn
                     hashkeys.Add("1", "recvWindow");
                     hashvalues.Add("recvWindow", recvWindow);
                 }
-                param = param + "&timestamp=" + timeStamp ?? "";
+                param = (param + "&timestamp=" + timeStamp).TrimStart('&');
                 hashkeys.Add("2", "timestamp");
                 hashvalues.Add("timestamp", timeStamp);
-                // param holds only recvWindow and timestamp here, and timestamp is always present.
+                // param holds only recvWindow and timestamp here, and timestamp is always present;
+                // without recvWindow it starts with the timestamp pair, as the sent query does.
                 string signature = GenerateSignature(secretKey, param);
                 hashkeys.Add("3", "signature");
                 hashvalues.Add("signature", signature);
@@ -597,7 +598,7 @@ namespace PrileDor.Component.Restapi.BiAn
                     hashkeys.Add("4", "recvWindow");
                     hashvalues.Add("recvWindow", recvWindow);
                 }
-                param = param + "&timestamp=" + timeStamp ?? "";
+                param = (param + "&timestamp=" + timeStamp).TrimStart('&');
                 hashkeys.Add("5", "timestamp");
                 hashvalues.Add("timestamp", timeStamp);
                 string signature = GenerateSignature(secretKey, param);
@@ -641,8 +642,9 @@ namespace PrileDor.Component.Restapi.BiAn
                 request.AddHeader("content-type", "application/x-www-form-urlencoded");
                 // paraskey maps a position key ("1", "2", ...) to a parameter name, and parasvalue
                 // maps that name to its value. Both tables have to be filled together, one entry
-                // each per parameter.
-                foreach (string key in paraskey.Keys)
+                // each per parameter. The parameters go out in position order, the order they
+                // were signed in.
+                foreach (string key in new SortedList(paraskey).Keys)
                 {
                     // RestSharp adds a GET parameter to the query string.
                     request.AddParameter(paraskey[key].ToString(), parasvalue[paraskey[key]]);

@@ -1,9 +1,15 @@
 // The stand-in for the exchanges' servers: Binance (api.binance.com), the endpoints that
-// PrileDor.Component.Restapi.BiAn.BinanceRestApi calls, the API key read from X-MBX-APIKEY.
+// PrileDor.Component.Restapi.BiAn.BinanceRestApi calls, the API key read from X-MBX-APIKEY. Signed
+// endpoints check the signature as Binance documents it, with the secret that the tests use.
+using System.Security.Cryptography;
+using System.Text;
+
 namespace ExchangeStub.Exchanges
 {
     public static class Binance
     {
+        private const string Secret = "c2VjcmV0";
+
         private static readonly Exchange exchange = new();
 
         public static void Map(WebApplication app)
@@ -30,9 +36,10 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapPost("/api/v3/order", async (HttpRequest request) =>
             {
-                var p = await Http.Params(request);
                 var account = Accounts.Find(request.Headers["X-MBX-APIKEY"]);
                 if (account == null) return InvalidKey();
+                if (!await Signed(request)) return InvalidSignature();
+                var p = await Http.Params(request);
                 var (baseCurrency, quote) = Markets.Split(p["symbol"]);
                 try
                 {
@@ -51,9 +58,10 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapGet("/api/v3/order", async (HttpRequest request) =>
             {
-                var p = await Http.Params(request);
                 var account = Accounts.Find(request.Headers["X-MBX-APIKEY"]);
                 if (account == null) return InvalidKey();
+                if (!await Signed(request)) return InvalidSignature();
+                var p = await Http.Params(request);
                 var order = exchange.Find((long)Http.Dec(p.GetValueOrDefault("orderId")));
                 if (order == null || order.Owner != account) return Error(-2013, "Order does not exist.");
                 return Http.Json(new
@@ -66,9 +74,10 @@ namespace ExchangeStub.Exchanges
             }).RequireHost(host);
             app.MapDelete("/api/v3/order", async (HttpRequest request) =>
             {
-                var p = await Http.Params(request);
                 var account = Accounts.Find(request.Headers["X-MBX-APIKEY"]);
                 if (account == null) return InvalidKey();
+                if (!await Signed(request)) return InvalidSignature();
+                var p = await Http.Params(request);
                 try
                 {
                     var order = exchange.Cancel(account, (long)Http.Dec(p.GetValueOrDefault("orderId")));
@@ -79,10 +88,11 @@ namespace ExchangeStub.Exchanges
                     return Error(-2011, "Unknown order sent.");
                 }
             }).RequireHost(host);
-            app.MapGet("/api/v3/account", (HttpRequest request) =>
+            app.MapGet("/api/v3/account", async (HttpRequest request) =>
             {
                 var account = Accounts.Find(request.Headers["X-MBX-APIKEY"]);
                 if (account == null) return InvalidKey();
+                if (!await Signed(request)) return InvalidSignature();
                 return Http.Json(new
                 {
                     makerCommission = 0, takerCommission = 0, canTrade = true, updateTime = Http.Ms(DateTime.UtcNow),
@@ -94,6 +104,23 @@ namespace ExchangeStub.Exchanges
         private static IResult Error(int code, string msg, int status = 400) => Http.Json(new { code, msg }, status);
 
         private static IResult InvalidKey() => Error(-2015, "Invalid API-key, IP, or permissions for action.", 401);
+
+        private static IResult InvalidSignature() => Error(-1022, "Signature for this request is not valid.");
+
+        /// <summary>
+        /// Whether the last parameter, signature, is the hex HMAC-SHA256 of the query string and the
+        /// body, as sent, before it.
+        /// </summary>
+        private static async Task<bool> Signed(HttpRequest request)
+        {
+            request.EnableBuffering();
+            var text = request.QueryString.Value?.TrimStart('?') + await new StreamReader(request.Body).ReadToEndAsync();
+            request.Body.Position = 0;
+            var at = text.LastIndexOf("&signature=", StringComparison.Ordinal);
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Secret));
+            return at > 0 && Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(text[..at])))
+                .Equals(text[(at + "&signature=".Length)..], StringComparison.OrdinalIgnoreCase);
+        }
 
         private static string Status(OrderState state) => state switch
         {
