@@ -100,10 +100,9 @@ namespace DraneTor
             {
                 DepthModel model = new DepthModel();
                 string result = "";
-                string redisKey = "coinallapi_depth_" + symbol;
-                // The depth cache is keyed only by symbol, not by site. A cached entry written for
-                // one depth size is reused for any later request, and the Take(count) below can
-                // only trim it, never extend it.
+                // The depth cache is keyed by symbol and site, so a cached entry serves only a
+                // request for the same depth size.
+                string redisKey = "coinallapi_depth_" + symbol + "_" + site;
                 string value = RedisCommon.GetDepth(redisKey);
                 if (!string.IsNullOrEmpty(value))
                 {
@@ -310,13 +309,12 @@ namespace DraneTor
                     model.price = result.price.ToString();
                     model.amount = result.size.ToString();
                     model.order_id = result.order_id.ToString();
-                    // The average price is executed_value divided by filled_size. With nothing
-                    // filled, dividing a double by zero gives NaN or infinity rather than
-                    // throwing, and that result is what gets converted to a string.
-                    model.avg_price = StrHelper.ToString(StrHelper.ToDouble(result.executed_value.ToString()) / StrHelper.ToDouble(result.filled_size.ToString()));
+                    // The average price is executed_value divided by filled_size; with nothing
+                    // filled it is 0.
+                    model.avg_price = StrHelper.ToString(StrHelper.ToDouble(result.filled_size.ToString()) > 0 ? StrHelper.ToDouble(result.executed_value.ToString()) / StrHelper.ToDouble(result.filled_size.ToString()) : 0);
                     model.deal_amount = result.filled_size.ToString();
                     model.create_date = "";
-                    // Only open, done and part_filled are mapped. Any other status leaves
+                    // open, done, part_filled and cancelled are mapped. Any other status leaves
                     // model.status at its default, so callers cannot tell an unmapped state from
                     // an unset one.
                     switch ((string)result.status.ToString())
@@ -328,6 +326,9 @@ namespace DraneTor
                             model.status = "2";
                             break;
                         case "part_filled":
+                            model.status = "1";
+                            break;
+                        case "cancelled":
                             model.status = "-1";
                             break;
                     }
@@ -400,7 +401,7 @@ namespace DraneTor
         ///k线数据查询
         /// </summary>
         /// <param name="symbol">交易对:eth_btc</param>
-        /// <param name="period">周期：1min, 3min, 5min, 15min, 30min, 60min, 1day, 3day, 1week, 1hour, 2hour, 4hour, 6hour, 12hour</param>
+        /// <param name="period">周期（秒）：60, 180, 300, 900, 1800, 3600, 7200, 14400, 21600, 43200, 86400, 604800</param>
         /// <param name="limit">获取数量1=50</param>
         /// <returns></returns>
         public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
@@ -409,9 +410,8 @@ namespace DraneTor
             {
                 List<KlineInfo> models = new List<KlineInfo>();
 
-                // The window is always the last 30 minutes in UTC, whatever period is given, and
-                // period itself is never passed to the call.
-                string result = coinallapi.getCandles(symbol, DateTime.UtcNow.AddMinutes(-30), DateTime.UtcNow, limit);
+                // The window in UTC spans limit candles of period seconds.
+                string result = coinallapi.getCandles(symbol, period, DateTime.UtcNow.AddSeconds(-Convert.ToDouble(period) * Convert.ToDouble(limit)), DateTime.UtcNow, limit);
                 JArray array = JArray.Parse(result);
                 if (array.Count > 0)
                 {
@@ -420,10 +420,10 @@ namespace DraneTor
                         models.Add(new KlineInfo
                         {
                             id = Convert.ToInt32(0),
-                            open = StrHelper.ToDecimal(item[3].ToString()),
+                            open = StrHelper.ToDecimal(item[1].ToString()),
                             close = StrHelper.ToDecimal(item[4].ToString()),
                             high = StrHelper.ToDecimal(item[2].ToString()),
-                            low = StrHelper.ToDecimal(item[1].ToString()),
+                            low = StrHelper.ToDecimal(item[3].ToString()),
                             vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[4].ToString()),
                             amount = StrHelper.ToDecimal(item[5].ToString()),
 

@@ -78,10 +78,9 @@ namespace DraneTor
             {
                 DepthModel md = new DepthModel();
                 string jsonstr = "";
-                // The cache key depends only on the symbol, not on site. A cached body fetched
-                // with one site value can serve a request for another, and Take(iSite) below then
-                // trims it.
-                string key = "okexapi_depth_" + symbol;
+                // The cache key holds the symbol and site, so a cached body serves only a request
+                // for the same number of levels.
+                string key = "okexapi_depth_" + symbol + "_" + site;
                 string cachedata = RedisCommon.GetDepth(key);
                 // An empty cached value counts as a miss, so the API is called again.
                 if (!string.IsNullOrEmpty(cachedata))
@@ -275,13 +274,13 @@ namespace DraneTor
                     md.amount = json.size.ToString();
                     md.order_id = json.order_id.ToString();
                     // The average fill price is executed value over filled size, for example 150
-                    // over 3 gives 50.
-                    md.avg_price = StrHelper.ToString(StrHelper.ToDouble(json.executed_value.ToString()) / StrHelper.ToDouble(json.filled_size.ToString()));
+                    // over 3 gives 50; with nothing filled it is 0.
+                    md.avg_price = StrHelper.ToString(StrHelper.ToDouble(json.filled_size.ToString()) > 0 ? StrHelper.ToDouble(json.executed_value.ToString()) / StrHelper.ToDouble(json.filled_size.ToString()) : 0);
                     md.deal_amount = json.filled_size.ToString();
                     // The reply fields read here carry no creation date, so it is left blank.
                     md.create_date = "";
 
-                    ///订单状态 0 等待成交 挂单中 2 交易完成 -1 订单取消
+                    ///订单状态 0 等待成交 挂单中 1 部分成交 2 交易完成 -1 订单取消
                     switch (json.status.ToString())
                     {
                         case "open":
@@ -291,6 +290,9 @@ namespace DraneTor
                             md.status = "2";
                             break;
                         case "part_filled":
+                            md.status = "1";
+                            break;
+                        case "cancelled":
                             md.status = "-1";
                             break;
                         default:
@@ -377,9 +379,9 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> md = new List<KlineInfo>();
-                // The candle window is always the last 30 minutes in UTC, and limit caps how many
-                // candles come back.
-                var jsonstr = okexapi.getCandles(symbol, DateTime.UtcNow.AddMinutes(-30), DateTime.UtcNow, limit);
+                // period is the candle length in seconds (60, 3600, 86400, ...); the window in UTC
+                // spans limit candles of it, and limit caps how many come back.
+                var jsonstr = okexapi.getCandles(symbol, period, DateTime.UtcNow.AddSeconds(-Convert.ToDouble(period) * Convert.ToDouble(limit)), DateTime.UtcNow, limit);
                 //[["2018-01-31T08:49:00.000Z","4",2,3,0.579,1.33,5],} 
                 //日期 开 高 低 收 可交易币数量 主交易币数量 计价币数量
                 JArray json = JArray.Parse(jsonstr);
@@ -388,7 +390,7 @@ namespace DraneTor
                 {
                     foreach (var item in json)
                     {
-                        md.Add(new KlineInfo { id = Convert.ToInt32(0), open = StrHelper.ToDecimal(item[3].ToString()), close = StrHelper.ToDecimal(item[0].ToString()), high = StrHelper.ToDecimal(item[1].ToString()), low = StrHelper.ToDecimal(item[2].ToString()), vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[0].ToString()), amount = StrHelper.ToDecimal(item[5].ToString()) });
+                        md.Add(new KlineInfo { id = Convert.ToInt32(0), open = StrHelper.ToDecimal(item[1].ToString()), close = StrHelper.ToDecimal(item[4].ToString()), high = StrHelper.ToDecimal(item[2].ToString()), low = StrHelper.ToDecimal(item[3].ToString()), vol = StrHelper.ToDecimal(item[5].ToString()) * StrHelper.ToDecimal(item[4].ToString()), amount = StrHelper.ToDecimal(item[5].ToString()) });
                     }
                 }
 
