@@ -47,6 +47,8 @@ namespace Tests
             Assert.Equal(("-1", "api_key错误"), (unknownKey.status, unknownKey.data));
             var api = StandIn.Connect("CoinWRestApi");
             Assert.Equal(("-1", "余额不足"), (api.trade("ETH_USDT", "sell", "10", "5000").status, api.trade("ETH_USDT", "sell", "10", "5000").data));
+            var unknownType = api.trade("ETH_USDT", "stop", "10", "1");
+            Assert.Equal(("-1", "下单异常！"), (unknownType.status, unknownType.data));
             var cancel = api.cancel_order("ETH_USDT", "999999");
             Assert.Equal(("false", "委托单不存在"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("ETH_USDT", "999999"));

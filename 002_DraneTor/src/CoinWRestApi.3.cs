@@ -38,8 +38,7 @@ namespace DraneTor
                         buysell = "sell";
                         break;
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
                 string retstr = "";
                 // The exchange takes the side as a code: "0" for buy, "1" for sell.
