@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -36,8 +37,13 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("LTC_USDT", "1min", "10"));
+            var candle = Assert.Single(api.get_lineinfo("LTC_USDT", "60", "10"));
             Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+            // A second trade over a second later: two one-second candles, one daily candle.
+            Thread.Sleep(1100);
+            api.trade("LTC_USDT", "sell", "100", "1");
+            api.trade("LTC_USDT", "buy", "100", "1");
+            Assert.Equal((2, 1), (api.get_lineinfo("LTC_USDT", "1", "10").Count, api.get_lineinfo("LTC_USDT", "86400", "10").Count));
         }
 
         [Fact]

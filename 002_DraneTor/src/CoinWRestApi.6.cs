@@ -16,7 +16,7 @@ namespace DraneTor
       try
       {
         List<Entity.KlineInfo> lineResult = new List<Entity.KlineInfo>();
-        string apiResult = coinwapi.getKline(symbol, "60");
+        string apiResult = coinwapi.getKline(symbol, period);
         dynamic dynamicobj = DynamicJson.Parse(apiResult);
         dynamic dataArray = JArray.Parse(Convert.ToString(dynamicobj.data));
         // Records are built only when the text of data contains "["; otherwise an empty list is
@@ -29,7 +29,7 @@ namespace DraneTor
             // is close times amount, so close 2 and amount 10 give vol 20.
             lineResult.Add(new Entity.KlineInfo()
             {
-              id = Convert.ToInt32(item[0].ToString()),
+              id = Convert.ToInt64(item[0].ToString()),
               open = StrHelper.ToDecimal(item[1].ToString()),
               close = StrHelper.ToDecimal(item[4].ToString()),
               high = StrHelper.ToDecimal(item[2].ToString()),
@@ -44,8 +44,8 @@ namespace DraneTor
       catch (Exception ex)
       {
          log.Error("coinwapi_get_lineinfo:" + ex.Message);
-         // Null means failure, such as bad JSON or a time too large for Int32. An empty list means
-         // no data.
+         // Null means failure, such as bad JSON or a time that is not a whole number. An empty list
+         // means no data.
          return null;
       }
     }

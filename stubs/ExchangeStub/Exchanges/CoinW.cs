@@ -21,9 +21,9 @@ namespace ExchangeStub.Exchanges
                         object Levels(List<Level> levels) => levels.Select(l => new { price = Http.Num(l.Price), amount = Http.Num(l.Amount) });
                         return Reply("获取深度数据", new { date = Http.Sec(DateTime.UtcNow), asks = Levels(asks), bids = Levels(bids) });
                     case "kline":
-                        // The candles come as the text of a JSON array: time (seconds), open, high, low, close, volume.
+                        // The candles come as the text of a JSON array: time (milliseconds), open, high, low, close, volume.
                         var candles = exchange.Candles(baseCurrency, quote, TimeSpan.FromSeconds((double)Http.Dec(p.GetValueOrDefault("step"))));
-                        return Reply("获取K线数据", JsonSerializer.Serialize(candles.Select(c => new object[] { Http.Sec(c.Start), c.Open, c.High, c.Low, c.Close, c.Volume })));
+                        return Reply("获取K线数据", JsonSerializer.Serialize(candles.Select(c => new object[] { Http.Ms(c.Start), c.Open, c.High, c.Low, c.Close, c.Volume })));
                 }
                 var account = Accounts.Find(p.GetValueOrDefault("api_key"));
                 if (account == null) return Failure("api_key错误");
