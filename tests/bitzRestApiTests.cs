@@ -39,6 +39,13 @@ namespace Tests
 
             var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m), (candle.open, candle.close, candle.amount));
+
+            // Market orders: a sell of an amount at any price, a buy of price times amount in quote.
+            api.trade("ltc_usdt", "buy", "95", "1");
+            api.trade("ltc_usdt", "sell", "105", "1");
+            var marketSell = api.orderinfo("ltc_usdt", api.trade("ltc_usdt", "sell_market", "0", "1").data);
+            var marketBuy = api.orderinfo("ltc_usdt", api.trade("ltc_usdt", "buy_market", "52.5", "1").data);
+            Assert.Equal(("2", "1", "2", "0.5"), (marketSell.status, marketSell.deal_amount, marketBuy.status, marketBuy.deal_amount));
         }
 
         [Fact]
@@ -50,6 +57,8 @@ namespace Tests
             var api = StandIn.Connect("bitzRestApi");
             var tooMuch = api.trade("eth_usdt", "sell", "10", "5000");
             Assert.Equal(("-1", "资产不足"), (tooMuch.status, tooMuch.data));
+            var unknownType = api.trade("eth_usdt", "stop", "10", "1");
+            Assert.Equal(("-1", "下单异常！"), (unknownType.status, unknownType.data));
             Assert.Null(api.orderinfo("eth_usdt", "999999"));
             var cancel = api.cancel_order("eth_usdt", "999999");
             Assert.Equal(("false", "参数错误"), (cancel.result, cancel.error));

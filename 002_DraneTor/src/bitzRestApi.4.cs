@@ -24,8 +24,7 @@ namespace DraneTor
             TradeModel result = new TradeModel();
             try
             {
-                // The side defaults to "1" (buy), so a type not matched below still sends side
-                // "1".
+                // The side starts at "1" (buy); a type not matched below throws and sends nothing.
                 string side = "1";//交易方向，1买,2卖
                 //（market：市价交易，limit：限价交易）
                 switch (type)
@@ -41,16 +40,17 @@ namespace DraneTor
                     case "buy_market":
                         type = "market";
                         side = "1";
+                        // A market buy spends a quote total: price times amount.
+                        amount = (StrHelper.ToDecimal(price) * StrHelper.ToDecimal(amount)).ToString();
                         break;
                     case "sell_market":
                         type = "market";
                         side = "2";
                         break;
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
-                string msg = Bitzapi.newOrder(symbol, side, price, amount);
+                string msg = Bitzapi.newOrder(symbol, side, price, amount, type);
                 // An empty response returns null instead of a TradeModel, so callers must check
                 // for null as well as status.
                 if (msg == "")

@@ -44,11 +44,17 @@ namespace PrileDor.Component.Restapi.BitZ
             return HttpGet(apiUrl + "Market/kline", "symbol=" + symbol + "&resolution=" + resolution + "&size=" + size);
         }
 
-        //限价下单 type: 1=买, 2=卖
-        public string newOrder(string symbol, string type, string price, string number)
+        //下单 type: 1=买, 2=卖; orderType: limit, or market (number is then the total: quote to spend on a buy, quantity of a sell)
+        public string newOrder(string symbol, string type, string price, string number, string orderType)
         {
             Dictionary<string, string> paras = new Dictionary<string, string>();
             paras.Add("type", type);
+            if (orderType == "market")
+            {
+                paras.Add("total", number);
+                paras.Add("symbol", symbol);
+                return HttpPost(apiUrl + "Trade/MarketTrade", paras);
+            }
             paras.Add("price", price);
             paras.Add("number", number);
             paras.Add("symbol", symbol);

@@ -43,17 +43,21 @@ namespace ExchangeStub.Exchanges
                     resolution = p["resolution"], symbol = p["symbol"], size = candles.Count,
                 });
             }).RequireHost(host);
-            app.MapPost("/Trade/addEntrustSheet", async (HttpRequest request) =>
+            // addEntrustSheet places a limit order (price, number); MarketTrade a market order of total: the quote
+            // to spend on a buy, the quantity of a sell.
+            app.MapPost("/Trade/{action:regex(^(addEntrustSheet|MarketTrade)$)}", async (HttpRequest request, string action) =>
             {
                 var p = await Http.Params(request);
                 var account = Accounts.Find(p.GetValueOrDefault("apiKey"));
                 if (account == null) return Error(-300069, "api_key不合法");
                 if (p.GetValueOrDefault("type") != "1" && p.GetValueOrDefault("type") != "2") return Error(-200037, "交易方向错误");
                 var (baseCurrency, quote) = Markets.Split(p["symbol"]);
+                var market = action == "MarketTrade";
+                var total = Http.Dec(p.GetValueOrDefault("total"));
                 try
                 {
-                    var order = exchange.Place(account, baseCurrency, quote, p["type"] == "1" ? Side.Buy : Side.Sell,
-                        Http.Dec(p.GetValueOrDefault("price")), Http.Dec(p.GetValueOrDefault("number")));
+                    var order = exchange.Place(account, baseCurrency, quote, p["type"] == "1" ? Side.Buy : Side.Sell, Http.Dec(p.GetValueOrDefault("price")),
+                        market ? (p["type"] == "2" ? total : 0) : Http.Dec(p.GetValueOrDefault("number")), market, market && p["type"] == "1" ? total : 0);
                     return Reply(Item(order));
                 }
                 catch (ExchangeError error) when (error.Kind == ErrorKind.InsufficientBalance)
