@@ -17,9 +17,9 @@ namespace DraneTor
 
             try
             {
-                // A non-empty value is read as milliseconds since the epoch. An empty or
-                // non-numeric value makes long.Parse throw, so the epoch text is returned instead.
-                dt = timestamp.Length == 0 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp));
+                // Ten digits are seconds; any other length is read as milliseconds. A non-numeric
+                // value makes long.Parse throw, so the epoch text is returned instead.
+                dt = timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp));
 
             }
             catch (Exception)
@@ -34,12 +34,9 @@ namespace DraneTor
         {
             decimal numData = 0.0M;
 
-            // Only texts with an uppercase "E" are parsed; any other input returns 0.
-            // NumberStyles.Float accepts the exponent, so "1.5E-5" gives 0.000015.
-            if (strData.Contains("E"))
-            {
-                numData = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form, so "1.5E-5"
+            // gives 0.000015.
+            numData = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
 
             return numData;
         }

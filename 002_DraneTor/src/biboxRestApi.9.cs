@@ -50,14 +50,9 @@ namespace DraneTor
         {
 
             decimal result = 0.0m;
-            // Only strings containing an uppercase "E" are parsed; anything else, including plain
-            // decimals, yields 0.
-            if (strData.Contains("E"))
-            {
-                // NumberStyles.Float accepts the exponent, so "1.5E-05" becomes 0.000015.
-                result = Convert.ToDecimal(Decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form, so "1.5E-05"
+            // becomes 0.000015.
+            result = Convert.ToDecimal(Decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return result;
         }
 

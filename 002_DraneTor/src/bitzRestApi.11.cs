@@ -19,9 +19,8 @@ namespace DraneTor
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             try
             {
-                // The seconds branch runs only for an empty string, where Convert.ToInt64 throws,
-                // so any non-empty value is read as milliseconds.
-                if (timestamp.Length == 0)
+                // Ten digits are seconds; any other length is read as milliseconds.
+                if (timestamp.Length == 10)
                     ret = startTime.AddSeconds(
                         Convert.ToInt64(timestamp));
                 else
@@ -44,11 +43,8 @@ namespace DraneTor
         public decimal ChangeDataToD(string strData)
         {
             decimal retData = 0.0m;
-            // Strings without an uppercase "E" return 0, not their numeric value.
-            if (strData.Contains("E"))
-            {
-                retData = Convert.ToDecimal(System.Decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form.
+            retData = Convert.ToDecimal(System.Decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return retData;            //接口返回decimal类型
         }
 

@@ -46,7 +46,7 @@ namespace DraneTor
             DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             try
             {
-                unixStart = timestamp.Length == 0 ? dtStart.AddSeconds(long.Parse(timestamp)) :
+                unixStart = timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) :
                                          dtStart.AddMilliseconds(long.Parse(timestamp));
             }
             catch (Exception)
@@ -69,11 +69,8 @@ namespace DraneTor
 
             decimal decUsd = 0.0m;
 
-            // 判断是否含有科学计数法
-            if (strData.Contains("E"))
-            {
-                decUsd = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form.
+            decUsd = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return decUsd;
         }
         #endregion

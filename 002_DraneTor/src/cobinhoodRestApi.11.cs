@@ -13,13 +13,11 @@ namespace DraneTor
         Logger log = LogManager.GetCurrentClassLogger();
         Dictionary<string, string> errorKey = new Dictionary<string, string>();
         /// <summary>
-        /// Only strings containing "E" are parsed; any other input returns 0.
+        /// Plain decimals and either exponent form are parsed.
         /// </summary>
         public decimal ChangeDataToD(String strData){
             decimal ret = 0.0M;
-            if(strData.Contains("E")){
-                ret = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            ret = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return ret;
         }
 
@@ -27,7 +25,7 @@ namespace DraneTor
             var result = DateTime.MinValue;
             DateTime OriginalTimeZone = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             try{
-                if(timestamp.Length == 0){
+                if(timestamp.Length == 10){
                     result = OriginalTimeZone.AddSeconds(long.Parse(timestamp));
                 }else{
                     result = OriginalTimeZone.AddMilliseconds(long.Parse(timestamp));
