@@ -39,6 +39,10 @@ namespace Tests
 
             var candle = Assert.Single(api.get_lineinfo("LTC_USDT", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m), (candle.open, candle.close, candle.vol));
+            // The cached book is kept per size asked for.
+            api.trade("LTC_USDT", "sell", "110", "1");
+            api.trade("LTC_USDT", "sell", "111", "1");
+            Assert.Equal((1, 2), (api.depth("LTC_USDT", "1").asks.Count, api.depth("LTC_USDT", "2").asks.Count));
         }
 
         [Fact]

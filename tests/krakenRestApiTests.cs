@@ -38,6 +38,10 @@ namespace Tests
 
             var candle = Assert.Single(api.get_lineinfo("LTCUSD", "1", "10"));
             Assert.Equal((100m, 100m, 100m, 100m), (candle.open, candle.high, candle.low, candle.close));
+            // The cached book is kept per size asked for.
+            api.trade("LTCUSD", "sell", "110", "1");
+            api.trade("LTCUSD", "sell", "111", "1");
+            Assert.Equal((1, 2), (api.depth("LTCUSD", "1").asks.Count, api.depth("LTCUSD", "2").asks.Count));
         }
 
         [Fact]

@@ -22,9 +22,9 @@ namespace DraneTor
             {
                 DepthModel dm = new DepthModel();
                 string html_str = "";
-                // The cache key holds only the symbol, so a cached response is reused for any site
-                // value and the Take calls below trim it to size.
-                string key = "BiBoxapi_depth:" + symbol;
+                // The cache key holds the symbol and the site, since site sets how many levels the
+                // reply holds.
+                string key = "BiBoxapi_depth:" + symbol + ":" + site;
                 var value = RedisCommon.GetDepth(key);
 
                 if (!string.IsNullOrEmpty(value))

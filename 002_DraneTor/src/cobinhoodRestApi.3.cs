@@ -17,9 +17,9 @@ namespace DraneTor
             {
                 DepthModel model = new DepthModel();
                 string result = "";
-                // The cache key holds only the symbol, so a cached depth is reused whatever site
-                // is passed.
-                string strKey = $"Cobinhoodapi_depth:{symbol}";
+                // The cache key holds the symbol and the site, since site sets how many levels the
+                // reply holds.
+                string strKey = $"Cobinhoodapi_depth:{symbol}:{site}";
                 string resultRedis = RedisCommon.GetDepth(strKey);
                 if (!string.IsNullOrEmpty(resultRedis))
                 {

@@ -23,9 +23,9 @@ namespace DraneTor
             try
             {
                 string s = "";
-                // One cache entry per symbol, so every site value shares the same cached raw
-                // response.
-                string rediskey = "Krakenapi_depth:" + symbol;
+                // One cache entry per symbol and site, since site sets how many levels the reply
+                // holds.
+                string rediskey = "Krakenapi_depth:" + symbol + ":" + site;
                 string sr = RedisCommon.GetDepth(rediskey);
                 if (!string.IsNullOrEmpty(sr))
                 {
