@@ -45,7 +45,8 @@ namespace Tests
             Assert.Equal("10010", api.trade("ethusdt", "sell", "10", "5000").status);
             Assert.Equal("-1", api.trade("ethusdt", "stop", "10", "1").status);
             Assert.Null(api.orderinfo("ethusdt", "999999"));
-            Assert.Equal("false", api.cancel_order("ethusdt", "999999").result);
+            var cancel = api.cancel_order("ethusdt", "999999");
+            Assert.Equal(("false", "record invalid"), (cancel.result, cancel.error));
         }
     }
 }

@@ -58,6 +58,8 @@ namespace DraneTor
                     for (var i = 0; i < 20; i++)
                     {
                         var orderinfo_ = orderinfo(symbol, orderid);
+                        // A failed status lookup (null) is tried again on the next pass.
+                        if (orderinfo_ == null) continue;
                         if (orderinfo_.status == "0" || orderinfo_.status == "1"||orderinfo_.status=="5")
                         {
                             Data =  DynamicJson.Parse(huobirest.submitcancel(orderid));
@@ -81,10 +83,9 @@ namespace DraneTor
                         }
                     }
                     cancel_model.result = "false";
-                    // After a failed retry loop or an early break, the error holds the Data field
-                    // of the last cancel response. If the first response had no Data, this throws
-                    // and the catch returns the exception message instead.
-                    cancel_model.error = Data.data.ToString();
+                    // After a failed retry loop or an early break, the error holds the err-msg of
+                    // the last cancel response.
+                    cancel_model.error = Data["err-msg"].ToString();
                     return cancel_model;
                 }
             }
