@@ -32,9 +32,11 @@ namespace DraneTor
             // unexpected failure, "-2" no usable account, "10010" insufficient balance.
             TradeModel tm = new TradeModel();
 
+            try
+            {
             #region 获取币对精度
             // The precision list is loaded once and reused by later calls; it is only fetched
-            // again while it is still empty.
+            // again while it is still empty, and it is kept only once every entry has been read.
             if (symbolslist == null || symbolslist.Count == 0)
             {
                 string symbolinfo =  huobirest.getsymbols();
@@ -46,6 +48,7 @@ namespace DraneTor
                 }
                 JObject jsonbj = JObject.Parse(symbolinfo);
                 JArray jsonObj = JArray.Parse(jsonbj["data"].ToString());
+                List<HBsymbols> loaded = new List<HBsymbols>();
                 foreach (JToken item in jsonObj)
                 {
                     HBsymbols sl = new HBsymbols();
@@ -57,8 +60,9 @@ namespace DraneTor
                     // The lookup key joins base and quote currency, e.g. "btc" + "usdt" gives
                     // "btcusdt", matching the symbol argument format.
                     sl.symbol = item["base-currency"].ToString() + item["quote-currency"].ToString();
-                    symbolslist.Add(sl);
+                    loaded.Add(sl);
                 }
+                symbolslist = loaded;
             }
             HBsymbols hbsymbols = symbolslist.FirstOrDefault(s => s.symbol == symbol);
             // An unknown symbol is not rejected: price and amount are then sent without rounding.
@@ -69,8 +73,6 @@ namespace DraneTor
             }
             #endregion
 
-            try
-            {
                 #region 类型转换
                 switch (type)
                 {
