@@ -33,8 +33,9 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((1000000m, 0m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("LTC-USDT", "30min", "60"));
-            Assert.Equal((100m, 100m, 50m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            // A daily candle starts at midnight (UTC).
+            var candle = Assert.Single(api.get_lineinfo("LTC-USDT", "1day", "60"));
+            Assert.Equal((100m, 100m, 50m, 0.5m, 0L), (candle.open, candle.close, candle.vol, candle.amount, candle.id % 86400000));
         }
 
         [Fact]

@@ -20,12 +20,12 @@ namespace DraneTor
         /// Returns null on an empty body, on a reported failure or on any exception, so callers
         /// must check for null.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string resolution)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
         {
             try
             {
                 List<KlineInfo> list = new List<KlineInfo>();
-                string s = Kucoinapi.getkline(symbol, "30min", "60");
+                string s = Kucoinapi.getkline(symbol, period, limit);
                 if (s == "")
                 {
                     return null;
