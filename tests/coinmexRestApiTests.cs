@@ -29,14 +29,18 @@ namespace Tests
             var cancel = api.cancel_order("ltc_usdt", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
             Assert.Equal("true", api.cancel_order("ltc_usdt", bid.data).result);
+            // The book read above is served from the cache for ten seconds.
+            Assert.Equal(90m, api.depth("ltc_usdt", "5").bids[0].price);
             Assert.Equal("-1", api.orderinfo("ltc_usdt", sell.data).status);
 
             var balances = api.get_balance();
             Assert.Equal((10000m, 0m), balances.Where(b => b.symbol == "LTC").Select(b => (b.balance, b.frozen)).Single());
             Assert.Equal((1000000m, 0m), balances.Where(b => b.symbol == "USDT").Select(b => (b.balance, b.frozen)).Single());
 
-            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "day", "10"));
+            // A one-minute candle starts within the last minute or two.
+            var candle = Assert.Single(api.get_lineinfo("ltc_usdt", "1min", "10"));
             Assert.Equal((100m, 100m, 100m, 100m), (candle.open, candle.close, candle.high, candle.low));
+            Assert.InRange(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - candle.id, 0, 120000);
         }
 
         [Fact]

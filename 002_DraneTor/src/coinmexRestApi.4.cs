@@ -21,7 +21,7 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> klines = new List<KlineInfo>();
-                string res_kline = coinmexapi.getkline(symbol, "day");
+                string res_kline = coinmexapi.getkline(symbol, period);
                 // Parsing runs before the "[" check, so a malformed response is caught and logged
                 // rather than returned.
                 var dynamicres_kline = DynamicJson.Parse(res_kline);
