@@ -36,8 +36,10 @@ namespace Tests
             Assert.Equal((10000m, 0m), balances.Where(b => b.symbol == "ltc").Select(b => (b.balance, b.frozen)).Single());
             Assert.Equal((1000000m, 0m), balances.Where(b => b.symbol == "usdt").Select(b => (b.balance, b.frozen)).Single());
 
-            var candle = Assert.Single(api.get_lineinfo("ltcusdt", "1day", "2"));
+            // A one-minute candle starts within the last minute or two.
+            var candle = Assert.Single(api.get_lineinfo("ltcusdt", "1min", "10"));
             Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.vol, candle.amount));
+            Assert.InRange(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - candle.id, 0, 120);
         }
 
         [Fact]

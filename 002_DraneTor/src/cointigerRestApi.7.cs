@@ -23,9 +23,7 @@ namespace DraneTor
                 // If the success response holds no candles, the method returns this empty list
                 // rather than null.
                 List<KlineInfo> datalist = new List<KlineInfo>();
-                // The request always asks for daily candles and a limit of two, whatever period
-                // and limit the caller passes.
-                var resulttemp = cointigerapi.getkline(symbol, "1day", "2");
+                var resulttemp = cointigerapi.getkline(symbol, period, limit);
                 dynamic resultobj = DynamicJson.Parse(resulttemp);
                 // Only a code of "0" counts as success. Any other code is logged with the raw
                 // response text.
