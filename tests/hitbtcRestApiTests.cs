@@ -37,6 +37,12 @@ namespace Tests
 
             var candle = Assert.Single(api.get_lineinfo("LTCUSD", "D1", "60"));
             Assert.Equal((100m, 100m, 100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.high, candle.low, candle.vol, candle.amount));
+            // One more trade in the next minute: two one-minute candles, the last one of them at 102.
+            System.Threading.Thread.Sleep(60000 - (int)(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 60000));
+            api.trade("LTCUSD", "sell", "102", "1");
+            api.trade("LTCUSD", "buy", "102", "1");
+            Assert.Equal(2, api.get_lineinfo("LTCUSD", "M1", "10").Count);
+            Assert.Equal(102m, Assert.Single(api.get_lineinfo("LTCUSD", "M1", "1")).close);
         }
 
         [Fact]

@@ -349,9 +349,7 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> result = new List<KlineInfo>();
-                // The period and limit arguments are not used. The request is always 60 daily (D1)
-                // candles for the symbol.
-                string ret = hitbtcapi.getkline(symbol, "D1", "60");
+                string ret = hitbtcapi.getkline(symbol, period, limit);
                 dynamic dy_ret = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(ret);
                 if (!ret.Contains("error"))
 
