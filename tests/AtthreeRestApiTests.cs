@@ -28,8 +28,9 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((999910m, 90m), StandIn.Holding(balances, "USDT"));
 
-            var candle = Assert.Single(api.get_lineinfo("ltcusdt", "1min", "10"));
-            Assert.Equal((100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.amount, candle.vol));
+            // An hourly candle starts on the hour.
+            var candle = Assert.Single(api.get_lineinfo("ltcusdt", "60", "10"));
+            Assert.Equal((100m, 100m, 0.5m, 50m, 0L), (candle.open, candle.close, candle.amount, candle.vol, candle.id % 3600));
         }
 
         [Fact]

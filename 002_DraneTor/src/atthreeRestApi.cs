@@ -358,8 +358,7 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> models = new List<KlineInfo>();
-                // Period is not passed on, so the interval is whatever getKline uses.
-                string _temp = attapi.getKline(symbol, limit);
+                string _temp = attapi.getKline(symbol, period, limit);
                 JObject jsonObject = JObject.Parse(_temp);
                 if (StrHelper.ToString(jsonObject["msg"]).ToLower() == "suc")
                 {

@@ -34,11 +34,11 @@ namespace PrileDor.Component.Restapi.AtThree
         }
 
         /// <summary>
-        /// One-minute candles of a market, the last size of them.
+        /// Candles of a market, period minutes each (1, 5, 15, 30, 60, ...), the last size of them.
         /// </summary>
-        public string getKline(string symbol, string size)
+        public string getKline(string symbol, string period, string size)
         {
-            return httpRequest(Method.GET, "/get_records", new SortedDictionary<string, string> { { "symbol", symbol }, { "period", "1" }, { "size", size } });
+            return httpRequest(Method.GET, "/get_records", new SortedDictionary<string, string> { { "symbol", symbol }, { "period", period }, { "size", size } });
         }
 
         /// <summary>
