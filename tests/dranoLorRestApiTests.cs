@@ -8,6 +8,8 @@ namespace Tests
         public void TradesAreMatchedAndReadBack()
         {
             var api = StandIn.Connect("dranoLorRestApi");
+            // No order yet: the exchange answers that it knows no such market, and that answer is not cached.
+            Assert.Null(api.depth("ltc_usdt", "5"));
             var sell = api.trade("ltc_usdt", "sell", "100", "2");
             var buy = api.trade("ltc_usdt", "buy", "101", "0.5");
             Assert.Equal("0", api.trade("ltc_usdt", "buy", "90", "1").status);

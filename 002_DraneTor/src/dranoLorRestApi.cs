@@ -87,9 +87,9 @@ namespace DraneTor
                     // Twenty levels are always requested. A site value above 20 can therefore
                     // never return more than 20 levels per side.
                     res = coinapi.getDepth(symbol, "20");
-                    // The raw reply is stored even when it is empty, so later calls still take the
-                    // cache path.
-                    RedisCommon.SetDepth(cache_key, res);
+                    // Only a reply that holds data.bids is stored, so an error reply is not served
+                    // from the cache.
+                    if (res != "" && JObject.Parse(res)["data"]?["bids"] != null) RedisCommon.SetDepth(cache_key, res);
                 }
                 log.Error("coinapi_depthx:" + res);
                 if (res == "")

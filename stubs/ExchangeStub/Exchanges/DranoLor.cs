@@ -5,6 +5,8 @@ namespace ExchangeStub.Exchanges
     public static class DranoLor
     {
         private static readonly Exchange exchange = new(11978801);
+        // The markets that orders have been placed in; depth of any other symbol is an error.
+        private static readonly HashSet<(string Base, string Quote)> markets = new();
 
         public static void Map(WebApplication app)
         {
@@ -26,6 +28,7 @@ namespace ExchangeStub.Exchanges
                             },
                         });
                     case "getDepth":
+                        lock (markets) if (!markets.Contains((baseCurrency, quote))) return Failure("10005", "symbol error");
                         var (bids, asks) = exchange.Depth(baseCurrency, quote, (int)Http.Dec(p.GetValueOrDefault("count")));
                         object Levels(List<Level> levels) => levels.Select(l => new[] { Http.Num(l.Price), Http.Num(l.Amount) });
                         return Reply(new { bids = Levels(bids), asks = Levels(asks) });
@@ -39,6 +42,7 @@ namespace ExchangeStub.Exchanges
                         case "NewOrder":
                             var placed = exchange.Place(account, baseCurrency, quote, p["type"] == "buy" ? Side.Buy : Side.Sell,
                                 Http.Dec(p["price"]), Http.Dec(p["amount"]));
+                            lock (markets) markets.Add((baseCurrency, quote));
                             return Reply(new { order_id = placed.Id.ToString() });
                         case "getOrderInfo":
                             var order = exchange.Find((long)Http.Dec(p.GetValueOrDefault("orderid")));
