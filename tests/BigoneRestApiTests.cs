@@ -11,7 +11,7 @@ namespace Tests
             var sell = api.trade("LTC-USDT", "sell", "100", "2");
             var buy = api.trade("LTC-USDT", "buy", "101", "0.5");
             Assert.Equal(("0", "0"), (sell.status, buy.status));
-            // Four more levels on each side: the ticker reads the fifth level of the book.
+            // Four more levels on each side: the ticker reads the best level of the book.
             for (var i = 1; i <= 4; i++)
             {
                 Assert.Equal("0", api.trade("LTC-USDT", "sell", (100 + i).ToString(), "1").status);
@@ -25,7 +25,7 @@ namespace Tests
             Assert.Equal((1.5m, 2m), (depth.asks[0].amount, depth.bids[4].amount));
 
             var ticker = api.ticker("LTC-USDT");
-            Assert.Equal((95d, 2d, 104d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((99d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
             Assert.Equal("2", api.orderinfo("LTC-USDT", buy.data).status);
 
@@ -45,6 +45,7 @@ namespace Tests
             var low = api.trade("ETH-USDT", "sell", "10", "5000");
             Assert.Equal(("10010", "Insufficient balance"), (low.status, low.data));
             Assert.Equal("-1", api.trade("ETH-USDT", "stop", "10", "1").status);
+            Assert.Null(api.ticker("BTC-USDT"));
             var cancel = api.cancel_order("ETH-USDT", "999999");
             Assert.Equal(("false", "Order not found or already closed"), (cancel.result, cancel.error));
         }

@@ -11,7 +11,7 @@ namespace Tests
             var sell = api.trade("ltcusdt", "sell", "100", "2");
             var buy = api.trade("ltcusdt", "buy", "101", "0.5");
             Assert.Equal("0", api.trade("ltcusdt", "buy", "90", "1").status);
-            // The ticker reads the fifth level of each side.
+            // The ticker reads the best level of each side.
             for (var i = 1; i <= 4; i++)
             {
                 api.trade("ltcusdt", "sell", (100 + i).ToString(), "1");
@@ -19,7 +19,7 @@ namespace Tests
             }
 
             var ticker = api.ticker("ltcusdt");
-            Assert.Equal((86d, 1d, 104d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
             var depth = api.depth("ltcusdt", "5");
             Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
 
@@ -42,6 +42,7 @@ namespace Tests
             var cancel = api.cancel_order("ethusdt", "999999");
             Assert.Equal(("false", "Order does not exist"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("ethusdt", "999999"));
+            Assert.Null(api.ticker("btcusdt"));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Tests
             var sell = api.trade("ltc_usdt", "sell", "100", "2");
             var buy = api.trade("ltc_usdt", "buy", "101", "0.5");
             Assert.Equal("0", api.trade("ltc_usdt", "buy", "90", "1").status);
-            // The ticker reads the fifth level of each side.
+            // The ticker reads the best level of each side.
             for (var i = 1; i <= 4; i++)
             {
                 api.trade("ltc_usdt", "sell", (100 + i).ToString(), "1");
@@ -19,7 +19,7 @@ namespace Tests
             }
 
             var ticker = api.ticker("ltc_usdt");
-            Assert.Equal((86d, 1d, 104d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
             var depth = api.depth("ltc_usdt", "5");
             Assert.Equal((90m, 100m, 1.5m), (depth.bids[0].price, depth.asks[0].price, depth.asks[0].amount));
 
@@ -42,6 +42,7 @@ namespace Tests
             var cancel = api.cancel_order("eth_usdt", "999999");
             Assert.Equal(("false", "订单不存在"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("eth_usdt", "999999"));
+            Assert.Null(api.ticker("btc_usdt"));
         }
     }
 }

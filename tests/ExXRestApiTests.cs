@@ -30,14 +30,14 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((100m, 0m), StandIn.Holding(balances, "BTC"));
 
-            // The ticker reads the fifth level of each side.
+            // The ticker reads the best level of each side.
             for (var i = 0; i < 5; i++)
             {
                 api.trade("eth_usdt", "sell", (50 + i).ToString(), "1");
                 api.trade("eth_usdt", "buy", (40 - i).ToString(), "1");
             }
             var ticker = api.ticker("eth_usdt");
-            Assert.Equal((36d, 1d, 54d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((40d, 1d, 50d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
         }
 
         [Fact]
@@ -50,6 +50,7 @@ namespace Tests
             var insufficient = api.trade("eth_btc", "sell", "0.1", "5000");
             Assert.Equal(("-1", "可用余额不足"), (insufficient.status, insufficient.data));
             Assert.Null(api.orderinfo("eth_btc", "999999"));
+            Assert.Null(api.ticker("btc_usdt"));
             var cancel = api.cancel_order("eth_btc", "999999");
             Assert.Equal(("false", "委托单不存在"), (cancel.result, cancel.error));
         }

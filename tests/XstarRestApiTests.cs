@@ -12,7 +12,7 @@ namespace Tests
             var buy = api.trade("USDT_LTC", "buy", "101", "0.5");
             var bid = api.trade("USDT_LTC", "buy", "90", "1");
             Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
-            // The ticker reads the fifth level of each side.
+            // The ticker reads the best level of each side.
             for (var i = 1; i <= 4; i++)
             {
                 api.trade("USDT_LTC", "sell", (100 + i).ToString(), "1");
@@ -23,7 +23,7 @@ namespace Tests
             Assert.Equal((90m, 1m), (depth.bids[0].price, depth.bids[0].amount));
             Assert.Equal((100m, 1.5m), (depth.asks[0].price, depth.asks[0].amount));
             var ticker = api.ticker("USDT_LTC");
-            Assert.Equal((86d, 1d, 104d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
 
             var cancel = api.cancel_order("USDT_LTC", sell.data);
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
@@ -40,6 +40,7 @@ namespace Tests
             Assert.Equal(("-1", "insufficient balance"), (tooMuch.status, tooMuch.data));
             var cancel = api.cancel_order("BTC_ETH", "999999");
             Assert.Equal(("false", "order not found"), (cancel.result, cancel.error));
+            Assert.Null(api.ticker("USDT_BTC"));
         }
     }
 }

@@ -23,14 +23,14 @@ namespace Tests
             Assert.Equal(("true", sell.data), (cancel.result, cancel.order_id));
             Assert.Equal("-1", api.orderinfo("ltcusdt", sell.data).status);
 
-            // The ticker reads the fifth level of each side.
+            // The ticker reads the best level of each side.
             for (var i = 0; i < 5; i++)
             {
                 api.trade("ethusdt", "sell", (50 + i).ToString(), "1");
                 api.trade("ethusdt", "buy", (40 - i).ToString(), "1");
             }
             var ticker = api.ticker("ethusdt");
-            Assert.Equal((36d, 1d, 54d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
+            Assert.Equal((40d, 1d, 50d, 1d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
         }
 
         [Fact]
@@ -41,6 +41,7 @@ namespace Tests
             var api = StandIn.Connect("ocxRestApi");
             Assert.Equal(("false", "Order not found"), (api.cancel_order("ethusdt", "999999").result, api.cancel_order("ethusdt", "999999").error));
             Assert.Null(api.orderinfo("ethusdt", "999999"));
+            Assert.Null(api.ticker("btcusdt"));
         }
     }
 }

@@ -38,18 +38,17 @@ namespace DraneTor
                 var depthModel = depth(symbol, "5");
                 if (depthModel != null && depthModel.asks.Count > 0 && depthModel.bids.Count > 0)
                 {
-                    //取第五档
-                    tickerModel.buy = StrHelper.ToDouble(depthModel.bids[4].price.ToString()); ;
-                    tickerModel.buy_amount = StrHelper.ToDouble(depthModel.bids[4].amount.ToString());
-                    tickerModel.sell = StrHelper.ToDouble(depthModel.asks[4].price.ToString());
-                    tickerModel.sell_amount = StrHelper.ToDouble(depthModel.asks[4].amount.ToString());
+                    //取第一档
+                    tickerModel.buy = StrHelper.ToDouble(depthModel.bids[0].price.ToString()); ;
+                    tickerModel.buy_amount = StrHelper.ToDouble(depthModel.bids[0].amount.ToString());
+                    tickerModel.sell = StrHelper.ToDouble(depthModel.asks[0].price.ToString());
+                    tickerModel.sell_amount = StrHelper.ToDouble(depthModel.asks[0].amount.ToString());
                     return tickerModel;
                 }
                 else
                 {
-                    // An empty side returns a model with default prices, while any exception
-                    // returns null. Callers must handle both outcomes.
-                    return tickerModel;
+                    // An empty side returns null, as any exception does.
+                    return null;
                 }
             }
             catch (Exception ex)

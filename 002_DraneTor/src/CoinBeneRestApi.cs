@@ -35,20 +35,18 @@ namespace DraneTor
                 DepthModel dm = depth(symbol, "5");
                 if (dm != null && dm.asks.Count > 0 && dm.bids.Count > 0)
                 {
-                    // Bids are sorted highest first and asks lowest first, so index 4 is the
-                    // fifth-best level, not the top of the book. ticker asks depth for 5 levels,
-                    // so a side with 1 to 4 levels throws here and the catch returns null. Only an
-                    // empty side returns the blank model.
-                    tm.buy = StrHelper.ToDouble(dm.bids[4].price.ToString());
-                    tm.buy_amount = StrHelper.ToDouble(dm.bids[4].amount.ToString());
-                    tm.sell = StrHelper.ToDouble(dm.asks[4].price.ToString());
-                    tm.sell_amount = StrHelper.ToDouble(dm.asks[4].amount.ToString());
+                    // Bids are sorted highest first and asks lowest first, so index 0 is the top
+                    // of the book. A missing book or an empty side returns null.
+                    tm.buy = StrHelper.ToDouble(dm.bids[0].price.ToString());
+                    tm.buy_amount = StrHelper.ToDouble(dm.bids[0].amount.ToString());
+                    tm.sell = StrHelper.ToDouble(dm.asks[0].price.ToString());
+                    tm.sell_amount = StrHelper.ToDouble(dm.asks[0].amount.ToString());
 
                     return tm;
                 }
                 else
                 {
-                    return tm;
+                    return null;
                 }
             }
             catch (Exception ex)

@@ -37,21 +37,21 @@ namespace DraneTor
             try
             {
                 TickerModel t = new TickerModel();
-                // Five levels are requested, and each price and amount is read from index 4, the
-                // fifth entry on each side.
+                // Five levels are requested, and each price and amount is read from index 0, the
+                // best entry on each side.
                 DepthModel d = this.depth(symbol, "5");
-                // When the book is missing or a side is empty, a TickerModel with default values
-                // is returned instead of null. Null comes only from an exception.
+                // When the book is missing or a side is empty, null is returned, as on an
+                // exception.
                 if (d != null && d.asks.Count > 0 && d.bids.Count > 0)
                 {
-                    t.buy = StrHelper.ToDouble(d.bids[4].price.ToString());
-                    t.buy_amount = StrHelper.ToDouble(d.bids[4].amount.ToString());
-                    t.sell = StrHelper.ToDouble(d.asks[4].price.ToString());
-                    t.sell_amount = StrHelper.ToDouble(d.asks[4].amount.ToString());
+                    t.buy = StrHelper.ToDouble(d.bids[0].price.ToString());
+                    t.buy_amount = StrHelper.ToDouble(d.bids[0].amount.ToString());
+                    t.sell = StrHelper.ToDouble(d.asks[0].price.ToString());
+                    t.sell_amount = StrHelper.ToDouble(d.asks[0].amount.ToString());
                     
                     return t;
                 }
-                return t;
+                return null;
             }
             catch (Exception e)
             {

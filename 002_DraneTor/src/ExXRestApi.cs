@@ -32,17 +32,16 @@ namespace DraneTor
                 DepthModel depthModel = depth(symbol, "5");
                 if (depthModel != null && depthModel.asks.Count > 0 && depthModel.bids.Count > 0)
                 {
-                    // Reads the fifth level of each side, so the quote is taken five levels deep
-                    // rather than at the best price. If either side has fewer than five levels,
-                    // the index throws and the catch below returns null.
-                    model.buy = StrHelper.ToDouble(depthModel.bids[4].price.ToString());
-                    model.buy_amount = StrHelper.ToDouble(depthModel.bids[4].amount.ToString());
+                    // Reads the best level of each side; a missing book or an empty side gives
+                    // null, as the catch below does.
+                    model.buy = StrHelper.ToDouble(depthModel.bids[0].price.ToString());
+                    model.buy_amount = StrHelper.ToDouble(depthModel.bids[0].amount.ToString());
 
-                    model.sell = StrHelper.ToDouble(depthModel.asks[4].price.ToString());
-                    model.sell_amount = StrHelper.ToDouble(depthModel.asks[4].amount.ToString());
+                    model.sell = StrHelper.ToDouble(depthModel.asks[0].price.ToString());
+                    model.sell_amount = StrHelper.ToDouble(depthModel.asks[0].amount.ToString());
                     return model;
                 }
-                return model;
+                return null;
             }
             catch (Exception ex)
             {

@@ -40,22 +40,21 @@ namespace DraneTor
             try
             {
                 TickerModel model = new TickerModel();
-                // Request five levels per side; ticker then reads index 4 of each list, the fifth
+                // Request five levels per side; ticker then reads index 0 of each list, the best
                 // entry.
                 DepthModel dm = depth(symbol, "5");
-                // If either side came back empty, or depth returned null, the quote is returned
-                // with its fields left at their defaults rather than null.
+                // If either side came back empty, or depth returned null, null is returned.
                 if ((dm != null) && (dm.asks.Count > 0) && (dm.bids.Count > 0))
                 {
-                    // Bids are sorted highest first and asks lowest first, so index 4 is the fifth
-                    // level from the spread on each side, not the top of book.
-                    model.buy = StrHelper.ToDouble(dm.bids[4].price.ToString());
-                    model.buy_amount = StrHelper.ToDouble(dm.bids[4].amount.ToString());
-                    model.sell = StrHelper.ToDouble(dm.asks[4].price.ToString());
-                    model.sell_amount = StrHelper.ToDouble(dm.asks[4].amount.ToString());
+                    // Bids are sorted highest first and asks lowest first, so index 0 is the top
+                    // of book on each side.
+                    model.buy = StrHelper.ToDouble(dm.bids[0].price.ToString());
+                    model.buy_amount = StrHelper.ToDouble(dm.bids[0].amount.ToString());
+                    model.sell = StrHelper.ToDouble(dm.asks[0].price.ToString());
+                    model.sell_amount = StrHelper.ToDouble(dm.asks[0].amount.ToString());
                     return model;
                 }
-                return model;
+                return null;
             }
             catch (Exception ex)
             {

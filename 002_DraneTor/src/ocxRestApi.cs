@@ -44,26 +44,23 @@ namespace DraneTor
             {
                 TickerModel Ticker = new TickerModel();
                 // The ticker is derived from five levels of depth, not from a ticker endpoint.
-                // Both sides must hold at least one level; otherwise a ticker with default values
-                // is returned.
+                // Both sides must hold at least one level; otherwise null is returned.
                 DepthModel depth = this.depth(symbol, "5");
                 if (depth != null && depth.asks.Count > 0 && depth.bids.Count > 0)
                 {
-                    // The quote is read from the fifth level on each side, not the top of the
-                    // book.
-                    Ticker.buy = StrHelper.ToDouble(depth.bids[4].price.ToString());
-                    Ticker.buy_amount = StrHelper.ToDouble(depth.bids[4].amount.ToString());
-                    Ticker.sell = StrHelper.ToDouble(depth.asks[4].price.ToString());
-                    Ticker.sell_amount = StrHelper.ToDouble(depth.asks[4].amount.ToString());
+                    // The quote is read from the top of the book on each side.
+                    Ticker.buy = StrHelper.ToDouble(depth.bids[0].price.ToString());
+                    Ticker.buy_amount = StrHelper.ToDouble(depth.bids[0].amount.ToString());
+                    Ticker.sell = StrHelper.ToDouble(depth.asks[0].price.ToString());
+                    Ticker.sell_amount = StrHelper.ToDouble(depth.asks[0].amount.ToString());
                     return Ticker;
                 }
-                return Ticker;
+                return null;
             }
             catch (Exception ex)
             {
                 log.Error("ocx_ticker" + ex.Message);
-                // Null here means the depth could not be read or indexed. That differs from the
-                // default-valued ticker returned when the book is empty.
+                // Null here means the depth could not be read or indexed, as for an empty book.
                 return null;
             }
         }
