@@ -9,14 +9,14 @@ namespace Tests
         {
             var api = StandIn.Connect("ocxRestApi");
             var sell = api.trade("ltcusdt", "sell", "100", "2");
-            var buy = api.trade("ltcusdt", "buy", "101", "1.5");
+            var buy = api.trade("ltcusdt", "buy", "101", "0.5");
             Assert.Equal("0", api.trade("ltcusdt", "buy", "90", "1").status);
 
             var depth = api.depth("ltcusdt", "5");
-            Assert.Equal((90m, 1m, 100m, 0.5m), (depth.bids[0].price, depth.bids[0].amount, depth.asks[0].price, depth.asks[0].amount));
+            Assert.Equal((90m, 1m, 100m, 1.5m), (depth.bids[0].price, depth.bids[0].amount, depth.asks[0].price, depth.asks[0].amount));
 
             var resting = api.orderinfo("ltcusdt", sell.data);
-            Assert.Equal(("1", "1.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
+            Assert.Equal(("1", "0.5", "100"), (resting.status, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ltcusdt", buy.data).status);
 
             var cancel = api.cancel_order("ltcusdt", sell.data);

@@ -165,11 +165,10 @@ namespace DraneTor
                     {
                         case "wait":
                             model.status = "0";
-                            // The order counts as partly filled only when some volume remains and
-                            // that remainder is smaller than the executed volume. For example,
-                            // with volume 10, executed 7 and remaining 3 the status becomes "1".
-                            // With executed 2 and remaining 8 it stays "0".
-                            if (remaining_amount > 0 && remaining_amount < StrHelper.ToDouble(orderinfo.data.executed_volume))
+                            // The order counts as partly filled when some volume remains and some
+                            // has executed. For example, with volume 10, executed 2 and remaining
+                            // 8 the status becomes "1".
+                            if (remaining_amount > 0 && StrHelper.ToDouble(orderinfo.data.executed_volume) > 0)
                             {
                                 model.status = "1";
                             }
