@@ -49,6 +49,7 @@ namespace Tests
             Assert.Equal(("-1", "Insufficient balance"), (low.status, low.data));
             var cancel = api.cancel_order("coin-usdt-eth", "999999");
             Assert.Equal(("false", "Order does not exist or is already closed"), (cancel.result, cancel.error));
+            Assert.Null(api.orderinfo("coin-usdt-eth", "999999"));
         }
     }
 }

@@ -55,12 +55,9 @@ namespace DraneTor
                     }
                     return ret;
                 }
-                // A reply whose success flag is false still returns a model, with status "2" and
-                // every other field left unset. This is the same code a real state 2 gets, so
-                // callers cannot tell the two apart by status.
-                ret.status = "2";
-
-                return ret;
+                // A reply whose success flag is false (an unknown order, an error) returns null,
+                // as the catch below does.
+                return null;
             }
             catch (Exception e)
             {
