@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DraneTor.Common;
 using Xunit;
 
@@ -20,6 +21,17 @@ namespace Tests
         {
             Assert.Equal(12.25m, "12.25".ToDecimal());
             Assert.Equal(0.0015m, "1.5E-3".ToDecimal());
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                // A comma-decimal culture still reads the exchanges' dot.
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal((12.25m, 12.25d), ("12.25".ToDecimal(), "12.25".ToDouble()));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -20,14 +20,14 @@ namespace DraneTor.Common
             decimal i = 0.0m;
             if (value.ToUpper().Contains("E"))
             {
-                i = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Float);
+                i = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
 
             }
             else
             {
-                // Plain text is parsed with the current culture.
-                i = Convert.ToDecimal(value);
+                // Plain text is parsed with the invariant culture, as exchanges write it.
+                i = Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return i;
@@ -38,13 +38,13 @@ namespace DraneTor.Common
             double i = 0.0;
             if (value.Contains("E"))
             {
-                i = double.Parse(value.ToString(), System.Globalization.NumberStyles.Float);
+                i = double.Parse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
 
             }
             else
             {
-                i = Convert.ToDouble(value);
+                i = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return i;
