@@ -52,8 +52,8 @@ namespace DraneTor
         public TradeModel trade(string symbol, string type, string price, string amount)
         {
             // Price and amount are reparsed to decimal and reformatted, so the connector receives
-            // the decimal's ToString form under the current culture rather than the caller's text.
-            return manager.trade(symbol, type, Common.StrHelper.ToDecimal(price).ToString(), Common.StrHelper.ToDecimal(amount).ToString());
+            // the decimal's ToString form under the invariant culture rather than the caller's text.
+            return manager.trade(symbol, type, Common.StrHelper.ToDecimal(price).ToString(System.Globalization.CultureInfo.InvariantCulture), Common.StrHelper.ToDecimal(amount).ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         #endregion
 
