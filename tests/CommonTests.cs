@@ -24,9 +24,10 @@ namespace Tests
             var culture = CultureInfo.CurrentCulture;
             try
             {
-                // A comma-decimal culture still reads the exchanges' dot.
+                // A comma-decimal culture still reads the exchanges' dot, and what it formats itself.
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 Assert.Equal((12.25m, 12.25d), ("12.25".ToDecimal(), "12.25".ToDouble()));
+                Assert.Equal((12.25m, 12.25d), (12.25m.ToString().ToDecimal(), 12.25d.ToString().ToDouble()));
             }
             finally
             {

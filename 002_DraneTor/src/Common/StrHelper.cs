@@ -20,14 +20,13 @@ namespace DraneTor.Common
             decimal i = 0.0m;
             if (value.ToUpper().Contains("E"))
             {
-                i = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                i = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Float, CultureOf(value));
 
 
             }
             else
             {
-                // Plain text is parsed with the invariant culture, as exchanges write it.
-                i = Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
+                i = Convert.ToDecimal(value, CultureOf(value));
             }
 
             return i;
@@ -38,16 +37,27 @@ namespace DraneTor.Common
             double i = 0.0;
             if (value.Contains("E"))
             {
-                i = double.Parse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                i = double.Parse(value.ToString(), System.Globalization.NumberStyles.Float, CultureOf(value));
 
 
             }
             else
             {
-                i = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+                i = Convert.ToDouble(value, CultureOf(value));
             }
 
             return i;
+        }
+
+        /// <summary>
+        /// Exchanges write numbers with a dot, read with the invariant culture. Text that holds this
+        /// host's own decimal separator and no dot, a number this process formatted under a comma
+        /// culture, is read with the current culture.
+        /// </summary>
+        private static IFormatProvider CultureOf(string value)
+        {
+            string separator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            return value.Contains(separator) && !value.Contains(".") ? System.Globalization.CultureInfo.CurrentCulture : System.Globalization.CultureInfo.InvariantCulture;
         }
 
         /// <summary>
