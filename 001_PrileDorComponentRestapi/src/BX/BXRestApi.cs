@@ -24,11 +24,12 @@ namespace PrileDor.Component.Restapi.BX
             apiKey = api_key;
           
             // The pair list is static and shared by all instances; it is loaded once by the first
-            // instance that finds it empty, and a failed load is thrown to the caller, leaving the
-            // list empty for the next instance to load.
+            // instance that finds it empty, and a failed load leaves it empty without reporting
+            // anything.
             try
             {
-                // Count is read before the null test, so a null list throws here.
+                // Count is read before the null test, so a null list throws here and the catch
+                // below swallows it.
                 if (symbolslist.Count==0 || symbolslist==null)
                 {
                     symbolslist = get_symbol();
@@ -38,7 +39,7 @@ namespace PrileDor.Component.Restapi.BX
             }
             catch (Exception ex)
             {
-                throw ex;
+              
             }
         }
         /// <summary>
