@@ -10,7 +10,8 @@ namespace Tests
             var api = StandIn.Connect("HbRestApi");
             var sell = api.trade("ltc_usdt", "sell", "100", "2");
             var buy = api.trade("ltc_usdt", "buy", "101", "0.5");
-            Assert.Equal("0", api.trade("ltc_usdt", "buy", "90", "1").status);
+            var bid = api.trade("ltc_usdt", "buy", "90", "1");
+            Assert.Equal("0", bid.status);
 
             var ticker = api.ticker("ltc_usdt");
             Assert.Equal((90d, 1d, 100d, 1.5d), (ticker.buy, ticker.buy_amount, ticker.sell, ticker.sell_amount));
@@ -20,6 +21,8 @@ namespace Tests
             var resting = api.orderinfo("ltc_usdt", sell.data);
             Assert.Equal(("0", "100", "2", "0.5", "100"), (resting.status, resting.price, resting.amount, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ltc_usdt", buy.data).status);
+            var open = api.orderinfo("ltc_usdt", bid.data);
+            Assert.Equal(("0", "0", "0"), (open.status, open.deal_amount, open.avg_price));
 
             Assert.Equal("true", api.cancel_order("ltc_usdt", sell.data).result);
             Assert.Equal("-1", api.orderinfo("ltc_usdt", sell.data).status);

@@ -294,9 +294,8 @@ namespace DraneTor
                     orderinfos.amount = _dO.data.amount.ToString();
                     orderinfos.order_id = _dO.data.id.ToString();
                     // Average fill price is field-cash-amount divided by field-amount, e.g. 300 /
-                    // 2 = 150. An unfilled order has a field-amount of 0, so the division gives a
-                    // non-finite double rather than an exception.
-                    orderinfos.avg_price = StrHelper.ToString(rO["field-cash-amount"].ToString().ToDouble() / rO["field-amount"].ToString().ToDouble());
+                    // 2 = 150; an unfilled order (field-amount 0) gets 0.
+                    orderinfos.avg_price = StrHelper.ToString(rO["field-amount"].ToString().ToDouble() > 0 ? rO["field-cash-amount"].ToString().ToDouble() / rO["field-amount"].ToString().ToDouble() : 0);
                     orderinfos.deal_amount = rO["field-amount"].ToString();
                     orderinfos.create_date = "";
                     // Only exchange states "0", "1" and "2" are mapped, to "0", "2" and "-1". Any
