@@ -13,6 +13,8 @@ namespace Tests
             var bid = api.trade("LTC_BTC", "buy", "0.009", "1");
             Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
 
+            // HbRestApi's cached book of the same symbol is not read as this exchange's.
+            StandIn.Connect("HbRestApi").depth("LTC_BTC", "5");
             var depth = api.depth("LTC_BTC", "5");
             Assert.Equal((0.009m, 1m), (Assert.Single(depth.bids).price, depth.bids[0].amount));
             Assert.Equal((0.01m, 1.5m), (Assert.Single(depth.asks).price, depth.asks[0].amount));
@@ -50,6 +52,7 @@ namespace Tests
             var api = StandIn.Connect("BitmartRestApi");
             var low = api.trade("ETH_BTC", "sell", "0.1", "5000");
             Assert.Equal(("-1", "Balance not enough"), (low.status, low.data));
+            Assert.Equal("-1", api.trade("ETH_BTC", "sel", "0.1", "1").status);
             Assert.Null(api.orderinfo("ETH_BTC", "999999"));
             var cancel = api.cancel_order("ETH_BTC", "999999");
             Assert.Equal(("false", ""), (cancel.result, cancel.error));

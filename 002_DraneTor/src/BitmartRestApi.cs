@@ -87,9 +87,9 @@ namespace DraneTor
             {
                 var entity = new DepthModel();
                 string result = "";
-                string hbapi_depth = "hbapi_depth_" + symbol;
-                // The cache key keeps the "hbapi_depth_" prefix and adds the symbol, so each pair
-                // gets its own cached book. A cached non-empty string is used as is, with no new
+                string hbapi_depth = "bitmartapi_depth_" + symbol;
+                // The cache key has this exchange's own prefix and the symbol, so each pair gets its
+                // own cached book, apart from HbRestApi's book of the same symbol. A cached non-empty string is used as is, with no new
                 // request. A fresh response is written back even when it is empty.
                 var depth = RedisCommon.GetDepth(hbapi_depth);
                 if (!string.IsNullOrEmpty(depth))
@@ -157,8 +157,8 @@ namespace DraneTor
             try
             {
                 string stype = "buy";
-                // Only "buy" and "sell" are mapped. Any other type still places the order, with
-                // side "buy". The local type value is not passed to newOrder.
+                // Only "buy" and "sell" are mapped; any other type places no order, and the catch
+                // below returns the failure. The local type value is not passed to newOrder.
                 switch (type)
                 {
                     case "buy":
@@ -170,8 +170,7 @@ namespace DraneTor
                         stype = "sell";
                         break;
                     default:
-                        type = "";
-                        break;
+                        throw new ArgumentException("unknown order type: " + type);
                 }
 
                 string result = bitMartapi.newOrder(symbol, stype, price, amount);
