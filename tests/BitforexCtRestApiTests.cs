@@ -47,6 +47,7 @@ namespace Tests
             var api = StandIn.Connect("BitforexCtRestApi");
             var low = api.trade("coin-usdt-eth", "sell", "10", "5000");
             Assert.Equal(("-1", "Insufficient balance"), (low.status, low.data));
+            Assert.Equal("-1", api.trade("coin-usdt-eth", "bye", "10", "1").status);
             var cancel = api.cancel_order("coin-usdt-eth", "999999");
             Assert.Equal(("false", "Order does not exist or is already closed"), (cancel.result, cancel.error));
             Assert.Null(api.orderinfo("coin-usdt-eth", "999999"));

@@ -45,6 +45,7 @@ namespace Tests
             var api = StandIn.Connect("Gateio");
             var low = api.trade("eth_usdt", "sell", "10", "5000");
             Assert.Equal(("-1", "Error: your balance is low"), (low.status, low.data));
+            Assert.Equal("-1", api.trade("eth_usdt", "bye", "10", "1").status);
             Assert.Null(api.orderinfo("eth_usdt", "999999"));
             var cancel = api.cancel_order("eth_usdt", "999999");
             Assert.Equal(("false", "Error: invalid order id or order is already closed"), (cancel.result, cancel.error));

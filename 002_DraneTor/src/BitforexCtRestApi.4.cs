@@ -19,15 +19,19 @@ namespace DraneTor
             TradeModel _model = new TradeModel();
             try
             {
-                // Any type containing "buy" is sent as side 1; every other value, including
-                // unknown or misspelled ones, becomes a sell (2).
+                // Any type containing "buy" is sent as side 1 and one containing "sell" as side 2;
+                // any other type places no order.
                 if (type.Contains("buy"))
                 {
                     type = "1";
                 }
-                else
+                else if (type.Contains("sell"))
                 {
                     type = "2";
+                }
+                else
+                {
+                    throw new ArgumentException("unknown order type: " + type);
                 }
 
                 string _result = apiClient.createOrder(symbol, Convert.ToDouble(price), Convert.ToDouble(amount), Convert.ToInt32(type));

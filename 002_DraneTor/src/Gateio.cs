@@ -130,14 +130,18 @@ namespace DraneTor
             {
                
                 // Any type containing "buy" (for example "buy_market") becomes a buy order, and
-                // every other value becomes a sell.
+                // one containing "sell" a sell; any other type places no order.
                 if (type.Contains("buy"))
                 {
                     type = "buy";
                 }
-                else
+                else if (type.Contains("sell"))
                 {
                     type = "sell";
+                }
+                else
+                {
+                    throw new ArgumentException("unknown order type: " + type);
                 }
                 string tradehistorystr = "";
                 if (type.Equals("buy"))
