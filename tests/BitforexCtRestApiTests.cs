@@ -10,6 +10,8 @@ namespace Tests
             var api = StandIn.Connect("BitforexCtRestApi");
             var sell = api.trade("coin-usdt-ltc", "sell", "100", "2");
             var buy = api.trade("coin-usdt-ltc", "buy", "101", "0.5");
+            // A book cached for another depth is not served for this one.
+            Assert.Empty(api.depth("coin-usdt-ltc", "1").bids);
             var bid = api.trade("coin-usdt-ltc", "buy", "90", "1");
             Assert.Equal(("0", "0", "0"), (sell.status, buy.status, bid.status));
 

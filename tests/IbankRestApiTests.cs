@@ -16,6 +16,8 @@ namespace Tests
             Assert.Equal(("1", "2", "0.5", "100"), (resting.status, resting.amount, resting.deal_amount, resting.avg_price));
             Assert.Equal("2", api.orderinfo("ltc_usdt", buy.data).status);
 
+            // A book cached for another depth is not served for this one.
+            Assert.Empty(api.depth("ltc_usdt", "1").bids);
             var bid = api.trade("ltc_usdt", "buy", "90", "1");
             var open = api.manager.orderlist("ltc_usdt", "1", "", "10");
             Assert.Equal((2, bid.data, sell.data, "1", "0.5"), (open.Count, open[0].order_id, open[1].order_id, open[1].status, open[1].deal_amount));

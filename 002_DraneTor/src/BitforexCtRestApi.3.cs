@@ -18,7 +18,7 @@ namespace DraneTor
 
                 string redis_item = "";
                 
-                string keys = "Bitforex_ticker_" + symbol;
+                string keys = "Bitforex_ticker_" + symbol + "_" + site;
                 
                 var getDetail = RedisCommon.GetDepth(keys);
 
@@ -31,8 +31,8 @@ namespace DraneTor
                 {
                     redis_item = apiClient.getDepthInfo(symbol, Convert.ToInt32(site));
 
-                    // The cache key holds only the symbol, so a later call with a larger site gets
-                    // whatever depth was cached first.
+                    // The cache key holds the symbol and site, so a cached book serves only a
+                    // request for the same depth.
                     RedisCommon.SetDepth(keys, redis_item);
                 }
 

@@ -157,9 +157,9 @@ namespace DraneTor
             {
                 DepthModel depth = new DepthModel();
                 string strcache = "";
-                // The cache key includes only the symbol, not site. A cached book fetched with one
-                // depth is reused for any site, and Take(take) then trims it.
-                string keyCahce = "ibankapi_depth:" + symbol;
+                // The cache key includes the symbol and site, so a cached book serves only a request
+                // for the same depth.
+                string keyCahce = "ibankapi_depth:" + symbol + ":" + site;
                 var strdepth = RedisCommon.GetDepth(keyCahce);
                 if (!string.IsNullOrEmpty(strdepth))
                 {
