@@ -39,8 +39,9 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal((100m - 0.009m, 0.009m), StandIn.Holding(balances, "BTC"));
 
-            var candle = Assert.Single(api.get_lineinfo("LTC_BTC", "1min", "10"));
-            Assert.Equal((0.01m, 0.01m, 0.005m, 0.5m), (candle.open, candle.close, candle.vol, candle.amount));
+            var candle = Assert.Single(api.get_lineinfo("LTC_BTC", "1440", "10"));
+            Assert.Equal((System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 86400000 * 86400000, 0.01m, 0.01m, 0.005m, 0.5m),
+                (candle.id, candle.open, candle.close, candle.vol, candle.amount));
         }
 
         [Fact]

@@ -341,9 +341,10 @@ namespace DraneTor
             try
             {
                 List<KlineInfo> list = new List<KlineInfo>();
-                // period and limit are not sent. The exchange default range for the symbol is
-                // returned.
-                dynamic result = DynamicJson.Parse(bitMartapi.getKline(symbol));
+                // period is the candle length in minutes (the exchange's step); the window, in
+                // milliseconds up to now, spans limit candles of it.
+                long to = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                dynamic result = DynamicJson.Parse(bitMartapi.getKline(symbol, period, (to - Convert.ToInt64(period) * 60000 * Convert.ToInt64(limit)).ToString(), to.ToString()));
                 var jo = JArray.Parse(result.data.ToString());
                 if (jo.ToString().Contains("timestamp"))
                 {

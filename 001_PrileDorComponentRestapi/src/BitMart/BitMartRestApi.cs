@@ -39,9 +39,9 @@ namespace PrileDor.Component.Restapi.BitMart
         }
 
         //K线，交易所默认的周期和区间
-        public string getKline(String symbol)
+        public string getKline(String symbol, String step, String from, String to)
         {
-            return httpRequest(Method.GET, "/symbols/" + symbol + "/kline", null, false);
+            return httpRequest(Method.GET, "/symbols/" + symbol + "/kline?step=" + step + "&from=" + from + "&to=" + to, null, false);
         }
 
         public string getWallet()

@@ -33,12 +33,14 @@ namespace ExchangeStub.Exchanges
                 });
                 return Http.Json(new { buys = Levels(bids), sells = Levels(asks) });
             }).RequireHost(host);
-            app.MapGet("/v2/symbols/{symbol}/kline", (string symbol) =>
+            app.MapGet("/v2/symbols/{symbol}/kline", (string symbol, HttpRequest request) =>
             {
                 var (baseCurrency, quote) = Markets.Split(symbol);
+                var q = request.Query;
+                var (from, to) = (DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(q["from"])).UtcDateTime, DateTimeOffset.FromUnixTimeMilliseconds(long.Parse(q["to"])).UtcDateTime);
                 return Http.Json(new
                 {
-                    data = exchange.Candles(baseCurrency, quote, TimeSpan.FromMinutes(1)).Select(c => new
+                    data = exchange.Candles(baseCurrency, quote, TimeSpan.FromMinutes(double.Parse(q["step"]))).Where(c => c.Start >= from && c.Start <= to).Select(c => new
                     {
                         timestamp = Http.Ms(c.Start), open_price = Http.Num(c.Open), highest_price = Http.Num(c.High),
                         lowest_price = Http.Num(c.Low), current_price = Http.Num(c.Close), volume = Http.Num(c.Volume),
