@@ -499,13 +499,10 @@ namespace DraneTor
         public decimal ChangeDataToD(string strData)
         {
             decimal s = 0.0M;
-            // Only strings holding an upper-case "E" are parsed. Any other input, such as "0.5",
-            // returns 0.
-            if (strData.Contains("E"))
-            {
-                //返回值是科学计数法，将科学计数法转化成真实数据
-                s = System.Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals, such as "0.5", as well as either exponent
+            // form.
+            //返回值是科学计数法，将科学计数法转化成真实数据
+            s = System.Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return s;
         }
 

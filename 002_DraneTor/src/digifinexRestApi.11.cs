@@ -34,12 +34,9 @@ namespace DraneTor
         public decimal ChangeDataToD(string strData)
         {
             decimal DataDouble = 0.0m;
-            // Only strings containing an uppercase E are parsed; anything else, including plain
-            // "1.5", returns 0.
-            if (strData.Contains("E"))
-            {
-                DataDouble = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals, such as "1.5", as well as either exponent
+            // form.
+            DataDouble = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return DataDouble;
         }       
         public static DateTime GetTime(string timeStamp)

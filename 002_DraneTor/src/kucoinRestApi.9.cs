@@ -69,11 +69,8 @@ namespace DraneTor
         public decimal ChangeDataToD(string strData)
         {
             decimal d = 0.0M;
-            // Only text containing an uppercase E is parsed; anything else returns zero.
-            if (strData.Contains("E"))
-            {
-                d = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form.
+            d = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return d;
         }
 

@@ -71,12 +71,9 @@ namespace DraneTor
         public decimal ChangeDataToD(string strData)
         {
             decimal d = 0.0M;
-            // Only strings containing an uppercase "E" are parsed. Any other input, including
-            // plain decimals and a lowercase "e", returns 0.
-            if (strData.Contains("E"))
-            {
-                d = System.Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            }
+            // NumberStyles.Float reads plain decimals as well as either exponent form, upper or
+            // lower case.
+            d = System.Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
             return d;
         }
     }
