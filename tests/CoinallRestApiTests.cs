@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -5,7 +6,7 @@ namespace Tests
     public class CoinallRestApiTests
     {
         [Fact]
-        public void TradesAreMatchedAndReadBack()
+        public async Task TradesAreMatchedAndReadBack()
         {
             var api = StandIn.Connect("CoinallRestApi");
             var sell = api.trade("LTC-USDT", "sell", "100", "2");
@@ -36,7 +37,7 @@ namespace Tests
             Assert.Equal((10000m, 0m), StandIn.Holding(balances, "LTC"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
-            OKexVRestApiTests.CandlesFollowThePeriod(api, "LTC-USDT");
+            await OKexVRestApiTests.CandlesFollowThePeriod(api, "LTC-USDT");
         }
 
         [Fact]

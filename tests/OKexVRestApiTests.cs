@@ -1,5 +1,5 @@
 using System;
-using System.Threading;
+using System.Threading.Tasks;
 using DraneTor;
 using Xunit;
 
@@ -8,7 +8,7 @@ namespace Tests
     public class OKexVRestApiTests
     {
         [Fact]
-        public void TradesAreMatchedAndReadBack()
+        public async Task TradesAreMatchedAndReadBack()
         {
             var api = StandIn.Connect("OKexVRestApi");
             var sell = api.trade("ETH-USDT", "sell", "100", "2");
@@ -39,16 +39,16 @@ namespace Tests
             Assert.Equal((1000m, 0m), StandIn.Holding(balances, "ETH"));
             Assert.Equal(1000000m, balances.Find(b => b.symbol == "USDT").balance);
 
-            CandlesFollowThePeriod(api, "ETH-USDT");
+            await CandlesFollowThePeriod(api, "ETH-USDT");
         }
 
         /// <summary>
         /// After a trade at 100, two more on symbol, 97 then 102, in the next minute: two one-minute
         /// candles but one daily candle. CoinAll runs the same v3 API, so its test uses this too.
         /// </summary>
-        internal static void CandlesFollowThePeriod(ServerRestApi api, string symbol)
+        internal static async Task CandlesFollowThePeriod(ServerRestApi api, string symbol)
         {
-            Thread.Sleep(60500 - DateTime.UtcNow.Second * 1000 - DateTime.UtcNow.Millisecond);
+            await Task.Delay(60500 - DateTime.UtcNow.Second * 1000 - DateTime.UtcNow.Millisecond);
             Assert.Equal(("0", "0"), (api.trade(symbol, "sell", "97", "1").status, api.trade(symbol, "sell", "102", "1").status));
             Assert.Equal("0", api.trade(symbol, "buy", "102", "2").status);
             var minutes = api.get_lineinfo(symbol, "60", "10");

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -6,7 +7,7 @@ namespace Tests
     public class hitbtcRestApiTests
     {
         [Fact]
-        public void TradesAreMatchedAndReadBack()
+        public async Task TradesAreMatchedAndReadBack()
         {
             var api = StandIn.Connect("hitbtcRestApi");
             var sell = api.trade("LTCUSD", "sell", "100", "2");
@@ -38,7 +39,7 @@ namespace Tests
             var candle = Assert.Single(api.get_lineinfo("LTCUSD", "D1", "60"));
             Assert.Equal((100m, 100m, 100m, 100m, 0.5m, 50m), (candle.open, candle.close, candle.high, candle.low, candle.vol, candle.amount));
             // One more trade in the next minute: two one-minute candles, the last one of them at 102.
-            System.Threading.Thread.Sleep(60000 - (int)(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 60000));
+            await Task.Delay(60000 - (int)(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 60000));
             api.trade("LTCUSD", "sell", "102", "1");
             api.trade("LTCUSD", "buy", "102", "1");
             Assert.Equal(2, api.get_lineinfo("LTCUSD", "M1", "10").Count);
