@@ -52,9 +52,7 @@ namespace DraneTor.Common
             {
                 try
                 {
-                    var v = RedisHelper.GetString(key);
-
-                    return v;
+                    return RedisHelper.GetString(key);
                 }
                 catch (Exception e)
                 {

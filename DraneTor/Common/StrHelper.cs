@@ -20,7 +20,7 @@ namespace DraneTor.Common
             decimal i = 0.0m;
             if (value.ToUpper().Contains("E"))
             {
-                i = decimal.Parse(value.ToString(), System.Globalization.NumberStyles.Float, CultureOf(value));
+                i = decimal.Parse(value, System.Globalization.NumberStyles.Float, CultureOf(value));
 
 
             }
@@ -37,7 +37,7 @@ namespace DraneTor.Common
             double i = 0.0;
             if (value.Contains("E"))
             {
-                i = double.Parse(value.ToString(), System.Globalization.NumberStyles.Float, CultureOf(value));
+                i = double.Parse(value, System.Globalization.NumberStyles.Float, CultureOf(value));
 
 
             }
