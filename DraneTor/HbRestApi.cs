@@ -38,12 +38,12 @@ namespace DraneTor
                 TickerModel _t = new TickerModel();
                 // The ticker is derived from 20 levels of depth. This call always goes to the
                 // exchange and never reads the depth cache.
-                string htd = hbapi.getDepth(symbol, "20");
-                var htdO = JObject.Parse(htd);
+                string replyText = hbapi.getDepth(symbol, "20");
+                var reply = JObject.Parse(replyText);
                 //买盘
                 var bids = new List<bidsmodel>();
                 int site = Convert.ToInt32("20");
-                foreach (var item in htdO["data"]["buy"])
+                foreach (var item in reply["data"]["buy"])
                 {
                     bids.Add(new bidsmodel()
                     {
@@ -59,7 +59,7 @@ namespace DraneTor
 
                 ///卖盘
                 var asks = new List<bidsmodel>();
-                foreach (var item in htdO["data"]["sell"])
+                foreach (var item in reply["data"]["sell"])
                 {
                     asks.Add(new bidsmodel()
                     {
@@ -91,36 +91,36 @@ namespace DraneTor
             try
             {
                 DepthModel _dm = new DepthModel();
-                string htd = "";
-                string htd_redis_key = "hbapi_depth_" + symbol;
+                string replyText = "";
+                string redisKey = "hbapi_depth_" + symbol;
                 // The cached snapshot is used whenever it is non-empty. How long it stays valid is
                 // up to RedisCommon, so depth can lag the exchange by that much.
-                string htd_redis = RedisCommon.GetDepth(htd_redis_key);
-                if (!string.IsNullOrEmpty(htd_redis))
+                string cachedReply = RedisCommon.GetDepth(redisKey);
+                if (!string.IsNullOrEmpty(cachedReply))
                 {
-                    htd = htd_redis;
+                    replyText = cachedReply;
                 }
                 else
                 {
                     // The exchange is always asked for 20 levels. A larger site cannot return more
                     // than 20 per side.
-                    htd = hbapi.getDepth(symbol, "20");
+                    replyText = hbapi.getDepth(symbol, "20");
                     // A fresh response is written to the cache before it is checked for emptiness.
                     // The empty check below therefore also covers a failed fetch that was just
                     // cached.
-                    RedisCommon.SetDepth(htd_redis_key, htd);
+                    RedisCommon.SetDepth(redisKey, replyText);
                 }
-                if (htd == "")
+                if (replyText == "")
                 {
                     return null;
                 }
-                var htdO = JObject.Parse(htd);
+                var reply = JObject.Parse(replyText);
                 //买盘
                 var bids = new List<bidsmodel>();
                 // site must parse as an integer, or the catch returns null. Take returns fewer
                 // levels when the book is shallower than Site.
                 int Site = Convert.ToInt32(site);
-                foreach (var item in htdO["data"]["buy"])
+                foreach (var item in reply["data"]["buy"])
                 {
                     bids.Add(new bidsmodel()
                     {
@@ -132,7 +132,7 @@ namespace DraneTor
 
                 ///卖盘
                 var asks = new List<bidsmodel>();
-                foreach (var item in htdO["data"]["sell"])
+                foreach (var item in reply["data"]["sell"])
                 {
                     asks.Add(new bidsmodel()
                     {
