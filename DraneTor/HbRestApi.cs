@@ -192,28 +192,28 @@ namespace DraneTor
                         throw new ArgumentException("unknown order type: " + type);
                 }
 
-                string _trade = hbapi.newOrder(symbol, _type, type, price, amount);
-                dynamic _tradeO = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(_trade);
-                log.Info("hbapi下单:" + _tradeO.ToString());
+                string replyText = hbapi.newOrder(symbol, _type, type, price, amount);
+                dynamic reply = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(replyText);
+                log.Info("hbapi下单:" + reply.ToString());
                 // Code "0" means the order was accepted. status "0" then carries the new order id
                 // in data.
-                if (_tradeO.code.ToString() == "0")
+                if (reply.code.ToString() == "0")
                 {
                     trades.status = "0";
-                    trades.data = _tradeO.data.id.ToString();
+                    trades.data = reply.data.id.ToString();
                 }
                 else
                 {
                     trades.status = "-1";
-                    if (_tradeO.ToString().Contains("detailMsg"))
+                    if (reply.ToString().Contains("detailMsg"))
                     {
-                        trades.data = _tradeO.detailMsg.ToString();
+                        trades.data = reply.detailMsg.ToString();
                     }
                     // When both fields are present, errorMsg overwrites detailMsg, so errorMsg
                     // wins.
-                    if (_tradeO.ToString().Contains("errorMsg"))
+                    if (reply.ToString().Contains("errorMsg"))
                     {
-                        trades.data = _tradeO.errorMsg.ToString();
+                        trades.data = reply.errorMsg.ToString();
                     }
                 }
 
@@ -242,10 +242,10 @@ namespace DraneTor
             try
             {
                 // Only the order id is sent. symbol is not used to cancel.
-                string _d = hbapi.cancelOrder(orderid);
-                dynamic _dO = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(_d);
-                log.Info("hbapi_cancel_order:" + _dO.ToString());
-                if (_dO.code.ToString() == "0")
+                string replyText = hbapi.cancelOrder(orderid);
+                dynamic reply = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(replyText);
+                log.Info("hbapi_cancel_order:" + reply.ToString());
+                if (reply.code.ToString() == "0")
                 {
                     cancel.result = "true";
                     cancel.order_id = orderid;
@@ -255,7 +255,7 @@ namespace DraneTor
                     cancel.result = "false";
                     // A failed response without detailMsg throws here. The catch then reports the
                     // exception message as the error instead.
-                    cancel.error = _dO.detailMsg.ToString();
+                    cancel.error = reply.detailMsg.ToString();
                 }
 
                 return cancel;
@@ -279,28 +279,28 @@ namespace DraneTor
         {
             try
             {
-                string _d = hbapi.getOrderInfor(orderid);
-                dynamic _dO = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(_d);
+                string replyText = hbapi.getOrderInfor(orderid);
+                dynamic reply = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(replyText);
                 OrderInfoModel orderinfos = new OrderInfoModel();
                 // This is a plain substring test for "id" on the whole response, not a check of a
                 // specific field.
-                if (Convert.ToString(_dO.ToString()).Contains("id"))
+                if (Convert.ToString(reply.ToString()).Contains("id"))
                 {
-                    var rO = JObject.Parse(_d);
-                    rO = JObject.Parse(rO["data"].ToString());
+                    var orderData = JObject.Parse(replyText);
+                    orderData = JObject.Parse(orderData["data"].ToString());
                     // price, amount, id and state are read from the data object, as are the fill
                     // figures.
-                    orderinfos.price = _dO.data.price.ToString();
-                    orderinfos.amount = _dO.data.amount.ToString();
-                    orderinfos.order_id = _dO.data.id.ToString();
+                    orderinfos.price = reply.data.price.ToString();
+                    orderinfos.amount = reply.data.amount.ToString();
+                    orderinfos.order_id = reply.data.id.ToString();
                     // Average fill price is field-cash-amount divided by field-amount, e.g. 300 /
                     // 2 = 150; an unfilled order (field-amount 0) gets 0.
-                    orderinfos.avg_price = StrHelper.ToString(rO["field-amount"].ToString().ToDouble() > 0 ? rO["field-cash-amount"].ToString().ToDouble() / rO["field-amount"].ToString().ToDouble() : 0);
-                    orderinfos.deal_amount = rO["field-amount"].ToString();
+                    orderinfos.avg_price = StrHelper.ToString(orderData["field-amount"].ToString().ToDouble() > 0 ? orderData["field-cash-amount"].ToString().ToDouble() / orderData["field-amount"].ToString().ToDouble() : 0);
+                    orderinfos.deal_amount = orderData["field-amount"].ToString();
                     orderinfos.create_date = "";
                     // Only exchange states "0", "1" and "2" are mapped, to "0", "2" and "-1". Any
                     // other state leaves status at the model's default.
-                    switch ((string)_dO.data.state.ToString())
+                    switch ((string)reply.data.state.ToString())
                     {
                         case "0":
                             orderinfos.status = "0";
@@ -319,7 +319,7 @@ namespace DraneTor
                 }
                 else
                 {
-                    log.Info("获取hbapi_orderinfo:" + _dO.ToString());
+                    log.Info("获取hbapi_orderinfo:" + reply.ToString());
                     return null;
                 }
             }
@@ -339,13 +339,13 @@ namespace DraneTor
             try
             {
                 List<Entity.BalanceInfo> bs = new List<BalanceInfo>();
-                string _b = hbapi.getAccountBalance();
-                var bO = JObject.Parse(_b);
+                string replyText = hbapi.getAccountBalance();
+                var reply = JObject.Parse(replyText);
                 // Entries are only read when the raw text contains "balance". Otherwise an empty
                 // list is returned; null is returned only after an exception.
-                if (bO.ToString().Contains("balance"))
+                if (reply.ToString().Contains("balance"))
                 {
-                    foreach (var item in bO["data"]["data"])
+                    foreach (var item in reply["data"]["data"])
                     {
                         bs.Add(new BalanceInfo()
                         {
@@ -429,8 +429,8 @@ namespace DraneTor
                 // themselves are then read by their "id" field.
                 if (Convert.ToString(_orderlist.ToString()).Contains("order_id"))
                 {
-                    var rO = JObject.Parse(_orderlist);
-                    foreach (var item in rO["data"]["list"])
+                    var reply = JObject.Parse(_orderlist);
+                    foreach (var item in reply["data"]["list"])
                     {
                         // The order's state is mapped as in orderinfo: "0" open, "1" filled, "2"
                         // cancelled.
