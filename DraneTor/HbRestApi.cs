@@ -379,12 +379,12 @@ namespace DraneTor
                 // period (1min, 5min, 15min, 30min, 60min, 1day, 1week) and limit, the number of
                 // candles, are passed on.
                 dynamic lineinfo = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(hbapi.getKline(symbol, period, limit));
-                dynamic zhi = JArray.Parse(lineinfo.data.ToString());
+                dynamic candles = JArray.Parse(lineinfo.data.ToString());
                 // The list only gets filled when the reply holds "data". Otherwise an empty list
                 // comes back, not null.
                 if (lineinfo.IsDefined("data"))
                 {
-                    foreach (dynamic item in zhi)
+                    foreach (dynamic item in candles)
                     {
                         kline.Add(
                             new KlineInfo()
