@@ -87,11 +87,11 @@ namespace DraneTor
             {
                 var entity = new DepthModel();
                 string result = "";
-                string hbapi_depth = "bitmartapi_depth_" + symbol;
+                string redisKey = "bitmartapi_depth_" + symbol;
                 // The cache key has this exchange's own prefix and the symbol, so each pair gets its
                 // own cached book, apart from HbRestApi's book of the same symbol. A cached non-empty string is used as is, with no new
                 // request. A fresh response is written back even when it is empty.
-                var depth = RedisCommon.GetDepth(hbapi_depth);
+                var depth = RedisCommon.GetDepth(redisKey);
                 if (!string.IsNullOrEmpty(depth))
                 {
                     result = depth;
@@ -99,7 +99,7 @@ namespace DraneTor
                 else
                 {
                     result = bitMartapi.getOrderBook(symbol);
-                    RedisCommon.SetDepth(hbapi_depth, result);
+                    RedisCommon.SetDepth(redisKey, result);
                 }
 
                 // An empty response means no book is available. Returning null here keeps
