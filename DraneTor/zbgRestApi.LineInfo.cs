@@ -29,12 +29,12 @@ namespace DraneTor
                     return null;
                 }
 
-                dynamic res1 = DynamicJson.Parse(res);
-                if (res1.resMsg.code == "1")
+                dynamic json = DynamicJson.Parse(res);
+                if (json.resMsg.code == "1")
                 {
                     // Each entry is a positional array: index 3 time, 4 open, 5 high, 6 low, 7
                     // close, 8 volume.
-                    foreach (var item in res1.datas)
+                    foreach (var item in json.datas)
                     {
                         //在返回值列表中添加一个元素，代表一个时间段的K线
                         result.Add(new KlineInfo() { id = Convert.ToInt64(double.Parse(item[3].ToString())), open = StrHelper.ToDecimal(item[4].ToString()),close = StrHelper.ToDecimal(item[7].ToString()),
