@@ -23,25 +23,25 @@ namespace DraneTor
         {
             try
             {
-                List<BalanceInfo> item = new List<BalanceInfo>();
+                List<BalanceInfo> list = new List<BalanceInfo>();
                 var jsonstr = zbrest.getAccount();
                 // The raw text is checked for "coins" before parsing, so an error reply is never
                 // walked as a coin list.
                 if (StrHelper.ToString(jsonstr).Contains("coins"))
                 {
                     dynamic json = DynamicJson.Parse(jsonstr);
-                    foreach (dynamic item2 in json.result.coins)
+                    foreach (dynamic item in json.result.coins)
                     {
                         BalanceInfo dbitem = new BalanceInfo();
                         // Symbols are upper-cased so every coin uses one spelling whatever case
                         // the exchange sends.
-                        dbitem.symbol = item2.enName.ToString().ToUpper();
-                        dbitem.balance = StrHelper.ToDecimal(item2.available);
-                        dbitem.frozen = StrHelper.ToDecimal(item2.freez);
-                        item.Add(dbitem);
+                        dbitem.symbol = item.enName.ToString().ToUpper();
+                        dbitem.balance = StrHelper.ToDecimal(item.available);
+                        dbitem.frozen = StrHelper.ToDecimal(item.freez);
+                        list.Add(dbitem);
                     }
                 }
-                return item;
+                return list;
 
             }
             catch (Exception ex)
