@@ -12,7 +12,7 @@ namespace DraneTor
         /// <summary>
         /// 向交易所发起get请求，获取kline数据
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string period)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
         {
             // Every failure path (empty reply, non-"1" code, parse or conversion exception)
             // returns null rather than an empty list, so callers must null-check; an empty list
@@ -21,8 +21,8 @@ namespace DraneTor
             {
                 List<KlineInfo> result = new List<KlineInfo>();
 
-                // Argument order here is period before size, unlike this method's own parameters.
-                string res = ZBGapi.getkline(symbol, period, size);
+                // The client takes the count before the period.
+                string res = ZBGapi.getkline(symbol, limit, period);
 
                 if (res == "")
                 {
