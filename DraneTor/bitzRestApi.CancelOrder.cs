@@ -19,17 +19,17 @@ namespace DraneTor
             var co = new CancelOrderModel();
             try { 
 
-                var _d = Bitzapi.cancel(orderid);
-                if (_d == "")
+                var reply = Bitzapi.cancel(orderid);
+                if (reply == "")
                     return null;
-                log.Info("ibank_neworder:" + _d);
-                dynamic _ret = DynamicJson.Parse(_d);
-                log.Info("bitz_cancel_order:" + _ret.ToString());
-                if (errorKey.ContainsKey(Common.StrHelper.ToString(_ret.status)))
+                log.Info("ibank_neworder:" + reply);
+                dynamic ret = DynamicJson.Parse(reply);
+                log.Info("bitz_cancel_order:" + ret.ToString());
+                if (errorKey.ContainsKey(Common.StrHelper.ToString(ret.status)))
                 {
                     // Only the status mapped to "成功" counts as success; any other known status
                     // reports its mapped text as the error.
-                    if (errorKey[Common.StrHelper.ToString(_ret.status)] == "成功")
+                    if (errorKey[Common.StrHelper.ToString(ret.status)] == "成功")
                     {
                         co.result = "true";
                         co.order_id = orderid;
@@ -37,14 +37,14 @@ namespace DraneTor
                     else
                     {
                         co.result = "false";
-                        co.error = errorKey[Common.StrHelper.ToString(_ret.status)];
+                        co.error = errorKey[Common.StrHelper.ToString(ret.status)];
                     }
                 }
                 else
                 {
                     // An unmapped status reports the whole raw reply as the error.
                     co.result = "false";
-                    co.error = _d.ToString();
+                    co.error = reply.ToString();
                 }
             
             }
