@@ -27,19 +27,19 @@ namespace DraneTor
                 // An empty reply returns null without logging.
                 if (DepthValues != "")
                 {
-                    var Findex = DynamicJson.Parse(DepthValues);
-                    if (errorKey.ContainsKey(StrHelper.ToString(Findex.status)))
+                    var depthJson = DynamicJson.Parse(DepthValues);
+                    if (errorKey.ContainsKey(StrHelper.ToString(depthJson.status)))
                     {
                         // Only a status whose table entry is "成功" is treated as success; any other
                         // known status is logged with its table text.
-                        if (errorKey[StrHelper.ToString(Findex.status)] == "成功")
+                        if (errorKey[StrHelper.ToString(depthJson.status)] == "成功")
                         {
                             List<bidsmodel> Bids = new List<bidsmodel>();
                             // site is parsed as the count of levels to return per side; a
                             // non-numeric value throws here and the method returns null through
                             // the catch below.
-                            int getcoin = Convert.ToInt32(site);
-                            foreach (var x in Findex.data.bids)
+                            int count = Convert.ToInt32(site);
+                            foreach (var x in depthJson.data.bids)
                             {
                                 Bids.Add(new bidsmodel
                                 {
@@ -50,9 +50,9 @@ namespace DraneTor
                             // Bids are sorted highest price first before Take, so the best bids
                             // survive the cut whatever order the reply uses; a count above the
                             // list length returns every level.
-                            cmm.bids = Bids.OrderByDescending(s => s.price).Take(getcoin).ToList();
+                            cmm.bids = Bids.OrderByDescending(s => s.price).Take(count).ToList();
                             List<bidsmodel> Asks = new List<bidsmodel>();
-                            foreach (var x in Findex.data.asks)
+                            foreach (var x in depthJson.data.asks)
                             {
                                 Asks.Add(new bidsmodel
                                 {
@@ -61,19 +61,19 @@ namespace DraneTor
                                 });
                             }
                             // Asks are sorted lowest price first, so the cheapest asks are kept.
-                            cmm.asks = Asks.OrderBy(s => s.price).Take(getcoin).ToList();
+                            cmm.asks = Asks.OrderBy(s => s.price).Take(count).ToList();
                             return cmm;
                         }
                         else
                         {
-                            log.Error("Bitzapi_depth" + errorKey[StrHelper.ToString(Findex.status)]);
+                            log.Error("Bitzapi_depth" + errorKey[StrHelper.ToString(depthJson.status)]);
                             return null;
                         }
                     }
                     else
                     {
                         // An unknown status logs the whole parsed reply so it can be inspected.
-                        log.Error("Bitzapi_depth" + StrHelper.ToString(Findex));
+                        log.Error("Bitzapi_depth" + StrHelper.ToString(depthJson));
                         return null;
                     }                  
                 }
