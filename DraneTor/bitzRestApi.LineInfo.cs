@@ -9,13 +9,13 @@ namespace DraneTor
 {
     public partial class bitzRestApi:IRestApi
     {
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string resolution)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
         {
             try
             {
 
                 List<KlineInfo> list = new List<KlineInfo>();
-                string result = Bitzapi.getkline(symbol, size, resolution);
+                string result = Bitzapi.getkline(symbol, period, limit);
                 // An empty reply yields null, but a successful reply without bars yields an empty
                 // list.
                 if (result == "")
