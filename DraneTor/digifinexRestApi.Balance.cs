@@ -39,12 +39,12 @@ namespace DraneTor
                             // are ignored.
                             if (!data.ContainsKey(prop))
                             {
-                                Dictionary<string, string> daApp = new Dictionary<string, string>();
-                                daApp.Add("free", row.Value.ToString());
+                                Dictionary<string, string> entry = new Dictionary<string, string>();
+                                entry.Add("free", row.Value.ToString());
                                 // Frozen defaults to "0" so a currency listed only under free
                                 // still yields a full entry.
-                                daApp.Add("frozen","0");
-                                data.Add(prop, daApp);
+                                entry.Add("frozen","0");
+                                data.Add(prop, entry);
                             }
                         }
 
@@ -59,10 +59,10 @@ namespace DraneTor
                             }
                             else
                             {
-                                Dictionary<string, string> dafzr = new Dictionary<string, string>();
-                                dafzr.Add("free", "0");
-                                dafzr.Add("frozen", row.Value.ToString());
-                                data.Add(prop, dafzr);
+                                Dictionary<string, string> entry = new Dictionary<string, string>();
+                                entry.Add("free", "0");
+                                entry.Add("frozen", row.Value.ToString());
+                                data.Add(prop, entry);
                             }
                         }
 
