@@ -27,7 +27,7 @@ namespace DraneTor
                 }
                 else
                 {
-                    resultJson = (string)DigiFinexapi.getDepth(symbol);
+                    resultJson = DigiFinexapi.getDepth(symbol);
                     Common.RedisCommon.SetDepth(key, resultJson);
                 }
                 // Whatever the exchange returned is cached before this check, including an empty
