@@ -19,7 +19,7 @@ namespace DraneTor
         {
             try
             {
-                List<KlineInfo> pd = new List<KlineInfo>();
+                List<KlineInfo> list = new List<KlineInfo>();
                 string returnResult = DigiFinexapi.getkline(symbol, resolution);
                 if (returnResult == "")
                 {
@@ -36,7 +36,7 @@ namespace DraneTor
                         {
                             // Each row is read by position: 0 is the time, 1 the volume, 2 close,
                             // 3 high, 4 low and 5 open. Open is the last column, not the second.
-                            pd.Add(
+                            list.Add(
                             new KlineInfo
                             {
                                 id = Convert.ToInt32(double.Parse(item[0].ToString())),
@@ -61,7 +61,7 @@ namespace DraneTor
                     log.Error("DigiFinex_get_lineinfo:" + StrHelper.ToString(returnResult));
                     return null;
                 }
-                return pd;
+                return list;
             }
             catch (Exception es)
             {
