@@ -23,14 +23,14 @@ namespace DraneTor
                 if (string.IsNullOrEmpty(result)) return null;
                 log.Info("DigiFinex_orderlist:" + result.ToString());
                 List<OrderListModel> list = new List<OrderListModel>();
-                dynamic dates = DynamicJson.Parse(result);
-                if (errorKey.ContainsKey(StrHelper.ToString(dates.code)))
+                dynamic json = DynamicJson.Parse(result);
+                if (errorKey.ContainsKey(StrHelper.ToString(json.code)))
                 {
                     // Only the code mapped to "成功" counts as success; any other known code is
                     // logged by its text.
-                    if (errorKey[StrHelper.ToString(dates.code)] == "成功")
+                    if (errorKey[StrHelper.ToString(json.code)] == "成功")
                     {
-                        foreach (var item in dates.orders)
+                        foreach (var item in json.orders)
                         {
                             // Exchange states: 0 waiting, 1 partly filled, 2 filled, 3 cancelled.
                             string status = item.status.ToString();//0等待成交 1部分成交 2完全成交 3撤销
@@ -64,7 +64,7 @@ namespace DraneTor
                         }
                         return list;
                     }
-                    log.Info("获取DigiFinex_orderlist:" + errorKey[StrHelper.ToString(dates.code)]);
+                    log.Info("获取DigiFinex_orderlist:" + errorKey[StrHelper.ToString(json.code)]);
                     return null;
                 }
                 else
