@@ -33,11 +33,11 @@ namespace DraneTor
         }
         public decimal ChangeDataToD(string strData)
         {
-            decimal DataDouble = 0.0m;
+            decimal result = 0.0m;
             // NumberStyles.Float reads plain decimals, such as "1.5", as well as either exponent
             // form.
-            DataDouble = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
-            return DataDouble;
+            result = Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
+            return result;
         }       
         public static DateTime GetTime(string timeStamp)
         {
