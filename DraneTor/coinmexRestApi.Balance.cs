@@ -18,21 +18,21 @@ namespace DraneTor
         {
             try
             {
-                var blarry = new List<BalanceInfo>();
+                var list = new List<BalanceInfo>();
                 var retdatastr = coinmexapi.getBalance();
                 var retdata = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(retdatastr);
                 foreach (var item in retdata)
                 {
                     // Each currency's "frozen" amount becomes frozen; balance is copied from the
                     // reply's balance field as is.
-                    blarry.Add(new BalanceInfo()
+                    list.Add(new BalanceInfo()
                     {
                         symbol = item.currencyCode.ToString(),
                         balance = StrHelper.ToDecimal(item.balance.ToString()),
                         frozen = StrHelper.ToDecimal(item.frozen.ToString()),
                     });
                 }
-                return blarry;
+                return list;
             }
             catch (Exception ex)
             {
