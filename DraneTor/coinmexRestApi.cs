@@ -127,7 +127,7 @@ namespace DraneTor
             {
                 string tradetype = "buy";
                 string tradeamount = "";
-                string tradeAmount = "";
+                string tradeFunds = "";
                 // Limit orders keep the given price and send the amount in tradeamount.
                 switch (type)
                 {
@@ -145,9 +145,9 @@ namespace DraneTor
                         type = "market";
                         tradetype = "buy";
                         // For a market buy the order size is sent as quote value, price times
-                        // amount, in the separate tradeAmount field, while tradeamount stays
+                        // amount, in the separate tradeFunds field, while tradeamount stays
                         // empty; price 100 and amount 0.5 send 50.
-                        tradeAmount = StrHelper.ToString(price.ToDecimal() * amount.ToDecimal());
+                        tradeFunds = StrHelper.ToString(price.ToDecimal() * amount.ToDecimal());
                         // Market orders carry no price, so the price is cleared before the order
                         // is sent.
                         price = "";
@@ -163,7 +163,7 @@ namespace DraneTor
                         type = "";
                         break;
                 }
-                var str = coinmexapi.newOrder(symbol, tradetype, type, tradeamount, price, tradeAmount);
+                var str = coinmexapi.newOrder(symbol, tradetype, type, tradeamount, price, tradeFunds);
                 log.Info("coinmex_neworder:" + str);
                 // Parsing comes before the success check, so a response that is not JSON ends in
                 // the catch block with status "-1".
