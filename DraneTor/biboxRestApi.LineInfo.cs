@@ -16,15 +16,15 @@ namespace DraneTor
     {
         /// <summary>
         /// Returns one KlineInfo per bar in the reply's result array, or null when the reply is
-        /// empty, carries an error, or anything throws. Note the argument order: size is passed
-        /// after period to getkline.
+        /// empty, carries an error, or anything throws. Note the argument order: period is passed
+        /// after limit to getkline.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string period)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
         {
             try
             {
                 List<KlineInfo> quotelist = new List<KlineInfo>();
-                string json = BiBoxapi.getkline(symbol, period, size);
+                string json = BiBoxapi.getkline(symbol, limit, period);
                 if (json == "")
                 {
                     return null;
