@@ -50,13 +50,13 @@ namespace DraneTor
                     List<bidsmodel> bids = new List<bidsmodel>();
                     // A non-numeric site throws here and ends in the catch, returning null; zero
                     // or a negative count leaves both lists empty.
-                    int sit = Convert.ToInt32(site);
+                    int count = Convert.ToInt32(site);
                     foreach (dynamic b in jo.result.bids)
                     {
                         bids.Add(new bidsmodel { price = StrHelper.ToDecimal(b.price), amount = StrHelper.ToDecimal(b.volume) });
                     }
                     // Best bids come first as the highest prices, taken after sorting.
-                    dm.bids = bids.OrderByDescending(s => s.price).Take(sit).ToList();
+                    dm.bids = bids.OrderByDescending(s => s.price).Take(count).ToList();
 
 
                     List<bidsmodel> asks = new List<bidsmodel>();
@@ -65,7 +65,7 @@ namespace DraneTor
                         asks.Add(new bidsmodel { price = StrHelper.ToDecimal(b.price), amount = StrHelper.ToDecimal(b.volume) });
                     }
                     // Best asks come first as the lowest prices.
-                    dm.asks = asks.OrderBy(s => s.price).Take(sit).ToList();
+                    dm.asks = asks.OrderBy(s => s.price).Take(count).ToList();
 
                     return dm;
                 }
@@ -75,9 +75,9 @@ namespace DraneTor
                     return null;
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                log.Error("BiBoxapi_depth:" + e1.Message);
+                log.Error("BiBoxapi_depth:" + ex.Message);
                 return null;
             }
         }
