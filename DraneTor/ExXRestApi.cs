@@ -77,7 +77,7 @@ namespace DraneTor
                 List<bidsmodel> lstbids = new List<bidsmodel>();
                 // site is the number of levels kept per side; a non-numeric value throws and the
                 // method returns null.
-                int site_ = Convert.ToInt32(site);
+                int count = Convert.ToInt32(site);
 
                 foreach (var item in jobject["bids"])
                 {
@@ -89,7 +89,7 @@ namespace DraneTor
                 }
                 // Bids are sorted highest first and asks lowest first, so index 0 of each list is
                 // the best price whatever order the exchange sends.
-                model.bids = lstbids.OrderByDescending(s => s.price).Take(site_).ToList();
+                model.bids = lstbids.OrderByDescending(s => s.price).Take(count).ToList();
                 List<bidsmodel> asks = new List<bidsmodel>();
                 foreach (var item in jobject["asks"])
                 {
@@ -99,7 +99,7 @@ namespace DraneTor
                         amount = DraneTor.Common.StrHelper.ToDecimal(item[1].ToString()),
                     });
                 }
-                model.asks = asks.OrderBy(s => s.price).Take(site_).ToList();
+                model.asks = asks.OrderBy(s => s.price).Take(count).ToList();
                 return model;
             }
             catch (Exception ex)
