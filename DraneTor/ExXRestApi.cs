@@ -265,13 +265,13 @@ namespace DraneTor
                 // A reply without "funds" gives an empty list; a parse failure gives null instead.
                 if (StrHelper.ToString(jsonObject["funds"]).ToString() != "")
                 {
-                    JObject jsonObjectCoupon = (JObject)jsonObject["funds"];
-                    foreach (KeyValuePair<string, JToken> keyValuePair in jsonObjectCoupon)
+                    JObject funds = (JObject)jsonObject["funds"];
+                    foreach (KeyValuePair<string, JToken> keyValuePair in funds)
                     {
                         string available = "0";
                         string frozen = "0";
-                        JObject coupon = JObject.Parse(keyValuePair.Value.ToString());
-                        var childList = ((JToken)coupon).Children();
+                        JObject coin = JObject.Parse(keyValuePair.Value.ToString());
+                        var childList = ((JToken)coin).Children();
                         // Each coin's fields are scanned by name; a missing "balance" or "freeze"
                         // stays "0".
                         foreach (JToken jo in childList)
