@@ -320,8 +320,7 @@ namespace DraneTor
                 // An unparsable timestamp yields the epoch text instead of throwing.
                 return startTime.ToString();
             }
-            var val = d;
-            return val.ToString();
+            return d.ToString();
         }
     }
 }
