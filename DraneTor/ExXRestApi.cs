@@ -77,7 +77,7 @@ namespace DraneTor
                 List<bidsmodel> lstbids = new List<bidsmodel>();
                 // site is the number of levels kept per side; a non-numeric value throws and the
                 // method returns null.
-                int site_ = Convert.ToInt32(site);
+                int count = Convert.ToInt32(site);
 
                 foreach (var item in jobject["bids"])
                 {
@@ -89,7 +89,7 @@ namespace DraneTor
                 }
                 // Bids are sorted highest first and asks lowest first, so index 0 of each list is
                 // the best price whatever order the exchange sends.
-                model.bids = lstbids.OrderByDescending(s => s.price).Take(site_).ToList();
+                model.bids = lstbids.OrderByDescending(s => s.price).Take(count).ToList();
                 List<bidsmodel> asks = new List<bidsmodel>();
                 foreach (var item in jobject["asks"])
                 {
@@ -99,7 +99,7 @@ namespace DraneTor
                         amount = DraneTor.Common.StrHelper.ToDecimal(item[1].ToString()),
                     });
                 }
-                model.asks = asks.OrderBy(s => s.price).Take(site_).ToList();
+                model.asks = asks.OrderBy(s => s.price).Take(count).ToList();
                 return model;
             }
             catch (Exception ex)
@@ -265,13 +265,13 @@ namespace DraneTor
                 // A reply without "funds" gives an empty list; a parse failure gives null instead.
                 if (StrHelper.ToString(jsonObject["funds"]).ToString() != "")
                 {
-                    JObject jsonObjectCoupon = (JObject)jsonObject["funds"];
-                    foreach (KeyValuePair<string, JToken> keyValuePair in jsonObjectCoupon)
+                    JObject funds = (JObject)jsonObject["funds"];
+                    foreach (KeyValuePair<string, JToken> keyValuePair in funds)
                     {
                         string available = "0";
                         string frozen = "0";
-                        JObject coupon = JObject.Parse(keyValuePair.Value.ToString());
-                        var childList = ((JToken)coupon).Children();
+                        JObject coin = JObject.Parse(keyValuePair.Value.ToString());
+                        var childList = ((JToken)coin).Children();
                         // Each coin's fields are scanned by name; a missing "balance" or "freeze"
                         // stays "0".
                         foreach (JToken jo in childList)
@@ -320,8 +320,7 @@ namespace DraneTor
                 // An unparsable timestamp yields the epoch text instead of throwing.
                 return startTime.ToString();
             }
-            var val = d;
-            return val.ToString();
+            return d.ToString();
         }
     }
 }
