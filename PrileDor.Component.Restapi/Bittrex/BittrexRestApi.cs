@@ -631,11 +631,11 @@ namespace PrileDor.Component.Restapi.Bittrex
         }
 
         /// <summary>
-        /// This is the signed variant of the GET request. When assin is true, it adds an "apisign"
-        /// header computed from the URL and parameters. When assin is false, it behaves like the
+        /// This is the signed variant of the GET request. When signed is true, it adds an "apisign"
+        /// header computed from the URL and parameters. When signed is false, it behaves like the
         /// unsigned overload.
         /// </summary>
-        private String httpGet(String url, Hashtable paraskey, Hashtable parasvalue, bool assin)
+        private String httpGet(String url, Hashtable paraskey, Hashtable parasvalue, bool signed)
         {
             string result = "";
             try
@@ -655,7 +655,7 @@ namespace PrileDor.Component.Restapi.Bittrex
 
                     request.AddParameter(paraskey[key].ToString(), parasvalue[paraskey[key]]);
 
-                    if (assin)
+                    if (signed)
                     {
                         // This count is never zero inside the loop, because the loop runs only
                         // while paraskey has entries.
@@ -674,7 +674,7 @@ namespace PrileDor.Component.Restapi.Bittrex
 
                 }
 
-                if (assin)
+                if (signed)
                 {
                     // The signature is an HMAC-SHA512 over the full URL plus the same "name=value"
                     // pairs, joined in the same order in which they were added as query
