@@ -181,17 +181,17 @@ namespace DraneTor
                     return model;
                 }
                 log.Info($"bian下单参数->symbol:{symbol},type:{type},side:{side},price:{price},amount:{amount}");
-                var typett = "GTC";
+                var timeInForce = "GTC";
                 // Market orders are sent with an empty time-in-force and an empty price, so any
                 // price passed in by the caller is ignored. Limit orders always use GTC.
                 if (type == "MARKET")
                 {
-                    typett = "";
+                    timeInForce = "";
                     price = "";
                 }
                 // The last argument, "30000", is passed in the receive-window position, the same
                 // as in cancelOrder. orderinfo passes "5000" there instead.
-                var result = bianrest.postNewOrder(symbol, side, type, typett, amount, price, "", "", "", "", "30000");
+                var result = bianrest.postNewOrder(symbol, side, type, timeInForce, amount, price, "", "", "", "", "30000");
                 var obj = DynamicJson.Parse(result);
                 log.Info("bian下单:" + obj);
                 // An error reply is recognised by a "msg" field. Code -2010 maps to status "10010"
