@@ -102,7 +102,7 @@ namespace DraneTor
         {
             try
             {
-                TickerModel tickerlist = new TickerModel();
+                TickerModel tickerInfo = new TickerModel();
                 string tickerstr = ibankapi.getDepth(symbol, "20", "0");
                 var tickerObj = DynamicJson.Parse(tickerstr);
                 log.Error("ibank_ticker:" + tickerstr);
@@ -118,10 +118,10 @@ namespace DraneTor
                 }
                 // Bids are sorted highest price first, so element 0 is the best bid. If a side is
                 // empty, indexing [0] throws, and the catch returns null.
-                var listCoinName_desc = listbuy.OrderByDescending(s => s.price).Take(takebuy).ToList();
+                var sortedBids = listbuy.OrderByDescending(s => s.price).Take(takebuy).ToList();
 
-                tickerlist.buy = StrHelper.ToDouble(listCoinName_desc[0].price.ToString());
-                tickerlist.buy_amount = StrHelper.ToDouble(listCoinName_desc[0].amount.ToString());
+                tickerInfo.buy = StrHelper.ToDouble(sortedBids[0].price.ToString());
+                tickerInfo.buy_amount = StrHelper.ToDouble(sortedBids[0].amount.ToString());
 
                 var listsell = new List<bidsmodel>();
                 foreach (var s in tickerObj.asks)
@@ -133,10 +133,10 @@ namespace DraneTor
                     listsell.Add(coinName);
                 }
                 // Asks are sorted lowest price first, so element 0 is the best ask.
-                var listCoinName_sell = listsell.OrderBy(s => s.price).Take(takebuy).ToList();
-                tickerlist.sell = StrHelper.ToDouble(listCoinName_sell[0].price.ToString());
-                tickerlist.sell_amount = StrHelper.ToDouble(listCoinName_sell[0].amount.ToString());
-                return tickerlist;
+                var sortedAsks = listsell.OrderBy(s => s.price).Take(takebuy).ToList();
+                tickerInfo.sell = StrHelper.ToDouble(sortedAsks[0].price.ToString());
+                tickerInfo.sell_amount = StrHelper.ToDouble(sortedAsks[0].amount.ToString());
+                return tickerInfo;
             }
             catch (Exception ex)
             {
@@ -179,7 +179,7 @@ namespace DraneTor
                     return null;
 
                 var tickerObj = DynamicJson.Parse(strcache);
-                var tickerlist = new List<bidsmodel>();
+                var bidlist = new List<bidsmodel>();
                 // site must parse as an int. Otherwise Convert throws and the method returns null.
                 var take = Convert.ToInt32(site);
                 foreach (var s in tickerObj.bids)
@@ -188,9 +188,9 @@ namespace DraneTor
                     coinName.price = StrHelper.ToDecimal(s[0].ToString());
                     coinName.amount = StrHelper.ToDecimal(s[1].ToString());
                
-                    tickerlist.Add(coinName);
+                    bidlist.Add(coinName);
                 }
-                depth.bids = tickerlist.OrderByDescending(s => s.price).Take(take).ToList();
+                depth.bids = bidlist.OrderByDescending(s => s.price).Take(take).ToList();
 
                 var alistsell = new List<bidsmodel>();
                 foreach (var s in tickerObj.asks)
@@ -419,7 +419,7 @@ namespace DraneTor
                 var tradestr = ibankapi.getBalance();
                 var tradeobj = DynamicJson.Parse(tradestr);
                 Hashtable dict = new Hashtable();
-                Hashtable dict2 = new Hashtable();
+                Hashtable freezeDict = new Hashtable();
                 if (StrHelper.ToString(tradeobj.result).ToLower() == "true")
                 {
                     // asset and freeze are objects keyed by currency. Each key becomes one
@@ -430,7 +430,7 @@ namespace DraneTor
                     }
                     foreach (var s in tradeobj.info.freeze)
                     {
-                        dict2.Add(s.Key.ToString(), s.Value.ToString());
+                        freezeDict.Add(s.Key.ToString(), s.Value.ToString());
                     }
                 
                     foreach (string key in dict.Keys)
@@ -439,7 +439,7 @@ namespace DraneTor
                         {
                             symbol = key.ToString().ToUpper(),
                             balance = StrHelper.ToDecimal(dict[key].ToString()),
-                            frozen = StrHelper.ToDecimal(dict2[key].ToString())
+                            frozen = StrHelper.ToDecimal(freezeDict[key].ToString())
                         });
                     }
                     return balancelist;
@@ -519,8 +519,7 @@ namespace DraneTor
             // 1446707700 seconds after the epoch.
             long lTime = long.Parse(timeStamp + "0000"); //100l*10000
             TimeSpan toNow = new TimeSpan(lTime); //定义格式
-            DateTime targetDt = dtStart.Add(toNow);//时间的相加方法
-            return targetDt;
+            return dtStart.Add(toNow);//时间的相加方法
         }
 
        
