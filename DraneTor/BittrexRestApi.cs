@@ -174,9 +174,8 @@ namespace DraneTor
             try
             {
              
-                string order_id = orderid;
 
-                string content = this.bittrex.getOrder(order_id);
+                string content = this.bittrex.getOrder(orderid);
                 dynamic custom = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(content);
 
                 log.Info("获取bittrex_orderinfo:" + custom.ToString());
