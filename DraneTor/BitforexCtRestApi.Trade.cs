@@ -16,7 +16,7 @@ namespace DraneTor
         /// </summary>
         public TradeModel trade(string symbol, string type, string price,string amount)
         {
-            TradeModel _model = new TradeModel();
+            TradeModel model = new TradeModel();
             try
             {
                 // Any type containing "buy" is sent as side 1 and one containing "sell" as side 2;
@@ -34,35 +34,35 @@ namespace DraneTor
                     throw new ArgumentException("unknown order type: " + type);
                 }
 
-                string _result = apiClient.createOrder(symbol, Convert.ToDouble(price), Convert.ToDouble(amount), Convert.ToInt32(type));
-                log.Info("BitforexApi下单:" + _result);
+                string result = apiClient.createOrder(symbol, Convert.ToDouble(price), Convert.ToDouble(amount), Convert.ToInt32(type));
+                log.Info("BitforexApi下单:" + result);
                 // An empty response is treated as a failed request before JSON parsing is
                 // attempted.
-                if (_result == "")
+                if (result == "")
                 {
-                    _model.status = "-1";
-                    _model.data = "下单请求失败！";
-                    return _model;
+                    model.status = "-1";
+                    model.data = "下单请求失败！";
+                    return model;
                 }
-                dynamic _resultModel = DynamicJson.Parse(_result);
-                if (_resultModel.success)
+                dynamic resultModel = DynamicJson.Parse(result);
+                if (resultModel.success)
                 {
-                    _model.status = "0";
-                    _model.data = _resultModel.data.orderId.ToString();
+                    model.status = "0";
+                    model.data = resultModel.data.orderId.ToString();
                 }
                 else
                 {
-                    _model.status = "-1";
-                    _model.data = _resultModel.message.ToString();
+                    model.status = "-1";
+                    model.data = resultModel.message.ToString();
                 }
-                return _model;
+                return model;
             }
             catch (Exception e)
             {
                 log.Error("BitforexApi_trade"+e.Message);
-                _model.status = "-1";
-                _model.data =  e.Message;
-                return _model;
+                model.status = "-1";
+                model.data =  e.Message;
+                return model;
             }
         }
     }
