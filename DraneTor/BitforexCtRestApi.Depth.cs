@@ -14,18 +14,18 @@ namespace DraneTor
         {
             try
             {
-                DepthModel buys = new DepthModel();
+                DepthModel depthModel = new DepthModel();
 
                 string redis_item = "";
                 
                 string keys = "Bitforex_ticker_" + symbol + "_" + site;
                 
-                var getDetail = RedisCommon.GetDepth(keys);
+                var cached = RedisCommon.GetDepth(keys);
 
                 //判断redis里面是否存在
-                if (!string.IsNullOrEmpty(getDetail))
+                if (!string.IsNullOrEmpty(cached))
                 {
-                    redis_item = getDetail;
+                    redis_item = cached;
                 }
                 else
                 {
@@ -57,25 +57,25 @@ namespace DraneTor
                         }
                         // Highest bids come first, so with site 5 only the five best bids are
                         // kept.
-                        buys.bids = bids.OrderByDescending(s => s.price).Take(resultsite).ToList();
+                        depthModel.bids = bids.OrderByDescending(s => s.price).Take(resultsite).ToList();
 
 
                         List<bidsmodel> asks = new List<bidsmodel>();
 
                         foreach (dynamic val in root.data.asks)
                         {
-                            bidsmodel buy = new bidsmodel();
-                            buy.price = StrHelper.ToDecimal(StrHelper.ToString(val.price));
-                            buy.amount = StrHelper.ToDecimal(StrHelper.ToString(val.amount));
-                            asks.Add(buy);
+                            bidsmodel ask = new bidsmodel();
+                            ask.price = StrHelper.ToDecimal(StrHelper.ToString(val.price));
+                            ask.amount = StrHelper.ToDecimal(StrHelper.ToString(val.amount));
+                            asks.Add(ask);
                         }
                         // Asks sort ascending, so the lowest ask comes first.
-                        buys.asks = asks.OrderBy(s => s.price).Take(resultsite).ToList();
+                        depthModel.asks = asks.OrderBy(s => s.price).Take(resultsite).ToList();
 
-                        return buys;
+                        return depthModel;
                     }
 
-                    return buys;
+                    return depthModel;
                 }
                 return null;
                 
