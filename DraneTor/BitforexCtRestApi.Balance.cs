@@ -27,12 +27,12 @@ namespace DraneTor
                 var balance = apiClient.getAllBalance();
                 // An empty response is treated as a failure without logging.
                 if (balance == "") return null;
-                dynamic d1 = DynamicJson.Parse(balance);
+                dynamic obj = DynamicJson.Parse(balance);
                 // Only a truthy success flag reads data; otherwise the whole parsed reply is
                 // logged.
-                if (d1.success)
+                if (obj.success)
                 {
-                    foreach (dynamic ss in d1.data)
+                    foreach (dynamic ss in obj.data)
                     {
                         balances.Add(new BalanceInfo
                         {
@@ -44,7 +44,7 @@ namespace DraneTor
                 }
                 else
                 {
-                    log.Error("BitforexApi_get_balance:" + StrHelper.ToString(d1));
+                    log.Error("BitforexApi_get_balance:" + StrHelper.ToString(obj));
                     return null;
                 }
                 return balances;

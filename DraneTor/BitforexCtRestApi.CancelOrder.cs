@@ -18,8 +18,8 @@ namespace DraneTor
             try
             {
 
-                var items = apiClient.cancelOrder(symbol, orderid);
-                var result = DynamicJson.Parse(items);
+                var reply = apiClient.cancelOrder(symbol, orderid);
+                var result = DynamicJson.Parse(reply);
                 log.Info("BitforexApi_cancel_order:" + result.ToString());
                 if (result.success)
                 {

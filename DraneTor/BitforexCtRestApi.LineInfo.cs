@@ -30,13 +30,13 @@ namespace DraneTor
                 var data = apiClient.getKlineInfo(symbol, ktype, Convert.ToInt32(size));
                 if (data != "")
                 {
-                    dynamic dynamic = DynamicJson.Parse(data);
+                    dynamic obj = DynamicJson.Parse(data);
                     // A missing or false success flag is treated as failure: the raw reply is
                     // logged and null returned, so callers must tell null apart from an empty
                     // list.
-                    if (dynamic.success)
+                    if (obj.success)
                     {
-                        foreach (var item in dynamic.data)
+                        foreach (var item in obj.data)
                         {
                             // Each bar's time becomes the record id. Any field that is missing or
                             // cannot be converted throws, dropping the whole batch instead of

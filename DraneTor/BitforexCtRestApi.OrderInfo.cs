@@ -22,15 +22,15 @@ namespace DraneTor
                 OrderInfoModel ret = new OrderInfoModel();
                 if (d.success)
                 {
-                    dynamic d2 = d.data;
-                    ret.amount = d2.orderAmount.ToString();
-                    ret.order_id = d2.orderId.ToString();
-                    ret.price = d2.orderPrice.ToString();
-                    ret.deal_amount = d2.dealAmount.ToString();
-                    ret.create_date = d2.createTime.ToString();
-                    ret.avg_price = d2.avgPrice.ToString();
-                    ret.fill_fees = d2.tradeFee.ToString();
-                    switch (d2.orderState.ToString())
+                    dynamic order = d.data;
+                    ret.amount = order.orderAmount.ToString();
+                    ret.order_id = order.orderId.ToString();
+                    ret.price = order.orderPrice.ToString();
+                    ret.deal_amount = order.dealAmount.ToString();
+                    ret.create_date = order.createTime.ToString();
+                    ret.avg_price = order.avgPrice.ToString();
+                    ret.fill_fees = order.tradeFee.ToString();
+                    switch (order.orderState.ToString())
                     {
                         case "0":
                             ret.status = "0";
