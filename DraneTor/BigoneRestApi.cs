@@ -88,17 +88,17 @@ namespace DraneTor
                 {
                     return null;
                 }
-                var po = Newtonsoft.Json.Linq.JObject.Parse(depthjson);
-                DepthModel sk = new DepthModel();
+                var obj = Newtonsoft.Json.Linq.JObject.Parse(depthjson);
+                DepthModel depthModel = new DepthModel();
                 // When the response has an "errors" property, the model is returned with bids and
                 // asks left unset rather than returning null.
-                if (po.Property("errors") == null)
+                if (obj.Property("errors") == null)
                 {
                     // A non-numeric level count throws here, and the catch block turns that into a
                     // null result.
                     int num = Convert.ToInt32(site);
                     List<bidsmodel> tick_buy = new List<bidsmodel>();
-                    foreach (var item in po["data"]["bids"])
+                    foreach (var item in obj["data"]["bids"])
                     {
                         tick_buy.Add(new bidsmodel()
                         {
@@ -108,9 +108,9 @@ namespace DraneTor
                     }
                     // Sorting bids by descending price puts the best bid at index 0, and Take
                     // keeps only the requested number of levels.
-                    sk.bids = tick_buy.OrderByDescending(s => s.price).Take(num).ToList();
+                    depthModel.bids = tick_buy.OrderByDescending(s => s.price).Take(num).ToList();
                     List<bidsmodel> tick_sell = new List<bidsmodel>();
-                    foreach (var item in po["data"]["asks"])
+                    foreach (var item in obj["data"]["asks"])
                     {
                         tick_sell.Add(new bidsmodel()
                         {
@@ -120,9 +120,9 @@ namespace DraneTor
                     }
                     // Asks are sorted ascending so the lowest ask comes first, the mirror of the
                     // bid ordering.
-                    sk.asks = tick_sell.OrderBy(s => s.price).Take(num).ToList();
+                    depthModel.asks = tick_sell.OrderBy(s => s.price).Take(num).ToList();
                 }
-                return sk;
+                return depthModel;
             }
             catch (Exception ex)
             {
