@@ -154,10 +154,10 @@ namespace DraneTor
                 #region 交易
                 // Server symbols use an underscore and the exchange expects a slash, so "btc_usdt"
                 // becomes "btc/usdt".
-                string symbol_ = symbol.Replace('_', '/');
+                string pairName = symbol.Replace('_', '/');
 
-                log.Info("IQuantapi下单参数->symbol:" + symbol_ + ",type:" + type + ",price:" + price + ",amount:" + amount);
-                string r = IQuantapi.submitOrder(price, amount, type, symbol_);
+                log.Info("IQuantapi下单参数->symbol:" + pairName + ",type:" + type + ",price:" + price + ",amount:" + amount);
+                string r = IQuantapi.submitOrder(price, amount, type, pairName);
                 log.Info("IQuantapi下单:" + r);
                 // An empty response counts as a failed request before any parsing is tried.
                 if (r == "")
