@@ -110,11 +110,11 @@ namespace DraneTor
                 var takebuy = Convert.ToInt32("20");
                 foreach (var s in tickerObj.bids)
                 {
-                    var coinName = new bidsmodel();
-                    coinName.price = StrHelper.ToDecimal(s[0].ToString());
-                    coinName.amount = StrHelper.ToDecimal(s[1].ToString());
+                    var bid = new bidsmodel();
+                    bid.price = StrHelper.ToDecimal(s[0].ToString());
+                    bid.amount = StrHelper.ToDecimal(s[1].ToString());
               
-                    listbuy.Add(coinName);
+                    listbuy.Add(bid);
                 }
                 // Bids are sorted highest price first, so element 0 is the best bid. If a side is
                 // empty, indexing [0] throws, and the catch returns null.
@@ -126,11 +126,11 @@ namespace DraneTor
                 var listsell = new List<bidsmodel>();
                 foreach (var s in tickerObj.asks)
                 {
-                    var coinName = new bidsmodel();
-                    coinName.price = StrHelper.ToDecimal(s[0].ToString());
-                    coinName.amount = StrHelper.ToDecimal(s[1].ToString());
+                    var ask = new bidsmodel();
+                    ask.price = StrHelper.ToDecimal(s[0].ToString());
+                    ask.amount = StrHelper.ToDecimal(s[1].ToString());
                 
-                    listsell.Add(coinName);
+                    listsell.Add(ask);
                 }
                 // Asks are sorted lowest price first, so element 0 is the best ask.
                 var sortedAsks = listsell.OrderBy(s => s.price).Take(takebuy).ToList();
@@ -184,22 +184,22 @@ namespace DraneTor
                 var take = Convert.ToInt32(site);
                 foreach (var s in tickerObj.bids)
                 {
-                    var coinName = new bidsmodel();
-                    coinName.price = StrHelper.ToDecimal(s[0].ToString());
-                    coinName.amount = StrHelper.ToDecimal(s[1].ToString());
+                    var bid = new bidsmodel();
+                    bid.price = StrHelper.ToDecimal(s[0].ToString());
+                    bid.amount = StrHelper.ToDecimal(s[1].ToString());
                
-                    bidlist.Add(coinName);
+                    bidlist.Add(bid);
                 }
                 depth.bids = bidlist.OrderByDescending(s => s.price).Take(take).ToList();
 
                 var alistsell = new List<bidsmodel>();
                 foreach (var s in tickerObj.asks)
                 {
-                    var coinName = new bidsmodel();
-                    coinName.price = StrHelper.ToDecimal(s[0].ToString());
-                    coinName.amount = StrHelper.ToDecimal(s[1].ToString());
+                    var ask = new bidsmodel();
+                    ask.price = StrHelper.ToDecimal(s[0].ToString());
+                    ask.amount = StrHelper.ToDecimal(s[1].ToString());
 
-                    alistsell.Add(coinName);
+                    alistsell.Add(ask);
                 }
                 depth.asks = alistsell.OrderBy(s => s.price).Take(take).ToList();
                 return depth;
