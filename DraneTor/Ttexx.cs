@@ -106,13 +106,13 @@ namespace DraneTor
                 var curresult = JObject.Parse(depth);
                 log.Debug("ttexapi_depth:" + depth.ToString());
 
-                List<bidsmodel> bids1 = new List<bidsmodel>();
+                List<bidsmodel> bids = new List<bidsmodel>();
                 // site must parse as an integer; a non-numeric value throws here and the method
                 // returns null through the catch.
                 int listcount = Convert.ToInt32(site);
                 foreach (var item in curresult["bids"])
                 {
-                    bids1.Add(new bidsmodel()
+                    bids.Add(new bidsmodel()
                     {
                         price = StrHelper.ToDecimal(item[0].ToString()),
                         amount = StrHelper.ToDecimal(item[1].ToString())
@@ -123,19 +123,19 @@ namespace DraneTor
                 // asks lowest first, so index 0 is always the best price. Take(listcount) returns
                 // fewer rows when fewer exist, e.g. site "5" on 20 levels gives 5, site "50" gives
                 // all 20.
-                ret.bids = bids1.OrderByDescending(s => s.price).Take(listcount).ToList();
+                ret.bids = bids.OrderByDescending(s => s.price).Take(listcount).ToList();
 
-                List<bidsmodel> asks1 = new List<bidsmodel>();
+                List<bidsmodel> asks = new List<bidsmodel>();
                 foreach (var item in curresult["asks"])
                 {
-                    asks1.Add(new bidsmodel()
+                    asks.Add(new bidsmodel()
                     {
                         price = StrHelper.ToDecimal(item[0].ToString()),
                         amount = StrHelper.ToDecimal(item[1].ToString())
                     }
                     );
                 }
-                ret.asks = asks1.OrderBy(s => s.price).Take(listcount).ToList();
+                ret.asks = asks.OrderBy(s => s.price).Take(listcount).ToList();
                 return ret;
             }
             catch (Exception ex)
