@@ -239,8 +239,7 @@ namespace DraneTor
             CancelOrderModel ret = new CancelOrderModel();
             try
             {
-                string orderinfo = ttexapi.cancel(orderid);
-                var curresult = DynamicJson.Parse(orderinfo);
+                var curresult = DynamicJson.Parse(ttexapi.cancel(orderid));
 
                 log.Info("ttex_cancel_order:" + curresult.ToString());
                 // Cancel succeeds only on result "success"; any other reply reports false with the
