@@ -44,10 +44,10 @@ namespace DraneTor
             {
                 TickerModel ticker = new TickerModel();
                 var json = poloapi.getOrderBook(symbol, "20");
-                JObject jsonArray = JObject.Parse(json);
+                JObject book = JObject.Parse(json);
                 List<bidsmodel> bidsmodel = new List<bidsmodel>();
                 int site = Convert.ToInt32("20");
-                foreach (var item in jsonArray["bids"])
+                foreach (var item in book["bids"])
                 {
                     bidsmodel.Add(new bidsmodel
                     {
@@ -62,7 +62,7 @@ namespace DraneTor
                 ticker.buy_amount = bidsmodel[0].amount.ToString().ToDouble();
 
                 List<bidsmodel> asksmodel = new List<bidsmodel>();
-                foreach (var item in jsonArray["asks"])
+                foreach (var item in book["asks"])
                 {
                     asksmodel.Add(new bidsmodel
                     {
@@ -120,11 +120,11 @@ namespace DraneTor
                 {
                     return null;
                 }
-                JObject jsonArray = JObject.Parse(json);
+                JObject book = JObject.Parse(json);
                 List<bidsmodel> bidsmodel = new List<bidsmodel>();
                 // A non-numeric site throws here, and the catch turns that into a null depth.
                 int num = Convert.ToInt32(site);
-                foreach (var item in jsonArray["bids"])
+                foreach (var item in book["bids"])
                 {
                     bidsmodel.Add(new bidsmodel
                     {
@@ -137,7 +137,7 @@ namespace DraneTor
                 depth.bids = bidsmodel.OrderByDescending(s => s.price).Take(num).ToList();
 
                 List<bidsmodel> asksmodel = new List<bidsmodel>();
-                foreach (var item in jsonArray["asks"])
+                foreach (var item in book["asks"])
                 {
                     asksmodel.Add(new bidsmodel
                     {
@@ -335,13 +335,13 @@ namespace DraneTor
             {
                 List<BalanceInfo> list = new List<BalanceInfo>();
                 var json = poloapi.getCompleteBalances();
-                JObject joinArray = JObject.Parse(json);
+                JObject balances = JObject.Parse(json);
                 // If the reply contains "error", the method returns an empty list rather than
                 // null. Only a parse failure or an exception gives null.
                 if (!Convert.ToString(json).Contains("error"))
                 {
                     // Each top-level key is a currency code, uppercased for symbol.
-                    foreach (KeyValuePair<string, JToken> item in joinArray)
+                    foreach (KeyValuePair<string, JToken> item in balances)
                     {
                         dynamic j = DynamicJson.Parse(item.Value.ToString());
                         list.Add(new BalanceInfo()
@@ -376,9 +376,9 @@ namespace DraneTor
                 // The reply is keyed by each candle's start time in seconds.
                 var json = poloapi.getKline(symbol, period, limit);
                 //{"1511884500":{"date":1511884500,"high":0.068,"low":0.0678,"open":0.068,"close":0.068,"volume":0,"quoteVolume":0,"weightedAverage":0}
-                JObject joinArray = JObject.Parse(json);
+                JObject candles = JObject.Parse(json);
                 // Candles are added in the order the reply lists them, with no sorting.
-                foreach (KeyValuePair<string, JToken> item in joinArray)
+                foreach (KeyValuePair<string, JToken> item in candles)
                 {
                     dynamic j = DynamicJson.Parse(item.Value.ToString());
                     // id is the date in epoch seconds, for example 1511884500, which must fit in
