@@ -519,8 +519,7 @@ namespace DraneTor
             // 15000000000000000 ticks, or 1500000000 seconds.
             long lTime = long.Parse(timeStamp.Split('.')[0] + "0000000");
             TimeSpan toNow = new TimeSpan(lTime);
-            System.DateTime dt = dtStart.Add(toNow);
-            return dt;
+            return dtStart.Add(toNow);
         }
     }
 }
