@@ -502,7 +502,7 @@ namespace DraneTor
             // NumberStyles.Float reads plain decimals, such as "0.5", as well as either exponent
             // form.
             //返回值是科学计数法，将科学计数法转化成真实数据
-            s = System.Convert.ToDecimal(decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float));
+            s = decimal.Parse(strData.ToString(), System.Globalization.NumberStyles.Float);
             return s;
         }
 
