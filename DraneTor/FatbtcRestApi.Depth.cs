@@ -20,25 +20,25 @@ namespace DraneTor
             try
             {
                 DepthModel depthmodel = new DepthModel();
-                string dragapi = "";
+                string depthJson = "";
                 string key = "fatbtcapi_depth:" + symbol;
-                string resdrag = RedisCommon.GetDepth(key);
+                string cached = RedisCommon.GetDepth(key);
                 // A cached copy is used as-is; only a cache miss calls the exchange and refills
                 // the cache.
-                if (!string.IsNullOrEmpty(resdrag))
+                if (!string.IsNullOrEmpty(cached))
                 {
-                    dragapi = resdrag;
+                    depthJson = cached;
                 }
                 else
                 {
-                    dragapi = fatbtcapi.getDepth(symbol);
-                    log.Error("dragapi:" + dragapi);
+                    depthJson = fatbtcapi.getDepth(symbol);
+                    log.Error("dragapi:" + depthJson);
                     // An empty reply from the exchange is also cached, so later calls keep
                     // returning null until that entry is replaced.
-                    RedisCommon.SetDepth(key, dragapi);
+                    RedisCommon.SetDepth(key, depthJson);
                 }
-                if (dragapi == "") return null;
-                dynamic da = DynamicJson.Parse(dragapi);
+                if (depthJson == "") return null;
+                dynamic da = DynamicJson.Parse(depthJson);
                 List<bidsmodel> bidslist = new List<bidsmodel>();
                 int tocount = Convert.ToInt32(site);
                 foreach (var item in da.bids)
