@@ -21,14 +21,14 @@ namespace DraneTor
                 List<BalanceInfo> ret = new List<BalanceInfo>();
 
                 string result = fatbtcapi.getCurrencyList();
-                dynamic jsonStr = DynamicJson.Parse(result);
+                dynamic json = DynamicJson.Parse(result);
 
                 // Any reply whose msg is not "success" in any letter case is logged in full and
                 // yields null, not an empty list; callers must tell null (failure) from empty (no
                 // currencies).
-                if (jsonStr.msg.ToString().ToLower() == "success")
+                if (json.msg.ToString().ToLower() == "success")
                 {
-                    foreach (var item in jsonStr.accounts)
+                    foreach (var item in json.accounts)
                     {
                         var frozen = item.frozen_balance;
                         var avail = item.available_balance;
