@@ -29,7 +29,7 @@ namespace DraneTor
                         trade = item;
                         volume += StrHelper.ToDecimal(StrHelper.ToString(item.volume));
                     }
-                    OrderInfoModel msg = new OrderInfoModel
+                    OrderInfoModel orderInfo = new OrderInfoModel
                     {
                         price = StrHelper.ToString(trade?.price),
                         amount = volume.ToString(),
@@ -38,30 +38,30 @@ namespace DraneTor
                         deal_amount = volume.ToString(),
                         create_date = StrHelper.ToString(res.time),
                     };
-                    string ss = "1";
+                    string state = "1";
                     // A fill (it has a done_time) makes the order at least partly filled, status
                     // "1"; without one the order is open, status "0". The fills alone do not tell a
                     // filled order from a partly filled one.
                     if (StrHelper.ToString(trade?.done_time) != "")
                     {
-                        ss = "2";
+                        state = "2";
                     }
-                    switch (ss)
+                    switch (state)
                     {
                         case "1":
-                            msg.status = "0";
+                            orderInfo.status = "0";
                             break;
                         case "2":
-                            msg.status = "1";
+                            orderInfo.status = "1";
                             break;
                         case "3":
-                            msg.status = "2";
+                            orderInfo.status = "2";
                             break;
                         case "4":
-                            msg.status = "-1";
+                            orderInfo.status = "-1";
                             break;
                     }
-                    return msg;
+                    return orderInfo;
                 }
                 else
                 {
