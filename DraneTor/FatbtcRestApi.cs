@@ -34,7 +34,7 @@ namespace DraneTor
                 // failure.
                 log.Error("FatBtc_ticker:" + result);
                 List<bidsmodel> buylist = new List<bidsmodel>();
-                var volume = Convert.ToInt32("20");
+                var levels = Convert.ToInt32("20");
                 foreach (var item in data.bids)
                 {
                     // Each depth entry is read as an array with the price at index 0 and the
@@ -47,9 +47,9 @@ namespace DraneTor
                     buylist.Add(i);
 
                 }
-                var buytake1 = buylist.OrderByDescending(s => s.price).Take(volume).ToList();
-                o.buy = buytake1[0].price.ToString().ToDouble();
-                o.buy_amount = buytake1[0].amount.ToString().ToDouble();
+                var bids = buylist.OrderByDescending(s => s.price).Take(levels).ToList();
+                o.buy = bids[0].price.ToString().ToDouble();
+                o.buy_amount = bids[0].amount.ToString().ToDouble();
 
                 List<bidsmodel> selllist = new List<bidsmodel>();
                 foreach (var item in data.asks)
@@ -62,9 +62,9 @@ namespace DraneTor
                     selllist.Add(i);
 
                 }
-                var selltake1 = selllist.OrderBy(s => s.price).Take(volume).ToList();
-                o.sell = selltake1[0].price.ToString().ToDouble();
-                o.sell_amount = selltake1[0].amount.ToString().ToDouble();
+                var asks = selllist.OrderBy(s => s.price).Take(levels).ToList();
+                o.sell = asks[0].price.ToString().ToDouble();
+                o.sell_amount = asks[0].amount.ToString().ToDouble();
             }
             catch (Exception e)
             {
