@@ -39,12 +39,11 @@ namespace DraneTor
                 {
                     // Each depth entry is read as an array with the price at index 0 and the
                     // amount at index 1.
-                    bidsmodel i = new bidsmodel
+                    buylist.Add(new bidsmodel
                     {
                         price = StrHelper.ToDecimal(item[0].ToString()),
                         amount = StrHelper.ToDecimal(item[1].ToString())
-                    };
-                    buylist.Add(i);
+                    });
 
                 }
                 var bids = buylist.OrderByDescending(s => s.price).Take(levels).ToList();
@@ -54,12 +53,11 @@ namespace DraneTor
                 List<bidsmodel> selllist = new List<bidsmodel>();
                 foreach (var item in data.asks)
                 {
-                    bidsmodel i = new bidsmodel
+                    selllist.Add(new bidsmodel
                     {
                         price = StrHelper.ToDecimal(item[0].ToString()),
                         amount = StrHelper.ToDecimal(item[1].ToString())
-                    };
-                    selllist.Add(i);
+                    });
 
                 }
                 var asks = selllist.OrderBy(s => s.price).Take(levels).ToList();
