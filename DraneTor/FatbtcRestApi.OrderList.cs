@@ -58,9 +58,8 @@ namespace DraneTor
                                 break;
                         }
                         string avg_price = "0";
-                        // Only the mapped code 2, or an unmapped exchange "3"... no, a raw 3
-                        // always maps to 2, so in practice only code 2 takes the order price as
-                        // the average.
+                        // A raw 3 always maps to 2, so in practice only code 2 takes the order
+                        // price as the average.
                         if (status == "2" || status == "3")
                             avg_price = StrHelper.ToString(order.prize);
 

@@ -115,7 +115,7 @@ namespace DraneTor
                 }
               
                 // An empty reply from the exchange returns null before parsing. It has already
-                // been written to the cache, and line 102 treats an empty cached value as a miss.
+                // been written to the cache, and the cache check above treats an empty value as a miss.
                 if (json == "")
                 {
                     return null;
