@@ -85,14 +85,14 @@ namespace DraneTor
                 JObject data = JObject.Parse(temp1);
                 if (StrHelper.ToString(data["message"]).ToUpper() == "OK")
                 {
-                    List<bidsmodel> asks = new List<bidsmodel>();
+                    List<bidsmodel> bids = new List<bidsmodel>();
                     // The site value is the number of levels kept per side. A non-numeric value
                     // throws and ends in the catch, which returns null.
                     int count = Convert.ToInt32(site);
                     foreach (var item in data["data"]["bids"])
                     {
 
-                        asks.Add(new bidsmodel
+                        bids.Add(new bidsmodel
                         {
                             price = StrHelper.ToDecimal(item[0].ToString()),
                             amount = StrHelper.ToDecimal(item[1].ToString()),
@@ -100,7 +100,7 @@ namespace DraneTor
                         });
                     }
                     // Bids are sorted highest price first so Take keeps the best levels.
-                    Models.bids = asks.OrderByDescending(s => s.price).Take(count).ToList();
+                    Models.bids = bids.OrderByDescending(s => s.price).Take(count).ToList();
 
                     List<bidsmodel> Asks = new List<bidsmodel>();
                     foreach (var item in data["data"]["asks"])
