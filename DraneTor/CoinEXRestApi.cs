@@ -62,27 +62,27 @@ namespace DraneTor
             {
 
                 DepthModel Models = new DepthModel();
-                string temp1 = "";
+                string json = "";
                 string rdkey = "coinpark_ticker_" + symbol;
                 // A cached book is reused as is. Only a cache miss calls the exchange and writes
                 // the reply under the same key.
                 string depth = RedisCommon.GetDepth(rdkey);
                 if (!string.IsNullOrEmpty(depth))
                 {
-                    temp1 = depth;
+                    json = depth;
                 }
                 else
                 {
                     // At most 20 levels are requested, so a site above 20 still yields no more
                     // than 20 per side.
-                    temp1 = Coinexapi.getDepth(symbol, "20", "0");
-                    RedisCommon.SetDepth(rdkey, temp1);
+                    json = Coinexapi.getDepth(symbol, "20", "0");
+                    RedisCommon.SetDepth(rdkey, json);
                 }
-                if (temp1 == "" ) 
+                if (json == "" ) 
                 {
                     return null;
                 }
-                JObject data = JObject.Parse(temp1);
+                JObject data = JObject.Parse(json);
                 if (StrHelper.ToString(data["message"]).ToUpper() == "OK")
                 {
                     List<bidsmodel> bids = new List<bidsmodel>();
@@ -118,7 +118,7 @@ namespace DraneTor
                     return Models;
                 }
 
-                log.Error("Coinexapi_depth:" + temp1);
+                log.Error("Coinexapi_depth:" + json);
                 // A reply whose message is not OK returns an empty model rather than null, so
                 // callers must also check for empty bid and ask lists.
                 return Models;
@@ -301,12 +301,12 @@ namespace DraneTor
             try
             {
                 List<Entity.KlineInfo> Models = new List<Entity.KlineInfo>();       
-                string temp1 = Coinexapi.getkline(symbol, limit, period);
-                if(temp1 == "")
+                string json = Coinexapi.getkline(symbol, limit, period);
+                if(json == "")
                 {
                     return null;
                 }
-                JObject data = JObject.Parse(temp1);
+                JObject data = JObject.Parse(json);
 
                 if (StrHelper.ToString(data["message"]).ToUpper() == "OK")
                 {
@@ -350,12 +350,12 @@ namespace DraneTor
             try
             {
                 List<Entity.BalanceInfo> Models = new List<Entity.BalanceInfo>();
-                string temp1 = Coinexapi.getBalance();      
-                if (temp1 == "")
+                string json = Coinexapi.getBalance();      
+                if (json == "")
                 {
                     return null;
                 }
-                JObject data = JObject.Parse(temp1);
+                JObject data = JObject.Parse(json);
                 if (StrHelper.ToString(data["message"]).ToUpper() == "OK")
                 {
                     foreach (var item in data["data"])
@@ -374,7 +374,7 @@ namespace DraneTor
                 }
                 else
                 {
-                    log.Error("coinex_get_balance:" + StrHelper.ToString(temp1));
+                    log.Error("coinex_get_balance:" + StrHelper.ToString(json));
                     return null;
                 }
                 // An OK reply with no currencies returns an empty list, not null.
