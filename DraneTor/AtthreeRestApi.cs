@@ -79,15 +79,15 @@ namespace DraneTor
         {
             try
             {
-                DepthModel miscObject = new DepthModel();
+                DepthModel depthModel = new DepthModel();
                 string _temp = "";
                 // Each symbol has its own cache key. A cached book is reused as it is, so its age
                 // depends on RedisCommon's expiry, and a book fetched with a different site count
                 // shares the same entry.
                 string key = "atthreeapi_depth_" + symbol;
-                string _redepth = RedisCommon.GetDepth(key);
-                if (!string.IsNullOrEmpty(_redepth))
-                    _temp = _redepth;
+                string cachedDepth = RedisCommon.GetDepth(key);
+                if (!string.IsNullOrEmpty(cachedDepth))
+                    _temp = cachedDepth;
                 else
                 {
                     _temp = attapi.getDepth(symbol, "step0");
@@ -116,7 +116,7 @@ namespace DraneTor
                 }
                 // Bids are sorted highest first and asks lowest first, so index 0 on each side is
                 // the best price whatever order the exchange sends.
-                miscObject.bids = _bids.OrderByDescending(s => s.price).Take(count).ToList();
+                depthModel.bids = _bids.OrderByDescending(s => s.price).Take(count).ToList();
                 List<bidsmodel> _asks = new List<bidsmodel>();
                 foreach (JToken row in jsonObject["data"]["tick"]["asks"])
                 {
@@ -127,9 +127,9 @@ namespace DraneTor
                         amount = StrHelper.ToDecimal(row[1].ToString())
                     });
                 }
-                miscObject.asks = _asks.OrderBy(s => s.price).Take(count).ToList();
+                depthModel.asks = _asks.OrderBy(s => s.price).Take(count).ToList();
 
-                return miscObject;
+                return depthModel;
             }
             catch (Exception ex)
             {
