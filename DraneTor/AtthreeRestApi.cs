@@ -169,14 +169,13 @@ namespace DraneTor
                 }
                 // The symbol list is fetched again on every order, so each trade costs an extra
                 // request before the order call.
-                string _itemsresult = attapi.getSymbols();
-                JObject jsonObject = (JObject)JsonConvert.DeserializeObject(_itemsresult);
-                JArray _itemjsb1 = (JArray)jsonObject["data"];
+                JObject jsonObject = (JObject)JsonConvert.DeserializeObject(attapi.getSymbols());
+                JArray symbols = (JArray)jsonObject["data"];
                 int priceplac = 0;
                 int amountplac = 0;
                 // If the symbol is not in the exchange's list, both precisions stay 0. Price and
                 // amount are then rounded to whole numbers.
-                foreach (JToken item in _itemjsb1)
+                foreach (JToken item in symbols)
                 {
                     if (item["symbol"].ToString().Equals(symbol))
                     {
