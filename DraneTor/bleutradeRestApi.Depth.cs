@@ -62,14 +62,14 @@ namespace DraneTor
                     // Sorting before Take keeps the best bids even when the reply is not ordered.
                     depth.bids = bidslist.OrderByDescending(s => s.price).Take(num).ToList();
                     List<DraneTor.Entity.bidsmodel> asklist = new List<DraneTor.Entity.bidsmodel>();
-                    foreach (var bid in dy.result.sell)
+                    foreach (var ask in dy.result.sell)
                     {
-                        DraneTor.Entity.bidsmodel buy = new DraneTor.Entity.bidsmodel
+                        DraneTor.Entity.bidsmodel sell = new DraneTor.Entity.bidsmodel
                         {
-                            price = StrHelper.ToDecimal(bid.Rate),
-                            amount = StrHelper.ToDecimal(bid.Quantity)
+                            price = StrHelper.ToDecimal(ask.Rate),
+                            amount = StrHelper.ToDecimal(ask.Quantity)
                         };
-                        asklist.Add(buy);
+                        asklist.Add(sell);
                     }
                     // Asks sort ascending, so the cheapest offers are kept.
                     depth.asks = asklist.OrderBy(s => s.price).Take(num).ToList();
