@@ -12,14 +12,14 @@ namespace DraneTor
         /// <summary>
         /// Returns null, not an empty list, when the reply is empty, reports failure or cannot be
         /// parsed; an empty list means the call succeeded with no bars. Note the argument order:
-        /// period goes before size in the getkline call.
+        /// limit goes before period in the getkline call.
         /// </summary>
-        public List<KlineInfo> get_lineinfo(string symbol, string size, string period)
+        public List<KlineInfo> get_lineinfo(string symbol, string period, string limit)
         {
             try
             {
                 List<KlineInfo> tempList = new List<KlineInfo>();
-                string strKline = bleuTradeapi.getkline(symbol, period, size, "");
+                string strKline = bleuTradeapi.getkline(symbol, limit, period, "");
                 if (strKline == "")
                 {
                     return null;
