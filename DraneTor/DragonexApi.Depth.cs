@@ -61,7 +61,7 @@ namespace DraneTor
                 // Best bid first: highest price, then at most _site levels.
                 model.bids = listBid.OrderByDescending(s => s.price).Take(_site).ToList();
 
-                var oldBid = new List<bidsmodel>();
+                var listAsk = new List<bidsmodel>();
 
                 foreach (var item in obj.sells.data)
                 {
@@ -70,10 +70,10 @@ namespace DraneTor
                         price = StrHelper.ToDecimal(item["price"].ToString()),
                         amount = StrHelper.ToDecimal(item["volume"].ToString())
                     };
-                    oldBid.Add(m);
+                    listAsk.Add(m);
                 }
                 // Best ask first: lowest price, then at most _site levels.
-                model.asks = oldBid.OrderBy(s => s.price).Take(_site).ToList();
+                model.asks = listAsk.OrderBy(s => s.price).Take(_site).ToList();
             }
             catch (Exception ex)
             {
