@@ -33,13 +33,12 @@ namespace DraneTor
                               int num = Convert.ToInt32("10");
                               foreach (dynamic obj1 in obj.result.orderbook.bids)
                               {
-                                    List<bidsmodel> bidsmodels1 = bidsmodels;
                                     bidsmodel _bidsmodel = new bidsmodel();
                                     // Each order book entry is an array holding the price at index
                                     // 0, the order count at 1 and the amount at index 2.
                                     _bidsmodel.price = Convert.ToDecimal(StrHelper.ToDecimal(obj1[0]));
                                     _bidsmodel.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj1[2]));
-                                    bidsmodels1.Add(_bidsmodel);
+                                    bidsmodels.Add(_bidsmodel);
                               }
                               // Sorting by price descending puts the highest bid first, which
                               // becomes the buy price. Take(num) keeps at most 10 levels, though
@@ -52,11 +51,10 @@ namespace DraneTor
                               tickerModel1.buy_amount = StrHelper.ToDouble(bidsmodels[0].amount.ToString());
                               foreach (dynamic obj2 in obj.result.orderbook.asks)
                               {
-                                    List<bidsmodel> bidsmodels3 = bidsmodels2;
                                     bidsmodel _bidsmodel1 = new bidsmodel();
                                     _bidsmodel1.price = Convert.ToDecimal(StrHelper.ToDecimal(obj2[0]));
                                     _bidsmodel1.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj2[2]));
-                                    bidsmodels3.Add(_bidsmodel1);
+                                    bidsmodels2.Add(_bidsmodel1);
                               }
                               // Sorting by price ascending puts the lowest ask first, which
                               // becomes the sell price.
