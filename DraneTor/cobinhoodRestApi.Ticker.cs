@@ -22,7 +22,7 @@ namespace DraneTor
                   TickerModel tickerModel;
                   try
                   {
-                        TickerModel tickerModel1 = new TickerModel();
+                        TickerModel model = new TickerModel();
                         string str = Cobinhoodapi.getDepth(symbol, "10");
                         dynamic obj = DynamicJson.Parse(str);
                         // The success flag is compared as lowercase text, so both a JSON boolean
@@ -31,39 +31,39 @@ namespace DraneTor
                         {
                               List<bidsmodel> bidsmodels = new List<bidsmodel>();
                               int num = Convert.ToInt32("10");
-                              foreach (dynamic obj1 in obj.result.orderbook.bids)
+                              foreach (dynamic row in obj.result.orderbook.bids)
                               {
-                                    bidsmodel _bidsmodel = new bidsmodel();
+                                    bidsmodel bid = new bidsmodel();
                                     // Each order book entry is an array holding the price at index
                                     // 0, the order count at 1 and the amount at index 2.
-                                    _bidsmodel.price = Convert.ToDecimal(StrHelper.ToDecimal(obj1[0]));
-                                    _bidsmodel.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj1[2]));
-                                    bidsmodels.Add(_bidsmodel);
+                                    bid.price = Convert.ToDecimal(StrHelper.ToDecimal(row[0]));
+                                    bid.amount = Convert.ToDecimal(StrHelper.ToDecimal(row[2]));
+                                    bidsmodels.Add(bid);
                               }
                               // Sorting by price descending puts the highest bid first, which
                               // becomes the buy price. Take(num) keeps at most 10 levels, though
                               // only the first is read.
                               bidsmodels = bidsmodels.OrderByDescending<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
-                              List<bidsmodel> bidsmodels2 = new List<bidsmodel>();
+                              List<bidsmodel> asks = new List<bidsmodel>();
                               // An empty bid list makes this index throw; the catch below then
                               // logs the message and the method returns null.
-                              tickerModel1.buy = StrHelper.ToDouble(bidsmodels[0].price.ToString());
-                              tickerModel1.buy_amount = StrHelper.ToDouble(bidsmodels[0].amount.ToString());
-                              foreach (dynamic obj2 in obj.result.orderbook.asks)
+                              model.buy = StrHelper.ToDouble(bidsmodels[0].price.ToString());
+                              model.buy_amount = StrHelper.ToDouble(bidsmodels[0].amount.ToString());
+                              foreach (dynamic row in obj.result.orderbook.asks)
                               {
-                                    bidsmodel _bidsmodel1 = new bidsmodel();
-                                    _bidsmodel1.price = Convert.ToDecimal(StrHelper.ToDecimal(obj2[0]));
-                                    _bidsmodel1.amount = Convert.ToDecimal(StrHelper.ToDecimal(obj2[2]));
-                                    bidsmodels2.Add(_bidsmodel1);
+                                    bidsmodel ask = new bidsmodel();
+                                    ask.price = Convert.ToDecimal(StrHelper.ToDecimal(row[0]));
+                                    ask.amount = Convert.ToDecimal(StrHelper.ToDecimal(row[2]));
+                                    asks.Add(ask);
                               }
                               // Sorting by price ascending puts the lowest ask first, which
                               // becomes the sell price.
-                              bidsmodels2 = bidsmodels2.OrderBy<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
+                              asks = asks.OrderBy<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
                               // As with bids, an empty ask list throws here and the method returns
                               // null.
-                              tickerModel1.sell = StrHelper.ToDouble(bidsmodels2[0].price.ToString());
-                              tickerModel1.sell_amount = StrHelper.ToDouble(bidsmodels2[0].amount.ToString());
-                              tickerModel = tickerModel1;
+                              model.sell = StrHelper.ToDouble(asks[0].price.ToString());
+                              model.sell_amount = StrHelper.ToDouble(asks[0].amount.ToString());
+                              tickerModel = model;
                         }
                         else
                         {
