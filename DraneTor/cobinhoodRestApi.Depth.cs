@@ -61,12 +61,12 @@ namespace DraneTor
                     List<bidsmodel> listask = new List<bidsmodel>();
                     foreach (var ask in jsonResult.result.orderbook.asks)
                     {
-                        bidsmodel buy = new bidsmodel
+                        bidsmodel sell = new bidsmodel
                         {
                             price = StrHelper.ToDecimal(ask[0]),
                             amount = StrHelper.ToDecimal(ask[2])
                         };
-                        listask.Add(buy);
+                        listask.Add(sell);
                     }
                     // Asks are sorted lowest first so the best ask leads.
                     model.asks = listask.OrderBy(s => s.price).Take(count).ToList();
