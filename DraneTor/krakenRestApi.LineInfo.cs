@@ -18,39 +18,39 @@ namespace DraneTor
         {
             try
             {
-                List<KlineInfo> out1 = new List<KlineInfo>();
-                string string1 = Krakenapi.getkline(symbol, period);
-                if (string1 == "") { return null; }
-                dynamic d1 = DynamicJson.Parse(string1);
+                List<KlineInfo> klines = new List<KlineInfo>();
+                string json = Krakenapi.getkline(symbol, period);
+                if (json == "") { return null; }
+                dynamic data = DynamicJson.Parse(json);
                 // An empty error array means success; anything else is logged with the raw
                 // response and yields null.
-                if (d1.error.ToString() == "[]")
+                if (data.error.ToString() == "[]")
                 {
-                    foreach (dynamic l0 in d1.result)
+                    foreach (dynamic entry in data.result)
                     {
                         // The result object holds one array per pair name plus a "last" cursor
                         // value, which is not a candle list, so it must be skipped before
                         // iterating values.
-                        if (l0.Key == "last") { continue; }//pair:pairname list.except last
-                        foreach (var l1 in l0.Value)
+                        if (entry.Key == "last") { continue; }//pair:pairname list.except last
+                        foreach (var candle in entry.Value)
                         {
-                            out1.Add(new KlineInfo()
+                            klines.Add(new KlineInfo()
                             {
-                                id = Convert.ToInt64(double.Parse(l1[0].ToString())),
-                                open = StrHelper.ToDecimal(l1[1]),
-                                high = StrHelper.ToDecimal(l1[2]),
-                                low = StrHelper.ToDecimal(l1[3]),
-                                close = StrHelper.ToDecimal(l1[4]),
+                                id = Convert.ToInt64(double.Parse(candle[0].ToString())),
+                                open = StrHelper.ToDecimal(candle[1]),
+                                high = StrHelper.ToDecimal(candle[2]),
+                                low = StrHelper.ToDecimal(candle[3]),
+                                close = StrHelper.ToDecimal(candle[4]),
                             });
                         }
                     }
                 }
                 else
                 {
-                    log.Error("Krakenapi_get_lineinfo:" + StrHelper.ToString(string1));
+                    log.Error("Krakenapi_get_lineinfo:" + StrHelper.ToString(json));
                     return null;
                 }
-                return out1;
+                return klines;
             }
             catch (Exception ex)
             {
