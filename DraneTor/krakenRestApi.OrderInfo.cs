@@ -25,35 +25,35 @@ namespace DraneTor
                 }
                 log.Info("Krakenapi_orderinfo:" + responseString);
                 dynamic orderData = DynamicJson.Parse(responseString);
-                var list = new Entity.OrderInfoModel();
+                var model = new Entity.OrderInfoModel();
                 // The error field is a JSON array, so only an empty array counts as success;
                 // otherwise the response is logged and null returned.
                 if (orderData.error.ToString() == "[]")
                 {
                     // The result object is keyed by the order id, so orderid must match the
                     // exchange's key exactly or the lookup throws and the catch returns null.
-                    list.price = Common.StrHelper.ToDecimal(orderData.result[orderid].descr.price.ToString()).ToString();
-                    list.amount = orderData.result[orderid].vol.ToString();
-                    list.order_id = orderid;
-                    list.avg_price = Common.StrHelper.ToDecimal(orderData.result[orderid].price.ToString()).ToString();
-                    list.deal_amount = orderData.result[orderid].vol_exec.ToString();
+                    model.price = Common.StrHelper.ToDecimal(orderData.result[orderid].descr.price.ToString()).ToString();
+                    model.amount = orderData.result[orderid].vol.ToString();
+                    model.order_id = orderid;
+                    model.avg_price = Common.StrHelper.ToDecimal(orderData.result[orderid].price.ToString()).ToString();
+                    model.deal_amount = orderData.result[orderid].vol_exec.ToString();
                     // opentm goes through GetTime and is stored as a string.
-                    list.create_date = Convert.ToString(GetTime(orderData.result[orderid].opentm.ToString()));
+                    model.create_date = Convert.ToString(GetTime(orderData.result[orderid].opentm.ToString()));
                     // Status codes map open to 0, closed to 2 and canceled to -1; any other status
                     // leaves status at its default value.
                     switch ((string)orderData.result[orderid].status.ToString())
                     {
                         case "open":
-                            list.status = "0";
+                            model.status = "0";
                             break;
                         case "closed":
-                            list.status = "2";
+                            model.status = "2";
                             break;
                         case "canceled":
-                            list.status = "-1";
+                            model.status = "-1";
                             break;
                     }
-                    return list;
+                    return model;
                 }
                 log.Info("Krakenapi_orderinfo:" + responseString.ToString());
                 return null;
