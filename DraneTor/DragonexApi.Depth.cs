@@ -22,29 +22,29 @@ namespace DraneTor
             DepthModel model = new DepthModel();
             try
             {
-                string code = "";
+                string json = "";
                 // The cache key depends only on the symbol, so requests with different depths
                 // share one cached entry and each trims it to its own size.
                 string key = "dragapi_depth:" + symbol;
                 string value = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(value))
                 {
-                    code = value;
+                    json = value;
                 }
                 else
                 {
                     // On a cache miss the raw response is written back, so the next call for this
                     // symbol reads it from the cache.
-                    code = dragapi.getDepth(symbol);
-                    log.Error("dragapi:" + code);
-                    RedisCommon.SetDepth(key, code);
+                    json = dragapi.getDepth(symbol);
+                    log.Error("dragapi:" + json);
+                    RedisCommon.SetDepth(key, json);
                 }
                 // An empty response ends here with null before any parsing.
-                if (code == "")
+                if (json == "")
                 {
                     return null;
                 }
-                dynamic obj = DynamicJson.Parse(code);
+                dynamic obj = DynamicJson.Parse(json);
                 List<bidsmodel> listBid = new List<bidsmodel>();
                 // A non-numeric site throws here and the call returns null; zero gives empty bid
                 // and ask lists.
