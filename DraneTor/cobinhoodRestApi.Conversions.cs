@@ -23,17 +23,17 @@ namespace DraneTor
 
         private String UnixTimestampToDateTime(String timestamp){
             var result = DateTime.MinValue;
-            DateTime OriginalTimeZone = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+            DateTime epoch = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
             try{
                 if(timestamp.Length == 10){
-                    result = OriginalTimeZone.AddSeconds(long.Parse(timestamp));
+                    result = epoch.AddSeconds(long.Parse(timestamp));
                 }else{
-                    result = OriginalTimeZone.AddMilliseconds(long.Parse(timestamp));
+                    result = epoch.AddMilliseconds(long.Parse(timestamp));
                 }
             }catch(Exception){
                 // If parsing fails, the local epoch is returned as a string instead of an
                 // exception.
-                return OriginalTimeZone.ToString();
+                return epoch.ToString();
             }
             return result.ToString();
         }
