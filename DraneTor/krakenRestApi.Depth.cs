@@ -26,10 +26,10 @@ namespace DraneTor
                 // One cache entry per symbol and site, since site sets how many levels the reply
                 // holds.
                 string rediskey = "Krakenapi_depth:" + symbol + ":" + site;
-                string sr = RedisCommon.GetDepth(rediskey);
-                if (!string.IsNullOrEmpty(sr))
+                string cached = RedisCommon.GetDepth(rediskey);
+                if (!string.IsNullOrEmpty(cached))
                 {
-                    s = sr;
+                    s = cached;
                 }
                 else
                 {
