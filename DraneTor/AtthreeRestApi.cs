@@ -146,24 +146,24 @@ namespace DraneTor
             TradeModel trademodel = new TradeModel();
             try
             {
-                string type_b = "buy";
+                string side = "buy";
                 switch (type)
                 {
                     case "buy":
                         type = "1";
-                        type_b = "BUY";
+                        side = "BUY";
                         break;
                     case "sell":
                         type = "1";
-                        type_b = "SELL";
+                        side = "SELL";
                         break;
                     case "buy_market":
                         type = "2";
-                        type_b = "BUY";
+                        side = "BUY";
                         break;
                     case "sell_market":
                         type = "2";
-                        type_b = "SELL";
+                        side = "SELL";
                         break;
                     default: type = ""; break;
                 }
@@ -195,21 +195,21 @@ namespace DraneTor
                 // an empty string, so it falls through to the market branch.
                 if (type.Equals("1"))
                 {
-                    _temp = attapi.newOrder(type_b, type, amount, price, symbol);
+                    _temp = attapi.newOrder(side, type, amount, price, symbol);
                 }
                 else
                 {
-                    if (type_b.Equals("BUY"))
+                    if (side.Equals("BUY"))
                     {
                         // A market buy is sized in quote currency: amount times price, rounded to
                         // the price precision. For example, amount 2 at price 0.5 with price
                         // precision 4 sends 1.0000.
-                        _temp = attapi.newOrder(type_b, type, Math.Round((Convert.ToDecimal(amount) * Convert.ToDecimal(price)), priceplac).ToString(), price, symbol);
+                        _temp = attapi.newOrder(side, type, Math.Round((Convert.ToDecimal(amount) * Convert.ToDecimal(price)), priceplac).ToString(), price, symbol);
 
                     }
                     else
                     {
-                        _temp = attapi.newOrder(type_b, type, amount, price, symbol);
+                        _temp = attapi.newOrder(side, type, amount, price, symbol);
                     }
                 }
                 log.Info("atthree_neworder:" + _temp);
