@@ -79,15 +79,15 @@ namespace DraneTor
         {
             try
             {
-                DepthModel miscObject = new DepthModel();
+                DepthModel depthModel = new DepthModel();
                 string _temp = "";
                 // Each symbol has its own cache key. A cached book is reused as it is, so its age
                 // depends on RedisCommon's expiry, and a book fetched with a different site count
                 // shares the same entry.
                 string key = "atthreeapi_depth_" + symbol;
-                string _redepth = RedisCommon.GetDepth(key);
-                if (!string.IsNullOrEmpty(_redepth))
-                    _temp = _redepth;
+                string cachedDepth = RedisCommon.GetDepth(key);
+                if (!string.IsNullOrEmpty(cachedDepth))
+                    _temp = cachedDepth;
                 else
                 {
                     _temp = attapi.getDepth(symbol, "step0");
@@ -116,7 +116,7 @@ namespace DraneTor
                 }
                 // Bids are sorted highest first and asks lowest first, so index 0 on each side is
                 // the best price whatever order the exchange sends.
-                miscObject.bids = _bids.OrderByDescending(s => s.price).Take(count).ToList();
+                depthModel.bids = _bids.OrderByDescending(s => s.price).Take(count).ToList();
                 List<bidsmodel> _asks = new List<bidsmodel>();
                 foreach (JToken row in jsonObject["data"]["tick"]["asks"])
                 {
@@ -127,9 +127,9 @@ namespace DraneTor
                         amount = StrHelper.ToDecimal(row[1].ToString())
                     });
                 }
-                miscObject.asks = _asks.OrderBy(s => s.price).Take(count).ToList();
+                depthModel.asks = _asks.OrderBy(s => s.price).Take(count).ToList();
 
-                return miscObject;
+                return depthModel;
             }
             catch (Exception ex)
             {
@@ -146,37 +146,36 @@ namespace DraneTor
             TradeModel trademodel = new TradeModel();
             try
             {
-                string type_b = "buy";
+                string side = "buy";
                 switch (type)
                 {
                     case "buy":
                         type = "1";
-                        type_b = "BUY";
+                        side = "BUY";
                         break;
                     case "sell":
                         type = "1";
-                        type_b = "SELL";
+                        side = "SELL";
                         break;
                     case "buy_market":
                         type = "2";
-                        type_b = "BUY";
+                        side = "BUY";
                         break;
                     case "sell_market":
                         type = "2";
-                        type_b = "SELL";
+                        side = "SELL";
                         break;
                     default: type = ""; break;
                 }
                 // The symbol list is fetched again on every order, so each trade costs an extra
                 // request before the order call.
-                string _itemsresult = attapi.getSymbols();
-                JObject jsonObject = (JObject)JsonConvert.DeserializeObject(_itemsresult);
-                JArray _itemjsb1 = (JArray)jsonObject["data"];
+                JObject jsonObject = (JObject)JsonConvert.DeserializeObject(attapi.getSymbols());
+                JArray symbols = (JArray)jsonObject["data"];
                 int priceplac = 0;
                 int amountplac = 0;
                 // If the symbol is not in the exchange's list, both precisions stay 0. Price and
                 // amount are then rounded to whole numbers.
-                foreach (JToken item in _itemjsb1)
+                foreach (JToken item in symbols)
                 {
                     if (item["symbol"].ToString().Equals(symbol))
                     {
@@ -196,21 +195,21 @@ namespace DraneTor
                 // an empty string, so it falls through to the market branch.
                 if (type.Equals("1"))
                 {
-                    _temp = attapi.newOrder(type_b, type, amount, price, symbol);
+                    _temp = attapi.newOrder(side, type, amount, price, symbol);
                 }
                 else
                 {
-                    if (type_b.Equals("BUY"))
+                    if (side.Equals("BUY"))
                     {
                         // A market buy is sized in quote currency: amount times price, rounded to
                         // the price precision. For example, amount 2 at price 0.5 with price
                         // precision 4 sends 1.0000.
-                        _temp = attapi.newOrder(type_b, type, Math.Round((Convert.ToDecimal(amount) * Convert.ToDecimal(price)), priceplac).ToString(), price, symbol);
+                        _temp = attapi.newOrder(side, type, Math.Round((Convert.ToDecimal(amount) * Convert.ToDecimal(price)), priceplac).ToString(), price, symbol);
 
                     }
                     else
                     {
-                        _temp = attapi.newOrder(type_b, type, amount, price, symbol);
+                        _temp = attapi.newOrder(side, type, amount, price, symbol);
                     }
                 }
                 log.Info("atthree_neworder:" + _temp);

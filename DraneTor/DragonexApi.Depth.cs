@@ -22,29 +22,29 @@ namespace DraneTor
             DepthModel model = new DepthModel();
             try
             {
-                string code = "";
+                string json = "";
                 // The cache key depends only on the symbol, so requests with different depths
                 // share one cached entry and each trims it to its own size.
                 string key = "dragapi_depth:" + symbol;
                 string value = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(value))
                 {
-                    code = value;
+                    json = value;
                 }
                 else
                 {
                     // On a cache miss the raw response is written back, so the next call for this
                     // symbol reads it from the cache.
-                    code = dragapi.getDepth(symbol);
-                    log.Error("dragapi:" + code);
-                    RedisCommon.SetDepth(key, code);
+                    json = dragapi.getDepth(symbol);
+                    log.Error("dragapi:" + json);
+                    RedisCommon.SetDepth(key, json);
                 }
                 // An empty response ends here with null before any parsing.
-                if (code == "")
+                if (json == "")
                 {
                     return null;
                 }
-                dynamic obj = DynamicJson.Parse(code);
+                dynamic obj = DynamicJson.Parse(json);
                 List<bidsmodel> listBid = new List<bidsmodel>();
                 // A non-numeric site throws here and the call returns null; zero gives empty bid
                 // and ask lists.
@@ -61,7 +61,7 @@ namespace DraneTor
                 // Best bid first: highest price, then at most _site levels.
                 model.bids = listBid.OrderByDescending(s => s.price).Take(_site).ToList();
 
-                var oldBid = new List<bidsmodel>();
+                var listAsk = new List<bidsmodel>();
 
                 foreach (var item in obj.sells.data)
                 {
@@ -70,10 +70,10 @@ namespace DraneTor
                         price = StrHelper.ToDecimal(item["price"].ToString()),
                         amount = StrHelper.ToDecimal(item["volume"].ToString())
                     };
-                    oldBid.Add(m);
+                    listAsk.Add(m);
                 }
                 // Best ask first: lowest price, then at most _site levels.
-                model.asks = oldBid.OrderBy(s => s.price).Take(_site).ToList();
+                model.asks = listAsk.OrderBy(s => s.price).Take(_site).ToList();
             }
             catch (Exception ex)
             {
