@@ -39,9 +39,9 @@ namespace PrileDor.Component.Restapi.TopOne
                 Random random = new Random();
                 int num = random.Next(100000, 999999);
                 //构可签名串
-                String signaaa = "appkey=" + appKey + "&random=" + num + "&time=" + time ;
+                String sig = "appkey=" + appKey + "&random=" + num + "&time=" + time ;
                 //进行加密处理
-                signaaa = sHA256Encrypt(signaaa);
+                sig = sHA256Encrypt(sig);
 
                 paraskey.Add("1", "appid");
                 parasvalue.Add("appid", appId);
@@ -50,7 +50,7 @@ namespace PrileDor.Component.Restapi.TopOne
                 paraskey.Add("3", "random");
                 parasvalue.Add("random", num);
                 paraskey.Add("4", "sig");
-                parasvalue.Add("sig", signaaa);
+                parasvalue.Add("sig", sig);
 
                 String url_ = "https://server.top.one/api/apiToken";
                 result = httpGet(url_, paraskey, parasvalue);
