@@ -52,8 +52,7 @@ namespace PrileDor.Component.Restapi.TopOne
                 paraskey.Add("4", "sig");
                 parasvalue.Add("sig", sig);
 
-                String url_ = "https://server.top.one/api/apiToken";
-                result = httpGet(url_, paraskey, parasvalue);
+                result = httpGet("https://server.top.one/api/apiToken", paraskey, parasvalue);
 
                 // This assumes a response shaped like {"data":{"apitoken":...}}; an error response
                 // without those fields throws here.
