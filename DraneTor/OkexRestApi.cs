@@ -34,10 +34,10 @@ namespace DraneTor
                 string redisname = "okex_ticker_" + symbol;
                 // A cached value skips the exchange call; the cache is only written below, after
                 // the best bid and ask have parsed.
-                string depthstr = RedisCommon.GetDepth(redisname);
-                if (!string.IsNullOrEmpty(depthstr))
+                string cached = RedisCommon.GetDepth(redisname);
+                if (!string.IsNullOrEmpty(cached))
                 {
-                    s = JsonConvert.DeserializeObject<TickerModel>(depthstr);
+                    s = JsonConvert.DeserializeObject<TickerModel>(cached);
                     return s;
                 }
                 // A depth of "1" asks for just the top level, which is all this method reads.
