@@ -322,12 +322,12 @@ namespace DraneTor
                         // name. This relies on both objects listing the same coins in the same
                         // order. A shorter frozen list throws here, and then the whole method
                         // returns null.
-                        string[] item0 = final_freez[order_index].ToString().Split(':');
+                        string[] frozenItem = final_freez[order_index].ToString().Split(':');
                         list.Add(new BalanceInfo
                         {
                             symbol = item[0].ToString().ToUpper(),
                             balance = StrHelper.ToDecimal(item[1].ToString()),
-                            frozen = StrHelper.ToDecimal(item0[1].ToString())
+                            frozen = StrHelper.ToDecimal(frozenItem[1].ToString())
                         });
                         order_index = order_index + 1;
                     }
