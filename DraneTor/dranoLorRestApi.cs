@@ -359,8 +359,7 @@ namespace DraneTor
                 // A 10-digit timestamp is read as seconds and any other length as milliseconds.
                 // For example, "1493346364523" adds 1493346364523 ms to the epoch. The epoch is
                 // first shifted to local time, so the result is local time.
-                DateTime dt = (timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp)));
-                dtDateTime = dt;
+                dtDateTime = (timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp)));
 
             }
             catch (Exception)
