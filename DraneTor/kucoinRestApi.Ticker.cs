@@ -18,8 +18,8 @@ namespace DraneTor {
 			// at [0], is caught here, logged and turns into a null result.
 			try {
 				TickerModel model = new TickerModel();
-				string url = Kucoinapi.getDepth(symbol);
-				dynamic json = DynamicJson.Parse(url);
+				string res = Kucoinapi.getDepth(symbol);
+				dynamic json = DynamicJson.Parse(res);
 				if ((json.success.ToString().ToLower() == "true")) {
                     List<bidsmodel> blist = new List<bidsmodel>();
 					int count = Convert.ToInt32("20");
@@ -49,7 +49,7 @@ namespace DraneTor {
 					return model;
 				} else {
 					// The raw reply text is logged so the failed response can be inspected.
-					log.Error("Kucoinapi_ticker:" + url);
+					log.Error("Kucoinapi_ticker:" + res);
 					return null;
 				}
 			} catch (Exception ex) {
