@@ -42,12 +42,12 @@ namespace DraneTor
                     return null;
                 }
                 log.Info("Kucoin_neworder:" + result);
-                var userDyn = DynamicJson.Parse(result);
+                var json = DynamicJson.Parse(result);
                 // Lowercasing accepts "True" or "true" alike.
-                if (userDyn.success.ToString().ToLower() == "true")
+                if (json.success.ToString().ToLower() == "true")
                 {
                     orderInfo.status = "0";
-                    orderInfo.data = userDyn.data.orderOid.ToString();
+                    orderInfo.data = json.data.orderOid.ToString();
                 }
                 else
                 {
