@@ -66,10 +66,10 @@ namespace DraneTor
 
                     foreach (dynamic ask1 in jo.data.SELL)
                     {
-                        bidsmodel buy = new bidsmodel();
-                        buy.price = StrHelper.ToDecimal(ask1[0].ToString());
-                        buy.amount = StrHelper.ToDecimal(ask1[1].ToString());
-                        asks.Add(buy);
+                        bidsmodel sell = new bidsmodel();
+                        sell.price = StrHelper.ToDecimal(ask1[0].ToString());
+                        sell.amount = StrHelper.ToDecimal(ask1[1].ToString());
+                        asks.Add(sell);
                     }
 
                     md.asks = asks.OrderBy(s => s.price).Take(count).ToList();
