@@ -49,21 +49,21 @@ namespace DraneTor
 
         private string UnixTimestampToDateTime(string timestamp)
         {
-            DateTime _myDateTime = DateTime.MinValue;
+            DateTime myDateTime = DateTime.MinValue;
             // The epoch is shifted to local time first, so every returned date is local.
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             try
             {
                 // A ten-digit value is read as seconds and any other length as milliseconds;
                 // "1500000000" adds 1.5 billion seconds.
-                _myDateTime = timestamp.Length == 10 ? startTime.AddSeconds(long.Parse(timestamp)) : startTime.AddMilliseconds(long.Parse(timestamp));
+                myDateTime = timestamp.Length == 10 ? startTime.AddSeconds(long.Parse(timestamp)) : startTime.AddMilliseconds(long.Parse(timestamp));
             }
             catch (Exception)
             {
                 // An unparsable timestamp yields the local epoch text rather than an exception.
                 return startTime.ToString();
             }
-            return _myDateTime.ToString();
+            return myDateTime.ToString();
         }
 
         public decimal ChangeDataToD(string strData)
