@@ -57,10 +57,10 @@ namespace DraneTor
                 {
                     for (var i = 0; i < 20; i++)
                     {
-                        var orderinfo_ = orderinfo(symbol, orderid);
+                        var info = orderinfo(symbol, orderid);
                         // A failed status lookup (null) is tried again on the next pass.
-                        if (orderinfo_ == null) continue;
-                        if (orderinfo_.status == "0" || orderinfo_.status == "1"||orderinfo_.status=="5")
+                        if (info == null) continue;
+                        if (info.status == "0" || info.status == "1"||info.status=="5")
                         {
                             Data =  DynamicJson.Parse(huobirest.submitcancel(orderid));
                             if (Data.status.ToString() == "ok")
