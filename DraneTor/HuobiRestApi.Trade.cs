@@ -46,8 +46,8 @@ namespace DraneTor
                     tm.data = "获取币对精度错误！";
                     return tm;
                 }
-                JObject jsonbj = JObject.Parse(symbolinfo);
-                JArray jsonObj = JArray.Parse(jsonbj["data"].ToString());
+                JObject symbolJson = JObject.Parse(symbolinfo);
+                JArray jsonObj = JArray.Parse(symbolJson["data"].ToString());
                 List<HBsymbols> loaded = new List<HBsymbols>();
                 foreach (JToken item in jsonObj)
                 {
