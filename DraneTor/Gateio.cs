@@ -143,16 +143,16 @@ namespace DraneTor
                 {
                     throw new ArgumentException("unknown order type: " + type);
                 }
-                string tradehistorystr = "";
+                string reply = "";
                 if (type.Equals("buy"))
                 {
-                    tradehistorystr = DynamicJson.Parse(gateapi.buy(symbol, price, amount));
+                    reply = DynamicJson.Parse(gateapi.buy(symbol, price, amount));
                 }
                 else
                 {
-                    tradehistorystr = DynamicJson.Parse(gateapi.sell(symbol, price, amount));
+                    reply = DynamicJson.Parse(gateapi.sell(symbol, price, amount));
                 }
-                dynamic tradedynamjson = DynamicJson.Parse(tradehistorystr);
+                dynamic tradedynamjson = DynamicJson.Parse(reply);
                 // Status "-1" carries the exchange message, and status "0" carries the new order
                 // number.
                 if (tradedynamjson.result.ToString() == "false")
