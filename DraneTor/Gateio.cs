@@ -262,21 +262,21 @@ namespace DraneTor
                 // When the reply's result is not true, an empty list is returned rather than null.
                 if (DraneTor.Common.StrHelper.ToString(json["result"]).ToUpper() == "TRUE")
                 {
-                    string resultqe = json["available"].ToString();
+                    string available = json["available"].ToString();
                     string resultlock = json["locked"].ToString();
                     // Flattens the "available" object text into "COIN:amount" pieces, e.g.
                     // {"BTC":"1.5","ETH":"2"} becomes "BTC:1.5" and "ETH:2". This assumes no key
                     // or value contains a comma or colon.
-                    string[] restr1 = resultqe.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
-                    string[] resultloc1 = resultlock.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
+                    string[] availableItems = available.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
+                    string[] lockedItems = resultlock.Replace("{", "").Replace("}", "").Replace("\"", "").Replace(" ", "").Replace(Environment.NewLine, "").Split(',');
                     int index = 0;
-                    foreach (string restr in restr1)
+                    foreach (string restr in availableItems)
                     {
                         string[] resqe = restr.Split(':');
                         // The locked entry is paired by position, not by coin name. "locked" must
                         // list the same coins in the same order, and if it has fewer entries the
                         // index goes out of range and the method returns null.
-                        string[] resloc = resultloc1[index].ToString().Split(':');
+                        string[] resloc = lockedItems[index].ToString().Split(':');
                         list.Add(new BalanceInfo
                         {
                             symbol = resqe[0].ToString().ToUpper(),
