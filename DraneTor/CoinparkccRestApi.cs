@@ -70,32 +70,32 @@ namespace DraneTor
             try
             {
                 DepthModel m = new DepthModel();
-                string ticker = "";
+                string res = "";
                 string key = "coinpark_ticker_" + symbol;
                 // Despite the "ticker" prefix, the cache key holds the raw depth JSON for the
                 // symbol. Callers for the same symbol share one cached book.
-                var listJson = DraneTor.Common.RedisCommon.GetDepth(key);
-                if (!string.IsNullOrEmpty(listJson))
+                var cached = DraneTor.Common.RedisCommon.GetDepth(key);
+                if (!string.IsNullOrEmpty(cached))
                 {
-                    ticker = listJson;
+                    res = cached;
                 }
                 else
                 {
                     // The cache is filled from a fixed 20-level request, whatever depth the caller
                     // asks for, so every later call reads the same 20 levels. The raw response is
                     // stored as-is, including an error body.
-                    ticker= coinparkapi.getDepth(symbol, "20");
-                    DraneTor.Common.RedisCommon.SetDepth(key, ticker);
+                    res= coinparkapi.getDepth(symbol, "20");
+                    DraneTor.Common.RedisCommon.SetDepth(key, res);
                 }
                 // An empty response from the client, or from the cache, gives null rather than an
                 // empty book.
-                if (ticker == "")
+                if (res == "")
                 {
                     return null;
                 }
                 else
                 {
-                    JObject ob = JObject.Parse(ticker);
+                    JObject ob = JObject.Parse(res);
                     if (ob.Property("error") == null)
                     {
                         List<bidsmodel> bid = new List<bidsmodel>();
@@ -127,7 +127,7 @@ namespace DraneTor
                         // When the exchange returns an "error" property, the model comes back with
                         // bids and asks left unset, not null. Callers must check the lists
                         // themselves.
-                        log.Error("coinpark_depth:"+ticker);
+                        log.Error("coinpark_depth:"+res);
                         return m;
                     }
                 }
