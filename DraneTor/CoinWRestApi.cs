@@ -31,7 +31,7 @@ namespace DraneTor
               
                  var s=     coinwapi.getDepth(symbol);
 
-                var tt = DynamicJson.Parse(s);
+                var json = DynamicJson.Parse(s);
 
 
                 // The raw response is logged at Error level on every call, not only when something
@@ -42,13 +42,13 @@ namespace DraneTor
 
                 List<bidsmodel> bid = new List<bidsmodel>();
                 var n = Convert.ToInt32("20");
-                foreach (var hhh in tt.data.bids)
+                foreach (var item in json.data.bids)
                 {
                     bid.Add(new bidsmodel()
                     {
-                        price = StrHelper.ToDecimal(hhh["price"].ToString()),
+                        price = StrHelper.ToDecimal(item["price"].ToString()),
 
-                        amount = StrHelper.ToDecimal(hhh["amount"].ToString())
+                        amount = StrHelper.ToDecimal(item["amount"].ToString())
                     });
                 }
                 bid = bid.OrderByDescending(b => b.price).Take(n).ToList();
@@ -61,13 +61,13 @@ namespace DraneTor
                 List<bidsmodel> ask = new List<bidsmodel>();
 
 
-                foreach (var hhh in tt.data.asks)
+                foreach (var item in json.data.asks)
                 {
                     ask.Add(new bidsmodel()
                     {
-                        price = StrHelper.ToDecimal(hhh["price"].ToString()),
+                        price = StrHelper.ToDecimal(item["price"].ToString()),
 
-                        amount = StrHelper.ToDecimal(hhh["amount"].ToString())
+                        amount = StrHelper.ToDecimal(item["amount"].ToString())
                     });
                 }
                 // Asks sort lowest price first, so the first entry is the best ask. Take(n) keeps
