@@ -22,8 +22,8 @@ namespace DraneTor
             {
 
 
-                string hub = coinwapi.cancelOrder(orderid);
-                dynamic dy =  PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(hub);
+                string res = coinwapi.cancelOrder(orderid);
+                dynamic dy =  PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(res);
 
                 log.Info("coinwapi_cancel_order:" + dy.ToString());
 
