@@ -22,26 +22,26 @@ namespace DraneTor
             try
             {
                 DepthModel newmodel = new DepthModel();
-                string dragdata = "";
+                string res = "";
 
                 string key = "coinwapi_depth:" + symbol;
                 string serverdata = RedisCommon.GetDepth(key);
                 if (!string.IsNullOrEmpty(serverdata))
                 {
-                    dragdata = serverdata;
+                    res = serverdata;
                 }
                 else
                 {
-                    dragdata = coinwapi.getDepth(symbol);
+                    res = coinwapi.getDepth(symbol);
 
-                    this.log.Error("dragapi:" + dragdata);
+                    this.log.Error("dragapi:" + res);
                     // Whatever the exchange returned is cached under the same key, empty text
                     // included.
-                    RedisCommon.SetDepth(key, dragdata);
+                    RedisCommon.SetDepth(key, res);
                 }
                 // An empty string from either the cache or the exchange ends here with null.
-                if (dragdata == "") return null;
-                dynamic b = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(dragdata);
+                if (res == "") return null;
+                dynamic b = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(res);
 
                 List<bidsmodel> bidsdata = new List<bidsmodel>();
                 // A non-numeric site throws here and ends in the catch with null; a negative count
