@@ -66,7 +66,7 @@ namespace DraneTor
         {
             try
             {
-                string aa = "";
+                string res = "";
 
                 // The key does not include site, so every depth call for a symbol shares one cache
                 // entry. The exchange is always asked for 20 levels, so any site up to 20 can be
@@ -76,23 +76,23 @@ namespace DraneTor
                 string mem_value = RedisCommon.GetDepth(mem_key);
                 if (!string.IsNullOrEmpty(mem_value))
                 {
-                    aa = mem_value;
+                    res = mem_value;
                 }
                 else
                 {
                     //从接口读
-                    aa = coinapi.getOrderBook(symbol, "20");
+                    res = coinapi.getOrderBook(symbol, "20");
                     //插入缓存
-                    RedisCommon.SetDepth(mem_key, aa);
+                    RedisCommon.SetDepth(mem_key, res);
                 }
 
                 // An empty response gives null. Callers must check for null before reading bids or
                 // asks.
-                if (aa == "")
+                if (res == "")
                 {
                     return null;
                 }
-                JObject o = JObject.Parse(aa);
+                JObject o = JObject.Parse(res);
 
                 DepthModel dm = new DepthModel();
 
