@@ -103,22 +103,22 @@ namespace DraneTor
                     // site must be numeric. Any other value throws and is caught, giving null.
                     int si = Convert.ToInt32(site);
 
-                    List<bidsmodel> data_list = new List<bidsmodel>();
+                    List<bidsmodel> bid_list = new List<bidsmodel>();
                     foreach (var item in o["orderbook"]["bids"])
                     {
-                        data_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
+                        bid_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
                     }
 
                     // Sorting happens here, so the cut keeps the best levels whatever order the
                     // exchange sends them in.
-                    dm.bids = data_list.OrderByDescending(s => s.price).Take(si).ToList();
+                    dm.bids = bid_list.OrderByDescending(s => s.price).Take(si).ToList();
 
-                    List<bidsmodel> data_list2 = new List<bidsmodel>();
+                    List<bidsmodel> ask_list = new List<bidsmodel>();
                     foreach (var item in o["orderbook"]["asks"])
                     {
-                        data_list2.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
+                        ask_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
                     }
-                    dm.asks = data_list2.OrderBy(s => s.price).Take(si).ToList();
+                    dm.asks = ask_list.OrderBy(s => s.price).Take(si).ToList();
                 }
 
                 return dm;
