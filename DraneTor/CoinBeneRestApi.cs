@@ -341,9 +341,8 @@ namespace DraneTor
                 return time.ToString();
             }
 
-            DateTime dtResult = dtStart;
             // The text follows the current culture's date format.
-            return dtResult.ToString();
+            return dtStart.ToString();
         }
 
         public string difficulty()
