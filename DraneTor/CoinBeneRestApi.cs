@@ -319,30 +319,30 @@ namespace DraneTor
         /// </summary>
         private string UnixTimestampToDateTime(string timestamp)
         {
-            DateTime dtStart = DateTime.MinValue;
+            DateTime dt = DateTime.MinValue;
 
-            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 
             try
             {
                 if (timestamp.Length == 10)
                 {
-                    dtStart = time.AddSeconds(long.Parse(timestamp));
+                    dt = startTime.AddSeconds(long.Parse(timestamp));
                 }
                 else
                 {
-                    dtStart = time.AddMilliseconds(long.Parse(timestamp));
+                    dt = startTime.AddMilliseconds(long.Parse(timestamp));
                 }
             }
             catch (Exception)
             {
                 // If parsing fails, the local epoch is returned instead of throwing, so
                 // create_date always has text.
-                return time.ToString();
+                return startTime.ToString();
             }
 
             // The text follows the current culture's date format.
-            return dtStart.ToString();
+            return dt.ToString();
         }
 
         public string difficulty()
