@@ -66,7 +66,7 @@ namespace DraneTor
         {
             try
             {
-                string aa = "";
+                string res = "";
 
                 // The key does not include site, so every depth call for a symbol shares one cache
                 // entry. The exchange is always asked for 20 levels, so any site up to 20 can be
@@ -76,23 +76,23 @@ namespace DraneTor
                 string mem_value = RedisCommon.GetDepth(mem_key);
                 if (!string.IsNullOrEmpty(mem_value))
                 {
-                    aa = mem_value;
+                    res = mem_value;
                 }
                 else
                 {
                     //从接口读
-                    aa = coinapi.getOrderBook(symbol, "20");
+                    res = coinapi.getOrderBook(symbol, "20");
                     //插入缓存
-                    RedisCommon.SetDepth(mem_key, aa);
+                    RedisCommon.SetDepth(mem_key, res);
                 }
 
                 // An empty response gives null. Callers must check for null before reading bids or
                 // asks.
-                if (aa == "")
+                if (res == "")
                 {
                     return null;
                 }
-                JObject o = JObject.Parse(aa);
+                JObject o = JObject.Parse(res);
 
                 DepthModel dm = new DepthModel();
 
@@ -103,22 +103,22 @@ namespace DraneTor
                     // site must be numeric. Any other value throws and is caught, giving null.
                     int si = Convert.ToInt32(site);
 
-                    List<bidsmodel> data_list = new List<bidsmodel>();
+                    List<bidsmodel> bid_list = new List<bidsmodel>();
                     foreach (var item in o["orderbook"]["bids"])
                     {
-                        data_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
+                        bid_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
                     }
 
                     // Sorting happens here, so the cut keeps the best levels whatever order the
                     // exchange sends them in.
-                    dm.bids = data_list.OrderByDescending(s => s.price).Take(si).ToList();
+                    dm.bids = bid_list.OrderByDescending(s => s.price).Take(si).ToList();
 
-                    List<bidsmodel> data_list2 = new List<bidsmodel>();
+                    List<bidsmodel> ask_list = new List<bidsmodel>();
                     foreach (var item in o["orderbook"]["asks"])
                     {
-                        data_list2.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
+                        ask_list.Add(new bidsmodel() { price = Convert.ToDecimal(item["price"].ToString()), amount = Convert.ToDecimal(item["quantity"].ToString()) });
                     }
-                    dm.asks = data_list2.OrderBy(s => s.price).Take(si).ToList();
+                    dm.asks = ask_list.OrderBy(s => s.price).Take(si).ToList();
                 }
 
                 return dm;
@@ -319,31 +319,30 @@ namespace DraneTor
         /// </summary>
         private string UnixTimestampToDateTime(string timestamp)
         {
-            DateTime dtStart = DateTime.MinValue;
+            DateTime dt = DateTime.MinValue;
 
-            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 
             try
             {
                 if (timestamp.Length == 10)
                 {
-                    dtStart = time.AddSeconds(long.Parse(timestamp));
+                    dt = startTime.AddSeconds(long.Parse(timestamp));
                 }
                 else
                 {
-                    dtStart = time.AddMilliseconds(long.Parse(timestamp));
+                    dt = startTime.AddMilliseconds(long.Parse(timestamp));
                 }
             }
             catch (Exception)
             {
                 // If parsing fails, the local epoch is returned instead of throwing, so
                 // create_date always has text.
-                return time.ToString();
+                return startTime.ToString();
             }
 
-            DateTime dtResult = dtStart;
             // The text follows the current culture's date format.
-            return dtResult.ToString();
+            return dt.ToString();
         }
 
         public string difficulty()

@@ -322,12 +322,12 @@ namespace DraneTor
                         // name. This relies on both objects listing the same coins in the same
                         // order. A shorter frozen list throws here, and then the whole method
                         // returns null.
-                        string[] item0 = final_freez[order_index].ToString().Split(':');
+                        string[] frozenItem = final_freez[order_index].ToString().Split(':');
                         list.Add(new BalanceInfo
                         {
                             symbol = item[0].ToString().ToUpper(),
                             balance = StrHelper.ToDecimal(item[1].ToString()),
-                            frozen = StrHelper.ToDecimal(item0[1].ToString())
+                            frozen = StrHelper.ToDecimal(frozenItem[1].ToString())
                         });
                         order_index = order_index + 1;
                     }
@@ -359,8 +359,7 @@ namespace DraneTor
                 // A 10-digit timestamp is read as seconds and any other length as milliseconds.
                 // For example, "1493346364523" adds 1493346364523 ms to the epoch. The epoch is
                 // first shifted to local time, so the result is local time.
-                DateTime dt = (timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp)));
-                dtDateTime = dt;
+                dtDateTime = (timestamp.Length == 10 ? dtStart.AddSeconds(long.Parse(timestamp)) : dtStart.AddMilliseconds(long.Parse(timestamp)));
 
             }
             catch (Exception)
