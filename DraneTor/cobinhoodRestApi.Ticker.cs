@@ -43,7 +43,7 @@ namespace DraneTor
                               // Sorting by price descending puts the highest bid first, which
                               // becomes the buy price. Take(num) keeps at most 10 levels, though
                               // only the first is read.
-                              bidsmodels = bidsmodels.OrderByDescending<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
+                              bidsmodels = bidsmodels.OrderByDescending(s => s.price).Take(num).ToList();
                               List<bidsmodel> asks = new List<bidsmodel>();
                               // An empty bid list makes this index throw; the catch below then
                               // logs the message and the method returns null.
@@ -58,7 +58,7 @@ namespace DraneTor
                               }
                               // Sorting by price ascending puts the lowest ask first, which
                               // becomes the sell price.
-                              asks = asks.OrderBy<bidsmodel, decimal>((bidsmodel s) => s.price).Take<bidsmodel>(num).ToList<bidsmodel>();
+                              asks = asks.OrderBy(s => s.price).Take(num).ToList();
                               // As with bids, an empty ask list throws here and the method returns
                               // null.
                               model.sell = StrHelper.ToDouble(asks[0].price.ToString());

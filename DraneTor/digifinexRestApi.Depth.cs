@@ -53,14 +53,14 @@ namespace DraneTor
                         }
                         // Each entry is read as [price, amount]. Bids are sorted highest first, so
                         // Take keeps the best levels.
-                        objEntity.bids = bidsList.OrderByDescending(s => s.price).Take<DraneTor.Entity.bidsmodel>(depthCount).ToList();
+                        objEntity.bids = bidsList.OrderByDescending(s => s.price).Take(depthCount).ToList();
                         List<DraneTor.Entity.bidsmodel> asksList = new List<Entity.bidsmodel>();
                         foreach (var s in obj.asks)
                         {
                             asksList.Add(new DraneTor.Entity.bidsmodel() { price = Common.StrHelper.ToDecimal(s[0].ToString()), amount = Common.StrHelper.ToDecimal(s[1].ToString()) });
                         }
                         // Asks are sorted lowest first, so the best levels are kept.
-                        objEntity.asks = asksList.OrderBy(s => s.price).Take<DraneTor.Entity.bidsmodel>(depthCount).ToList();
+                        objEntity.asks = asksList.OrderBy(s => s.price).Take(depthCount).ToList();
                         return objEntity;
                     }
                     else
