@@ -392,12 +392,12 @@ namespace PrileDor.Component.Restapi.PoloNiex
         }
 
         /// <summary>
-        /// bflag true gives seconds and false gives milliseconds. The epoch has Unspecified kind,
+        /// bflag true gives seconds and false gives milliseconds. Subtraction ignores the kind,
         /// so this is only Unix time when now is UTC, as it is at every call site shown.
         /// </summary>
         public static String GetTimeStamp(Boolean bflag, DateTime now)
         {
-            TimeSpan ts = now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            TimeSpan ts = now - Epoch;
 
             string ret = string.Empty;
 
