@@ -10,33 +10,33 @@ namespace DraneTor
             try{
             dynamic zbData = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(zbrest.getOrder(symbol, orderid));
             log.Info("获取zb_orderinfo:" + zbData.ToString());
-            var api = new Entity.OrderInfoModel();
+            var model = new Entity.OrderInfoModel();
             if (!zbData.IsDefined("code")) {
-                api.amount = zbData.total_amount.ToString();
+                model.amount = zbData.total_amount.ToString();
             string zb_status = zbData.status.ToString();
-            api.order_id = zbData.id.ToString();
+            model.order_id = zbData.id.ToString();
             decimal api_avg_price = default(decimal);
 		    // Average price is trade_money / trade_amount, e.g. 300 / 2 = 150. It stays 0 when
 		    // nothing has traded, which avoids dividing by a zero amount.
 		    if (Common.StrHelper.ToDecimal(zbData.trade_money.ToString()) > 0) {
 			    api_avg_price = Common.StrHelper.ToDecimal(zbData.trade_money.ToString()) / Common.StrHelper.ToDecimal(zbData.trade_amount.ToString());
             }
-            api.avg_price = api_avg_price.ToString();
-			api.deal_amount = zbData.trade_amount.ToString();
-            api.create_date = UnixTimestampToDateTime(zbData.trade_date.ToString());
+            model.avg_price = api_avg_price.ToString();
+			model.deal_amount = zbData.trade_amount.ToString();
+            model.create_date = UnixTimestampToDateTime(zbData.trade_date.ToString());
             
             // Maps the exchange status to the robot's status: 3→0, 2→2, 1→-1. Any other value is
             // passed through unchanged.
             switch (zb_status)
             {
-                case "3": api.status = "0"; break;
-                case "2": api.status = "2"; break;
-                case "1": api.status = "-1"; break;
-                default: api.status = zb_status; break; //未知状态
+                case "3": model.status = "0"; break;
+                case "2": model.status = "2"; break;
+                case "1": model.status = "-1"; break;
+                default: model.status = zb_status; break; //未知状态
             }
 
                
-                return api;
+                return model;
             }
             log.Error("zb_orderinfo:" + zbData.ToString());
 

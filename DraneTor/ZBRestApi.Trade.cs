@@ -26,7 +26,7 @@ namespace DraneTor
             // or message field in the reply; callers must check for null.
             try
             {
-                TradeModel json = new TradeModel();
+                TradeModel model = new TradeModel();
                 switch (type)
                 {
                     case "buy":
@@ -51,31 +51,31 @@ namespace DraneTor
                 // exchange.
                 if (type == "")
                 {
-                    json.status = "-1";
-                    json.data = "参数错误！";
-                    return json;
+                    model.status = "-1";
+                    model.data = "参数错误！";
+                    return model;
                 }
                 var infos = DynamicJson.Parse(zbrest.trade(symbol, type, price, amount));
                 log.Info("zb下单:" + infos.ToString());
                 // Code 1000 is the only success path; status "0" carries the order id.
                 if (infos.code.ToString() == "1000")
                 {
-                    json.status = "0";
-                    json.data = infos.id.ToString();
+                    model.status = "0";
+                    model.data = infos.id.ToString();
                 }
                 else if (infos.code.ToString() == "2009" || infos.code.ToString() == "2002" || infos.code.ToString() == "2003" || infos.code.ToString() == "2005" || infos.code.ToString() == "2006")
                 {
                     // These five rejection codes get their own status 10010 so callers can tell
                     // them from other failures.
-                    json.status = "10010";
-                    json.data = infos.message.ToString();
+                    model.status = "10010";
+                    model.data = infos.message.ToString();
                 }
                 else
                 {
-                    json.status = "-1";
-                    json.data = infos.message.ToString();
+                    model.status = "-1";
+                    model.data = infos.message.ToString();
                 }
-                return json;
+                return model;
             }
             catch (Exception ex)
             {
