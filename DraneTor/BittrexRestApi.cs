@@ -176,74 +176,74 @@ namespace DraneTor
              
 
                 string content = this.bittrex.getOrder(orderid);
-                dynamic custom = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(content);
+                dynamic reply = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(content);
 
-                log.Info("获取bittrex_orderinfo:" + custom.ToString());
+                log.Info("获取bittrex_orderinfo:" + reply.ToString());
 
-                OrderInfoModel json_nodes = new OrderInfoModel();
+                OrderInfoModel model = new OrderInfoModel();
                 // On a failed reply this returns null, the same as when an exception is thrown, so
                 // a null result can come from either path.
-                if (!custom.success)
+                if (!reply.success)
                 {
                     return null;
                 }
         
-                json_nodes.amount = custom.result.Quantity.ToString();
-                json_nodes.order_id = custom.result.OrderUuid.ToString();
+                model.amount = reply.result.Quantity.ToString();
+                model.order_id = reply.result.OrderUuid.ToString();
             
                 // An order with no fills yet can lack PricePerUnit, so avg_price is set to "0" in
                 // that case.
-                if (custom.result.PricePerUnit == null)
+                if (reply.result.PricePerUnit == null)
                 {
-                    json_nodes.avg_price = "0";
+                    model.avg_price = "0";
                 }
                 else
                 {
-                    json_nodes.avg_price = custom.result.PricePerUnit.ToString();
+                    model.avg_price = reply.result.PricePerUnit.ToString();
                 }
 
                   
                 // Filled amount is Quantity minus QuantityRemaining. For example, 5 ordered with 2
                 // remaining gives "3".
-                json_nodes.deal_amount = Convert.ToString(custom.result.Quantity - custom.result.QuantityRemaining);
-                json_nodes.create_date = custom.result.Opened.ToString();
+                model.deal_amount = Convert.ToString(reply.result.Quantity - reply.result.QuantityRemaining);
+                model.create_date = reply.result.Opened.ToString();
              
                 //流程: 1.下单后是等待中状态 || confirming || 2.部分成交 || 3.完全成交 || 4已撤消
 
-                if (custom.result.IsOpen)
+                if (reply.result.IsOpen)
                 {
-                    json_nodes.status = "0";  //状态，(0:未成交， 1:部分成交， 2:完全成交， 3:取消订单,)
+                    model.status = "0";  //状态，(0:未成交， 1:部分成交， 2:完全成交， 3:取消订单,)
 
-                    return json_nodes;
+                    return model;
                 }
-                if (custom.result.CancelInitiated)
+                if (reply.result.CancelInitiated)
                 {
-                    json_nodes.status = "-1";  //取消中
+                    model.status = "-1";  //取消中
 
-                    return json_nodes;
+                    return model;
                 }
-                if (custom.result.IsConditional)
+                if (reply.result.IsConditional)
                 {
-                    json_nodes.status = "1";  //部分交易
+                    model.status = "1";  //部分交易
 
-                    return json_nodes;
+                    return model;
                 }
                 // Reached only when the order is closed and CancelInitiated and IsConditional are
                 // false, so the one field still tested here is ImmediateOrCancel. A closed
                 // immediate-or-cancel order skips this block and ends with status "3".
-                if (custom.result.IsOpen == false &&
-                    custom.result.CancelInitiated == false &&
-                    custom.result.ImmediateOrCancel == false &&
-                    custom.result.IsConditional == false)
+                if (reply.result.IsOpen == false &&
+                    reply.result.CancelInitiated == false &&
+                    reply.result.ImmediateOrCancel == false &&
+                    reply.result.IsConditional == false)
                 {
-                    json_nodes.status = "2";   //全部交易
+                    model.status = "2";   //全部交易
 
-                    return json_nodes;
+                    return model;
                 }
 
-                json_nodes.status = "3";  //从新下单
+                model.status = "3";  //从新下单
 
-                return json_nodes;
+                return model;
 
             }
             catch (Exception ex)
