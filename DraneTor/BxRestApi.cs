@@ -168,8 +168,8 @@ namespace DraneTor
                 }
                 else
                 {
-                    var _bids = bxapi.orderbook(symbol);
-                    var json = DynamicJson.Parse(_bids);
+                    var book = bxapi.orderbook(symbol);
+                    var json = DynamicJson.Parse(book);
                     // Only the first level of each side is read; an empty bids or asks array
                     // throws and the method returns null.
                     info.buy = Convert.ToDouble(json.bids[0][0].ToString());
