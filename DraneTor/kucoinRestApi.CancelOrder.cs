@@ -11,7 +11,7 @@ namespace DraneTor
     {
         public CancelOrderModel cancel_order(string symbol,string orderid)
         {
-            CancelOrderModel ltm = new CancelOrderModel();
+            CancelOrderModel cancelModel = new CancelOrderModel();
             try
             {
                 string s = Kucoinapi.cancel(symbol, "BUY", orderid);
@@ -25,13 +25,13 @@ namespace DraneTor
                 // Compares case-insensitively, so "True" and "true" both count as success.
                 if (jsonobj.success.ToString().ToLower() == "true")
                 {
-                    ltm.result = "true";
-                    ltm.order_id = orderid;
-                    return ltm;
+                    cancelModel.result = "true";
+                    cancelModel.order_id = orderid;
+                    return cancelModel;
                 }
                 else {
-                    ltm.result = "false";
-                    ltm.error = s.ToString();
+                    cancelModel.result = "false";
+                    cancelModel.error = s.ToString();
                 }
                 // Only a failed BUY attempt goes on to SELL, so the returned result and error
                 // then reflect this second call alone.
@@ -45,27 +45,27 @@ namespace DraneTor
                 log.Info("Kucoin_cancel_order:" + jsonobj.ToString());
                 if (jsonobj.success.ToString().ToLower() == "true")
                 {
-                    ltm.result = "true";
-                    ltm.order_id = orderid;
+                    cancelModel.result = "true";
+                    cancelModel.order_id = orderid;
                     // Clears any error text left by a failed BUY attempt, so a success never
                     // carries a stale message.
-                    ltm.error="";
+                    cancelModel.error="";
                 }
                 else
                 {
-                    ltm.result = "false";
-                    ltm.error = s.ToString();
+                    cancelModel.result = "false";
+                    cancelModel.error = s.ToString();
                 }
-                return ltm;
+                return cancelModel;
             }
             catch(Exception ex)
             {
                 log.Debug("bitz_cancel_order" + ex.Message);
                 // A parse failure or a missing "success" field also ends here, with the exception
                 // message as the error.
-                ltm.result = "false";
-                ltm.error = ex.Message;
-                return ltm;
+                cancelModel.result = "false";
+                cancelModel.error = ex.Message;
+                return cancelModel;
             }
         }
 
