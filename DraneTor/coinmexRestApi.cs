@@ -27,7 +27,7 @@ namespace DraneTor
         {
             try
             {
-                TickerModel state = new TickerModel();
+                TickerModel model = new TickerModel();
                 var str = coinmexapi.getDepth(symbol);
                 var jobj = JObject.Parse(str);
                 List<bidsmodel> buydepth = new List<bidsmodel>();
@@ -41,8 +41,8 @@ namespace DraneTor
                 // Bids are sorted highest first, so element 0 is the best bid; an empty bid list
                 // throws here and the method returns null.
                 buydepth = buydepth.OrderByDescending(s => s.price).Take(count).ToList();
-                state.buy = buydepth[0].price.ToString().ToDouble();
-                state.buy_amount = buydepth[0].amount.ToString().ToDouble();
+                model.buy = buydepth[0].price.ToString().ToDouble();
+                model.buy_amount = buydepth[0].amount.ToString().ToDouble();
                 List<bidsmodel> selldepth = new List<bidsmodel>();
                 foreach (var item in jobj["asks"])
                 {
@@ -50,9 +50,9 @@ namespace DraneTor
                 }
                 // Asks are sorted lowest first, so element 0 is the best ask.
                 selldepth = selldepth.OrderBy(s => s.price).Take(count).ToList();
-                state.sell = selldepth[0].price.ToString().ToDouble();
-                state.sell_amount = selldepth[0].amount.ToString().ToDouble();
-                return state;
+                model.sell = selldepth[0].price.ToString().ToDouble();
+                model.sell_amount = selldepth[0].amount.ToString().ToDouble();
+                return model;
             }
             catch (Exception ee)
             {
@@ -71,7 +71,7 @@ namespace DraneTor
 
             try
             {
-                DepthModel state = new DepthModel();
+                DepthModel model = new DepthModel();
                 var str = "";
                 string key = "coinmexapi_depth_" + symbol;
                 // A cached order book is used when present; only on a miss is the exchange queried
@@ -101,14 +101,14 @@ namespace DraneTor
                 {
                     buydepth.Add(new bidsmodel() { price = item[0].ToString().ToDecimal(), amount = item[1].ToString().ToDecimal() });
                 }
-                state.bids = buydepth.OrderByDescending(s => s.price).Take(count).ToList();
+                model.bids = buydepth.OrderByDescending(s => s.price).Take(count).ToList();
                 List<bidsmodel> selldepth = new List<bidsmodel>();
                 foreach (var item in jobj["asks"])
                 {
                     selldepth.Add(new bidsmodel() { price = item[0].ToString().ToDecimal(), amount = item[1].ToString().ToDecimal() });
                 }
-                state.asks = selldepth.OrderBy(s => s.price).Take(count).ToList(); ;
-                return state;
+                model.asks = selldepth.OrderBy(s => s.price).Take(count).ToList(); ;
+                return model;
             }
             catch (Exception ee)
             {
