@@ -176,23 +176,23 @@ namespace DraneTor
             {
                 // Market types map to the same side as limit types, and the price is still passed
                 // to newOrder. Any unrecognised type is sent as a buy.
-                string type1 = "buy";
+                string side = "buy";
                 switch (type)
                 {
                     case "buy":
-                        type1 = "buy";
+                        side = "buy";
                         break;
                     case "sell":
-                        type1 = "sell";
+                        side = "sell";
                         break;
                     case "buy_market":
-                        type1 = "buy";
+                        side = "buy";
                         break;
                     case "sell_market":
-                        type1 = "sell";
+                        side = "sell";
                         break;
                 }
-                string ret = hitbtcapi.newOrder(symbol, type1, price, amount);
+                string ret = hitbtcapi.newOrder(symbol, side, price, amount);
                 log.Info("hitbtc_neworder:" + ret);
                 dynamic dy_trade = PrileDor.Component.Restapi.BasicManage.DynamicJson.Parse(ret);
                 if (!ret.Contains("error"))
